@@ -5,7 +5,6 @@
  */
 using System.Reflection;
 using System.Text.Json.Serialization;
-using AdaptiveExpressions;
 
 namespace TorleLix.Common;
 

@@ -60,7 +60,7 @@ public static class SFTools
 	    return string.Concat(SHA1.HashData(Encoding.UTF8.GetBytes(data)).Select(b => b.ToString("x2")));
     }
 
-    public static List<string> MakeList(string raw, bool skipEmptyRawDataEntries = false)
+    public static List<string> MakeList(this string raw, bool skipEmptyRawDataEntries = false)
     {
 	    var options = skipEmptyRawDataEntries ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None;
 	    // A piece that contains ';' is replaced by the text after its first ';', so "a;b/c" gives
@@ -68,14 +68,14 @@ public static class SFTools
 	    return raw.Split('/', options).Select(s => s.Contains(';') ? s.Split(';')[1] : s).ToList();
     }
     
-    public static List<int> MakeIntList(string raw, bool skipEmptyRawDataEntries = false)
+    public static List<int> MakeIntList(this string raw, bool skipEmptyRawDataEntries = false)
     {
 	    var options = skipEmptyRawDataEntries ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None;
 	    // Unparseable pieces become 0 through ConvertToInt32's default.
 	    return raw.Split('/', options).Select(s => s.Contains(';') ? s.Split(';')[1] : s).Select(value => ConvertToInt32(value)).ToList();
     }
     
-    public static List<long> MakeLongList(string raw, bool skipEmptyRawDataEntries = false)
+    public static List<long> MakeLongList(this string raw, bool skipEmptyRawDataEntries = false)
     {
 	    var options = skipEmptyRawDataEntries ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None;
 	    return raw.Split('/', options).Select(s => s.Contains(';') ? s.Split(';')[1] : s).Select(value => ConvertToInt64(value)).ToList();
