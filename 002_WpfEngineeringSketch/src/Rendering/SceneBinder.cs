@@ -274,6 +274,9 @@ namespace WpfEngineeringSketch.Rendering
                 // subscription is never removed, so a removed object still updates its detached
                 // visual.
                 obj.PropertyChanged += (s, e) => UpdateTransform(model3D, obj);
+                // A new type needs a new shape, so the shown visual is replaced; the place tool's
+                // ghost changes type when another block type is picked.
+                obj.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(SceneObject.Type) && _objectMap.TryGetValue(obj, out var shown) && shown == model3D) { RemoveVisual(viewport, obj); AddVisual(viewport, obj); } };
             }
 
             // An unhandled block type leaves visual null and the object is silently not drawn or

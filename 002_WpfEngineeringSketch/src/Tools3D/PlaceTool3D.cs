@@ -40,6 +40,7 @@ namespace WpfEngineeringSketch.Tools3D
                 vm.Objects.Remove(_ghostObject);
                 _ghostObject = null;
             }
+            ClearSmartIndicators(vm); // The wall indicators belong to this tool too.
         }
 
         public void OnMouseDown(MainViewModel vm, HelixViewport3D viewport, MouseButtonEventArgs e)

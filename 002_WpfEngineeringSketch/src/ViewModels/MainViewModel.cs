@@ -146,6 +146,7 @@ public class MainViewModel : ViewModelBase
         if (SelectedObject != null)
         {
             Objects.Remove(SelectedObject);
+            SelectedObjects.Remove(SelectedObject); // A deleted object must not stay in the multi-selection.
             // Clearing the selection stops a second delete from removing anything.
             SelectedObject = null;
         }
