@@ -8,7 +8,6 @@
  * shared account settings and swallow NotLoggedInException, so a tick during a logout ends
  * quietly.
  */
-using TorleLix.Common.Commands;
 using TorleLix.Exceptions;
 using TorleLix.Properties;
 

@@ -5,8 +5,6 @@
  * arena log.
  */
 using System.Text;
-using TorleLix.Common.Commands;
-using TorleLix.Common.Xml;
 
 namespace TorleLix.Common;
 

@@ -6,7 +6,6 @@
  * either at random or by highest simulated win chance. After the attack, favourites may be removed
  * from the settings, and lastArenaTry and NextFree hold the timing state shared between runs.
  */
-using TorleLix.Common.Commands;
 using TorleLix.Properties;
 using TorleLix.Updater;
 

@@ -311,7 +311,7 @@ public class Bag : GameElement {
                 return false;
         }
 
-        if (item.Enchantment != EnchantmentType.None && Account.Settings.SellIgnoreEnchanted) return false;
+        if (item.Enchantment != Enchantment.None && Account.Settings.SellIgnoreEnchanted) return false;
 
         // Items that are not gems pass once the checks above succeed.
         if (item is not Gem gem) return true; // not a gem, so we can sell it

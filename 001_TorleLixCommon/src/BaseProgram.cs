@@ -25,7 +25,7 @@ public abstract class BaseProgram
 {
     /// <summary>
     /// The path is relative, so it resolves against the current directory that the constructor sets
-    /// to AppRoot. A StreamWriter opens with write access and read-only sharing, so a second open
+    /// to AppRoot. The file is opened with FileShare.None (a lock on Linux too), so a second open
     /// fails while the first instance holds it. A file left behind after a hard exit does not block
     /// startup, because nobody holds it open.
     /// </summary>
@@ -217,8 +217,8 @@ public abstract class BaseProgram
         catch (Exception e) {
             // Startup errors are reported rather than thrown, so the constructor still completes
             // and sets the final status even when a step failed.
-            var lEntry = new LogEntry(LogSource.Core, LogWeight.Error, "startup error", "startup error", e, skipSend: false);
-            lEntry.send("BaseProgram");
+            var lEntry = new LogEntry(LogSource.Core, LogWeight.Error, "startup error", "startup error", e, suppressReport: false);
+            lEntry.send("BaseProgram", true);
         }
 
         UpdateStatus(Properties.Resources.StartupBase, Properties.Resources.StartupDone, 40);
@@ -234,7 +234,7 @@ public abstract class BaseProgram
         {
             // Any failure to open the file is reported as AlreadyRunningException, not only a lock
             // held by another instance.
-            _lock = new StreamWriter(LOCK_FILE_NAME);
+            _lock = new StreamWriter(new FileStream(LOCK_FILE_NAME, FileMode.Create, FileAccess.Write, FileShare.None));
         }
         catch (Exception)
         {

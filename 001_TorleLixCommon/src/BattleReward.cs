@@ -65,7 +65,7 @@ public class BattleReward
         catch (IndexOutOfRangeException e)
         {
             // Values parsed before the failing index keep their values; the object is still built.
-            Log.GeneralLog.writeLog("Malformed battle response: " + rewardString, LogWeight.Error, LogSource.RequestResponse, error: e);
+            Log.GeneralLog.writeLog("Malformed battle response: " + rewardString, LogWeight.Error, LogSource.RequestResponse, ex: e);
         }
     }
 

@@ -191,7 +191,7 @@ public class Bot {
         if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(tmp => tmp.Settings.Block == s.Name).Any()) {
             // Reading the key name from the SettingAttribute on Settings.Address keeps this check
             // in step with the key that Settings uses.
-            var key = typeof (Settings).GetProperty(nameof(Settings.Address))?.GetCustomAttributes(false).OfType<SettingAttribute>().FirstOrDefault()?.Key;
+            var key = typeof (Settings).GetProperty(nameof(TorleLix.Common.Settings.Address))?.GetCustomAttributes(false).OfType<SettingAttribute>().FirstOrDefault()?.Key;
             if (string.IsNullOrEmpty(s.GetKey(key)?.Value)) {
                 Log.GeneralLog.writeLog("Couldn't add account because of empty adress on " + s.Name + Environment.NewLine +
                     "Debug:" + s.Name + ", ini section stuff count: " + s.Keys.Count + Environment.NewLine +

@@ -5,7 +5,6 @@
  * from the priority list and rerolls the rest through playRound. playRound logs the outcome and
  * any reward, and it resets DiceGame on every path, so the next game begins at its first round.
  */
-using TorleLix.Common.Tasks;
 using TorleLix.Properties;
 using System;
 using System.Linq;
@@ -17,6 +16,8 @@ namespace TorleLix.Common
     {
         override protected LogSource LogSource => LogSource.DiceGame;
         private Account account;
+
+        public DiceGameTasker(Account a) : base(a) { account = a; }
 
         /// <summary>
         /// Caps hourglass games at the setting but keeps them below MaxGames, leaving one game for

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace TorleLix.Common;
 
-public class DictionaryUtils {
+public static class DictionaryUtils {
     #region Methods
 
     /// <summary>
@@ -17,7 +17,7 @@ public class DictionaryUtils {
     /// <param name="a">The first dictionary to compare.</param>
     /// <param name="b">The second dictionary to compare. Must be a non-null instance for value comparison to succeed.</param>
     /// <returns>true if both dictionaries contain the same key-value pairs; otherwise, false.</returns>
-    public static bool DictionaryEquals<TKey, TVal>(Dictionary<TKey, TVal> a, Dictionary<TKey, TVal> b) {
+    public static bool DictionaryEquals<TKey, TVal>(this Dictionary<TKey, TVal> a, Dictionary<TKey, TVal> b) {
         if (ReferenceEquals(a, b)) return true;
 
         // After the reference check, a single null means unequal. Equal counts plus every key of a
@@ -42,7 +42,7 @@ public class DictionaryUtils {
     /// consistent hash code for logically equivalent dictionaries.</remarks>
     /// <param name="dict">The dictionary whose key-value pairs are to be added to the hash code. If null, no entries are added.</param>
     /// <param name="hash">A reference to the HashCode instance that will be updated with the dictionary's entries. Must not be null.</param>
-    public static void AddDictionaryToHash<TKey, TVal>(Dictionary<TKey, TVal> dict, ref HashCode hash) {
+    public static void AddDictionaryToHash<TKey, TVal>(this Dictionary<TKey, TVal> dict, ref HashCode hash) {
         if (dict == null) return;
 
         // Sorting by key makes the hash independent of insertion order. The keys must be orderable

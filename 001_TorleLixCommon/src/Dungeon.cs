@@ -261,6 +261,13 @@ namespace TorleLix.Common
     {
         private readonly Lazy<ReadOnlyDictionary<DungeonType, Dungeon>> _dungeons;
 
+        public DungeonCollection(Account acc) : base(nameof(DungeonCollection), acc)
+        {
+            // One dungeon per type of the global dungeon data, built on first use.
+            _dungeons = new(() => new ReadOnlyDictionary<DungeonType, Dungeon>(_dungeonGlobalInfos.Value.ToDictionary(
+                kv => kv.Key, kv => new Dungeon(acc, kv.Key, kv.Value.PossibleMonsters, kv.Value.MaximumLevel))));
+        }
+
         public IReadOnlyDictionary<DungeonType, Dungeon> Dungeons => _dungeons.Value;
 
         /// <summary>

@@ -261,9 +261,9 @@ public class Fortress : GameElement
             }
 
             var res = Resources[v];
-            // The offset is the enum value minus one, so the first item after None reads InStore
-            // from 562, MaxInStore from 565, and so on.
-            var i = (int)v - 1;
+            // The offset is the item's position (wood 1, stone 2, experience 3) minus one, so wood
+            // reads InStore from 562, MaxInStore from 565, and so on.
+            var i = FortressItem.getIntFromEnum(v) - 1;
             res.InStore = long.Parse(data[562 + i]);
             res.MaxInStore = long.Parse(data[565 + i]);
             res.MaxSave = long.Parse(data[568 + i]);

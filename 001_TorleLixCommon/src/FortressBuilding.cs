@@ -175,7 +175,7 @@ namespace TorleLix.Common
             return BuildingUpgradeRequirements.None;
         }
 
-        public Boolean isUpgradable(Boolean includeCosts, Boolean includeGold = true, Boolean includeRes = true, Boolean includeExpandFinishCheck = true, Boolean detectInQueue = true, Boolean userAction = false)
+        public Boolean isUpgradable(Boolean includeCosts = true, Boolean includeGold = true, Boolean includeRes = true, Boolean includeExpandFinishCheck = true, Boolean detectInQueue = true, Boolean userAction = false)
         {
             return this.checkUpgradeRequirementsMet(includeCosts, includeGold, includeRes, includeExpandFinishCheck, detectInQueue, userAction) == BuildingUpgradeRequirements.None;
         }

@@ -173,7 +173,7 @@ public class FortressTasker : Tasker {
     /// </summary>
     private void attemptAttackReroll(OtherPlayer opponent) {
         if (Settings.FortressAttackLooseWith1Soldier && Soldiers.Count >= Settings.FortressAttackLooseWith1SoldierMinSoldiers) {
-            Fortress.Attack(attemptingSoldiers: 1, opponent.Name, opponent.PossibleResources);
+            Fortress.Attack(attackingSoldiers: 1, opponent.Name, opponent.PossibleResources);
             _nextAttackCheck = default;
         }
         else {
@@ -333,13 +333,13 @@ public class FortressTasker : Tasker {
     /// </summary>
     public void CheckTimerStatusForResourceGathering() {
         var timers = RefAccount.AccountTimers;
-        if (Settings.GatherFortressItems == GatherResourceMode.Off || isNowNoFortressTime()) {
+        if (Settings.GatherFortressItems == FortressItemType.None || isNowNoFortressTime()) {
             AccountTimers.StopTimer(timers.FortressTimer);
             return;
         }
 
         if (!timers.FortressTimer.Enabled && RefAccount.Level >= 25) {
-            timers.StartTimer(timers.FortressTimer, isStart: true, RefAccount.Settings.GatherFortressTime.TotalMilliseconds);
+            timers.StartTimer(timers.FortressTimer, triggerImmediately: true, RefAccount.Settings.GatherFortressTime.TotalMilliseconds);
             return;
         }
 
@@ -349,7 +349,7 @@ public class FortressTasker : Tasker {
 
         if (timers.FortressTimer.Interval > RefAccount.Settings.GatherFortressTime.TotalMilliseconds + Math.Max(GlobalSettings.Settings.MinWaitTime, 1)) {
             AccountTimers.StopTimer(timers.FortressTimer);
-            timers.StartTimer(timers.FortressTimer, isStart: true, RefAccount.Settings.GatherFortressTime.TotalMilliseconds);
+            timers.StartTimer(timers.FortressTimer, triggerImmediately: true, RefAccount.Settings.GatherFortressTime.TotalMilliseconds);
         }
     }
 

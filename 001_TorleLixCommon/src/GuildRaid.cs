@@ -8,7 +8,6 @@
  */
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
-using TorleLix.Common.ValueTypes;
 
 namespace TorleLix.Common;
 
@@ -61,8 +60,8 @@ public class GuildRaid : BaseClass
                         Life = mobXElement.Element("life") != null && mobXElement.Element("life").Value != "" ? int.Parse(mobXElement.Element("life").Value) : 0,
                         Luck = mobXElement.Element("luck") != null && mobXElement.Element("luck").Value != "" ? int.Parse(mobXElement.Element("luck").Value) : 0,
                         Stamina = mobXElement.Element("constitution") != null && mobXElement.Element("constitution").Value != "" ? int.Parse(mobXElement.Element("constitution").Value) : 0,
-                        MaxDamage = mobXElement.Element("minDamage") != null && mobXElement.Element("minDamage").Value != "" ? int.Parse(mobXElement.Element("minDamage").Value) : 0,
-                        MinDamage = mobXElement.Element("maxDamage") != null && mobXElement.Element("maxDamage").Value != "" ? int.Parse(mobXElement.Element("maxDamage").Value) : 0,
+                        MaxDamage = mobXElement.Element("maxDamage") != null && mobXElement.Element("maxDamage").Value != "" ? int.Parse(mobXElement.Element("maxDamage").Value) : 0,
+                        MinDamage = mobXElement.Element("minDamage") != null && mobXElement.Element("minDamage").Value != "" ? int.Parse(mobXElement.Element("minDamage").Value) : 0,
                         Name = mobXElement.Element("name") != null && mobXElement.Element("name").Value != "" ? mobXElement.Element("name").Value : "",
                         Strength = mobXElement.Element("strength") != null && mobXElement.Element("strength").Value != "" ? int.Parse(mobXElement.Element("strength").Value) : 0
                     });
@@ -82,8 +81,8 @@ public class GuildRaid : BaseClass
                     Life = bossMobXElement.Element("life") != null && bossMobXElement.Element("life").Value != "" ? int.Parse(bossMobXElement.Element("life").Value) : 0,
                     Luck = bossMobXElement.Element("luck") != null && bossMobXElement.Element("luck").Value != "" ? int.Parse(bossMobXElement.Element("luck").Value) : 0,
                     Stamina = bossMobXElement.Element("constitution") != null && bossMobXElement.Element("constitution").Value != "" ? int.Parse(bossMobXElement.Element("constitution").Value) : 0,
-                    MaxDamage = bossMobXElement.Element("minDamage") != null && bossMobXElement.Element("minDamage").Value != "" ? int.Parse(bossMobXElement.Element("minDamage").Value) : 0,
-                    MinDamage = bossMobXElement.Element("maxDamage") != null && bossMobXElement.Element("maxDamage").Value != "" ? int.Parse(bossMobXElement.Element("maxDamage").Value) : 0,
+                    MaxDamage = bossMobXElement.Element("maxDamage") != null && bossMobXElement.Element("maxDamage").Value != "" ? int.Parse(bossMobXElement.Element("maxDamage").Value) : 0,
+                    MinDamage = bossMobXElement.Element("minDamage") != null && bossMobXElement.Element("minDamage").Value != "" ? int.Parse(bossMobXElement.Element("minDamage").Value) : 0,
                     Name = bossMobXElement.Element("name") != null && bossMobXElement.Element("name").Value != "" ? bossMobXElement.Element("name").Value : "",
                     Strength = bossMobXElement.Element("strength") != null && bossMobXElement.Element("strength").Value != "" ? int.Parse(bossMobXElement.Element("strength").Value) : 0
                 });

@@ -27,6 +27,7 @@ namespace TorleLix.Common {
         void DeleteItem(ItemType position);
 		double DamageFactor { get; }
         long MainStat { get; }
+        long Get64HashCode();
         Skills Skills { get; set; }
         void NotifyPropertyChanged(string propertyName);
     }

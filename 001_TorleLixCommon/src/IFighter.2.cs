@@ -4,7 +4,7 @@
  * and pet factors, or DSkillJar factors for getAllSkills.
  */
 namespace TorleLix.Common;
-public interface IFighter
+public partial interface IFighter
 {
     /// <summary>
     /// This is a default interface implementation, so implementers that do not define it report no

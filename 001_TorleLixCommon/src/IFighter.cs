@@ -6,25 +6,10 @@
 using TorleLix.Common;
 
 namespace TorleLix.Common {
-	public interface IFighter
+	public partial interface IFighter
 	{
-		long getMinDamage();
-        long getMaxDamage();
-		int getLevel();
-        long getStrength(double? pPotionFactor = null, double? pPetFactor = null);
-        long getDexterity(double? pPotionFactor = null, double? pPetFactor = null);
-        long getIntelligence(double? pPotionFactor = null, double? pPetFactor = null);
-        long getStamina(double? pPotionFactor = null, double? pPetFactor = null);
-        long getLuck(double? pPotionFactor = null, double? pPetFactor = null);
-        long getLife(double? pPotionFactor = null, double? pPetFactor = null) ;
-        long getLife();
-        int getArmor();
-		DSkillJar getAllSkills(DSkillJar pPotionFactor = default, DSkillJar pPetFactor = default);
-		Enchantment GetEnchantments();
-        double getAverageWeaponDamage();
-        int getWeaponGemFactor();
-        string getName();
-        int getPortalDamageModifier();
-        int getPortalLifeModifier();
+        long getLife() => getLife(null, null);
+        int getWeaponGemFactor() => 1;
+        int getPortalLifeModifier() => 0;
 	}
 }

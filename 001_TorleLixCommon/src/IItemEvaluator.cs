@@ -22,6 +22,9 @@ public interface IItemEvaluator
 
     /// <summary>
     /// checkAllPossibleSlots and position choose which slots of p the item is checked in.
+    /// considerGem counts the gems the items hold (otherwise every socket counts as an average
+    /// gem); reportValues writes the simulated scores to the account log.
     /// </summary>
-    public double CheckItemBoost(EquippableFighter p, Item i, ItemType position = ItemType.None, bool checkAllPossibleSlots = false);
+    public double CheckItemBoost(EquippableFighter p, Item i, ItemType position = ItemType.None, bool checkAllPossibleSlots = false,
+        bool considerGem = false, bool reportValues = false);
 }

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
-using TorleLix.Common.IO;
 using TorleLix.Properties;
 
 namespace TorleLix.Common;

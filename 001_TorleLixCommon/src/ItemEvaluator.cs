@@ -7,7 +7,6 @@
  * skill bonuses.
  */
 using System;
-using TorleLix.Common.IO;
 
 namespace TorleLix.Common;
 
@@ -126,7 +125,8 @@ public class ItemEvaluator : IItemEvaluator {
 	/// fighter. The result is ×100, rounded to two places and capped at 999.99, so 0.1234 becomes
 	/// 12.34. A simulation failure gives -999.99.
 	/// </summary>
-	public double CheckItemBoost(EquippableFighter p, Item i, ItemType position = ItemType.None, bool checkAllPossibleSlots = false) {
+	public double CheckItemBoost(EquippableFighter p, Item i, ItemType position = ItemType.None, bool checkAllPossibleSlots = false,
+		bool considerGem = false, bool reportValues = false) {
 		if(i == null || i.Position == 0 || i.Position == ItemType.Potion)
 			return 0.0;
 		if(!p.canEquipItem(i))
@@ -141,9 +141,12 @@ public class ItemEvaluator : IItemEvaluator {
 		var iFighter = p.Copy(true);
 		var g = new Gem(GemType.All, 0, account.Settings.GetGemValueForBetterItemsCheck());
 		try {
-			num = Math.Min(num, Math.Round(fightSimulator.checkItem(
-				iFighter, (i, iItem, item1), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, position,
-				!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange)[0] * 100.0, 2));
+			var values = fightSimulator.checkItem(
+				iFighter, (WithGem(i, g, considerGem), WithGem(iItem, g, considerGem), item1), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, position,
+				!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange);
+			if (reportValues)
+				Report(account, p, i, values);
+			num = Math.Min(num, Math.Round(values[0] * 100.0, 2));
 		} catch(FightSimException) {
 			return -999.99;
 		}
@@ -155,11 +158,30 @@ public class ItemEvaluator : IItemEvaluator {
 				return 999.99;
 			IItem item2 = iItem.Clone(true);
 			var num2 = Math.Min(999.99, Math.Round(fightSimulator.checkItem(
-				iFighter, (i, iItem, item2), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, ItemType.Shield,
+				iFighter, (WithGem(i, g, considerGem), WithGem(iItem, g, considerGem), item2), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, ItemType.Shield,
 				!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange)[0] * 100.0, 2));
 			if(num2 > num)
 				num = num2;
 		}
 		return num;
 	}
+
+	/// <summary>
+	/// Without considerGem a socketed item is judged with the average gem g in its socket, whatever
+	/// it holds, so only having a socket counts; with considerGem the item is taken as it is.
+	/// </summary>
+	private static IItem WithGem(Item item, Gem g, bool considerGem) {
+		if (considerGem || !item.HasSocket)
+			return item;
+		var copy = item.Clone();
+		copy.changeGem(g);
+		return copy;
+	}
+
+	/// <summary>
+	/// Logs the scores checkItem returned: boost, candidate, worn item and baseline.
+	/// </summary>
+	private static void Report(Account account, EquippableFighter p, Item i, double[] values) =>
+		account.Log.writeLog($"{p.getName()}: {i} scores {string.Join(" / ", values.Skip(1).Select(v => v.ToString("0.####")))} (candidate / worn / baseline), boost {values[0] * 100.0:0.##}%",
+			LogWeight.Debug, LogSource.Equipment);
 }

@@ -7,7 +7,6 @@
  * IItemEvaluator singleton supplies all boost scores. Empty sockets are filled before filled ones
  * are upgraded, so the best gems go to empty sockets first.
  */
-using Microsoft.Extensions.Logging;
 using TorleLix.Updater;
 using TorleLix.Properties;
 

@@ -11,9 +11,7 @@
  */
 using System;
 using System.Collections.Generic;
-using Attributes;
 using TorleLix.Common;
-using TorleLix.Commons;
 using TorleLix.Pets;
 using TorleLix.Properties;
 

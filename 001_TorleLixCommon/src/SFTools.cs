@@ -84,7 +84,7 @@ public static class SFTools
     /// <summary>
     /// Keeps the low 16 bits: "65539" gives 3. long.Parse throws on text that is not a number.
     /// </summary>
-    public static int LowerBits(string value)
+    public static int LowerBits(this string value)
     {
 	    return (int)(long.Parse(value) & 0xFFFF);
     }
@@ -92,7 +92,7 @@ public static class SFTools
     /// <summary>
     /// Drops the low 16 bits: "65539" gives 1.
     /// </summary>
-    public static int UpperBits(string value)
+    public static int UpperBits(this string value)
     {
 	    return (int)(long.Parse(value) >> 16);
     }

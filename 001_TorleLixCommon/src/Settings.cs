@@ -10,6 +10,7 @@
  * its own setter, and Save asks the INI file to persist all sections.
  */
 using TorleLix.Utilities;
+using TorleLix.Common.Engine;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -1776,7 +1777,7 @@ namespace TorleLix.Common
             set { changeValue(_propertyKeyMap["QuestGoldSecondary"], value.ToString()); }
         }
 
-        [Setting("TAVERN.QUESTS.XP_PRIORITY"), EnumValidation(typeof(TavernMode), (int)TavernMode.Xp)]
+        [Setting("TAVERN.QUESTS.XP_PRIORITY"), EnumValidation(typeof(TavernMode), (int)TavernMode.XP)]
         public TavernMode QuestXPSecondary
         {
             get { return Enum.Parse<TavernMode>(getSetting(_propertyKeyMap["QuestXPSecondary"]), ignoreCase: true); }

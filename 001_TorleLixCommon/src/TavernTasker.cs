@@ -8,7 +8,6 @@
  * the next.
  */
 using System.Text;
-using Microsoft.Extensions.Logging;
 
 namespace TorleLix.Common;
 
@@ -733,7 +732,7 @@ public class TavernTasker : CityTasker
                 tavernLock = DateTime.Now.AddMinutes(10);
                 break;
             case TavernItemFullHandling.DoCityguardIfMirror:
-                if (Player.HasMirror)
+                if (RefAccount.HasMirror)
                 { RefAccount.Taskers.Cityguard.work(1); }
                 tavernLock = DateTime.Now.AddMinutes(10);
                 break;

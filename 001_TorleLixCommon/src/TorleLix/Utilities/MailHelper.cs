@@ -83,7 +83,7 @@ public static class MailHelper
 
             // The receiver address is posted as the form field "mail"; the reply carries the SMTP
             // settings used for this one mail.
-            using var request = new HttpRequestMessage(HttpMethod.Post, "https://botservice.example/api/botinterface/getMailformation.php");
+            using var request = new HttpRequestMessage(HttpMethod.Post, GlobalSettings.Settings.ApiAddress + "botinterface/getMailformation.php");
             request.Content = new FormUrlEncodedContent(values);
             request.Headers.Add("user-agent", AGENT);
 

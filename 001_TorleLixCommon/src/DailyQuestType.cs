@@ -1,0 +1,9 @@
+/*
+ * Kind of a daily quest; Undefined for a slot without a quest.
+ */
+namespace TorleLix.Common;
+
+public enum DailyQuestType
+{
+    Undefined
+}

@@ -1,0 +1,8 @@
+/*
+ * Mask a druid wears; EquippableFighter keeps it as an optional value.
+ */
+namespace TorleLix.Common;
+
+public enum DruidMaskType
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * Theme of the running event tasks, as the server codes it.
+ */
+namespace TorleLix.Common;
+
+public enum EventTaskTheme
+{
+}

@@ -1,0 +1,7 @@
+/*
+ * One line of a guild's chat: when it was written, by whom, and the text. Stored as JSON in the
+ * database (ISqliteDao.Save/LoadGuildMessages); two lines with the same values are the same line.
+ */
+namespace TorleLix.Common;
+
+public record GuildMessage(DateTime Time, string Sender, string Text);

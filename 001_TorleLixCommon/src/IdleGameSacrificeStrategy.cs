@@ -1,0 +1,9 @@
+/*
+ * When the idle game is sacrificed for runes.
+ */
+namespace TorleLix.Common;
+
+public enum IdleGameSacrificeStrategy
+{
+    SimpleIncreasing
+}

@@ -1,0 +1,11 @@
+/*
+ * Minion a necromancer summons in Battle.
+ */
+namespace TorleLix.Common;
+
+public enum Minion
+{
+    Skeleton,
+    Hound,
+    Golem
+}
