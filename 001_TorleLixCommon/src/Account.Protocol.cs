@@ -131,7 +131,15 @@ public partial class Account
             }
 
             ApplyState(response);
-            response.BuildResults();
+            try
+            {
+                response.BuildResults();
+            }
+            catch (Exception ex) when (ex is not NotLoggedInException)
+            {
+                Log.writeLog($"Could not read the fight of {command.CommandName()}", LogWeight.Error, LogSource.RequestResponse, ex, false);
+            }
+
             return response;
         }
     }
