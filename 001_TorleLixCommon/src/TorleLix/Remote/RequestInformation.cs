@@ -9,8 +9,8 @@ public static class RequestInformation
     private static readonly AsyncLocal<bool> _adminLogin = new();
 
     /// <summary>
-    /// True when the request authenticated as the configured remote user (the admin); false for
-    /// anonymous requests and outside a request.
+    /// True when the request authenticated as the configured remote user (the admin); false
+    /// outside a request.
     /// </summary>
     public static bool AdminLogin
     {

@@ -106,7 +106,8 @@ public static class ServiceImplementation
             catch (Exception e)
             {
                 // Closing the listener ends the wait with an exception; that is the normal end.
-                if (!listener.IsListening)
+                // Stop lets go of the listener before closing it, which IsListening may not show yet.
+                if (!listener.IsListening || Volatile.Read(ref _listener) != listener)
                     return;
                 Log.GeneralLog.writeLog("remote service could not take a request", LogWeight.Warn, LogSource.Core, e);
                 continue;
@@ -179,13 +180,13 @@ public static class ServiceImplementation
 
     /// <summary>
     /// Returns whether the login is the admin, or null when the request has to be refused with 401.
-    /// Without a configured remote user every request is let in as a non-admin and credentials are
-    /// ignored. A request without credentials is refused without counting it as a failed login.
+    /// Without a configured remote user every request is refused. A request without credentials is
+    /// refused without counting it as a failed login.
     /// </summary>
     private static bool? Authenticate(HttpListenerRequest request)
     {
         if (string.IsNullOrEmpty(GlobalSettings.Settings.RemoteUser))
-            return false;
+            return null;
 
         string? header = request.Headers["Authorization"];
         if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))

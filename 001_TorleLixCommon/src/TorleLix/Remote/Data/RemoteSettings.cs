@@ -107,7 +107,7 @@ public class RemoteSettings : RemoteBaseClass
         return this;
     }
 
-    [Comment("returns the character Image")]
+    [Comment("returns the validation rules and description of each setting")]
     [OperationContract]
     public List<RemoteSettingMeta> GetMetaInfo()
     {
