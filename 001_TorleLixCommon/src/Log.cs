@@ -229,7 +229,9 @@ public class Log : BaseClass, ILogger
 
             using (_writer)
             {
-                saveInternal(MultiLineEntries);
+                // A log written directly to disk holds its entries already.
+                if (!writeDirectlyToDisk)
+                    saveInternal(MultiLineEntries);
 
                 try
                 {

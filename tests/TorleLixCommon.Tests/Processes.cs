@@ -45,7 +45,7 @@ public sealed class Processes : IDisposable
     /// </summary>
     public Process StandIn(string name, int port, params string[] arguments)
     {
-        var configuration = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/')))!);
+        var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd('/'))!);
         var dll = Path.Combine(RepositoryRoot, "stubs", name, "bin", configuration, "net10.0", name + ".dll");
         var process = Run("dotnet", [dll, port.ToString(), .. arguments], RepositoryRoot);
         for (var tries = 0; ; tries++)
@@ -65,17 +65,20 @@ public sealed class Processes : IDisposable
     /// <summary>
     /// Copies the bot into folder (its application folder, where Acc.ini lies) and starts it there.
     /// Its standard input stays open until the test closes it. A second start uses the same copy.
+    /// environment adds variables to its environment (e.g. SSL_CERT_FILE).
     /// </summary>
-    public Process Bot(string folder)
+    public Process Bot(string folder, IDictionary<string, string>? environment = null)
     {
         var copied = File.Exists(Path.Combine(folder, "TorleLix.dll"));
         foreach (var file in copied ? [] : Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
         {
             var target = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file));
             Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-            File.Copy(file, target, true);
+            // What the test put there (Acc.ini) wins over what other tests left in the test folder.
+            if (!File.Exists(target))
+                File.Copy(file, target);
         }
-        return Run("dotnet", [Path.Combine(folder, "TorleLix.dll")], folder);
+        return Run("dotnet", [Path.Combine(folder, "TorleLix.dll")], folder, environment);
     }
 
     public static void WaitFor(Func<bool> condition, int seconds = 30)
@@ -89,7 +92,7 @@ public sealed class Processes : IDisposable
         }
     }
 
-    private Process Run(string file, string[] arguments, string folder)
+    private Process Run(string file, string[] arguments, string folder, IDictionary<string, string>? environment = null)
     {
         var info = new ProcessStartInfo(file, arguments)
         {
@@ -98,6 +101,8 @@ public sealed class Processes : IDisposable
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
+        foreach (var (name, value) in environment ?? new Dictionary<string, string>())
+            info.Environment[name] = value;
         var process = Process.Start(info)!;
         var text = new StringBuilder();
         lock (output)

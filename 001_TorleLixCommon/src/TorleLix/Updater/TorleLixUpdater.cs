@@ -43,7 +43,12 @@ public class TorleLixUpdater
     private int _announcedPatch;
     private readonly HashSet<string> _shownNews = [];
 
-    public bool getAPIServerConnected { get; private set; }
+    /// <summary>
+    /// Null until the first request ends.
+    /// </summary>
+    private bool? _connected;
+
+    public bool getAPIServerConnected { get => _connected == true; private set => _connected = value; }
 
     private TorleLixUpdater()
     {
@@ -161,14 +166,15 @@ public class TorleLixUpdater
 
     /// <summary>
     /// Sends the entry as an ErrorReport when the user allowed error reports. Throws when the
-    /// report could not be delivered (also when the API is known to be unreachable), so that
+    /// report could not be delivered (also when the API is known to be unreachable; before the
+    /// first request ends it is tried), so that
     /// LogEntry.send tries an identical entry again later.
     /// </summary>
     public void reportError(LogEntry entry, params string[] extra)
     {
         if (GlobalSettings.Settings.SendErrorMessages != SendErrorMessage.YES)
             return;
-        if (!getAPIServerConnected)
+        if (_connected == false)
             throw new InvalidOperationException("The API server is not connected.");
 
         var info = new List<string>(extra);
