@@ -8,7 +8,8 @@
  * character state parts it carries (keys and save-list offsets in Account.cs) and then lets the
  * Response build its fight results. Login sends "AccountLogin:<user>/<SHA-1 of the
  * password>/<login count>" and takes the session id from the "sessionid" part; logout sends
- * "AccountLogout:".
+ * "AccountLogout:". A single-sign-on character sends the game-server session its sign-in account
+ * hands out (SsoAccountSettings) in place of the hash.
  *
  * start creates and starts the account's timers and runs the loop on a task of its own: log in
  * when needed, then one pass over the taskers' entry points in a fixed order, then a wait of about
@@ -172,7 +173,13 @@ public partial class Account
             }
 
             IsLoggedIn = false;
-            var password = Settings.PasswordEncrypted ? Settings.Password : SFTools.GetSHA1(Settings.Password);
+            var password = Settings.LoginSsoEnabled ? TorleLix.Control.Settings.SsoAccountSettings.CharacterSession(this)
+                : Settings.PasswordEncrypted ? Settings.Password : SFTools.GetSHA1(Settings.Password);
+            if (password == null)
+            {
+                return (false, new Response(this, new RawCommand("AccountLogin", ""), "Error:SSO_LOGIN_FAILED"));
+            }
+
             var response = Request(new RawCommand("AccountLogin", $"{Settings.User.GetSFEncString()}/{password}/{Settings.LoginCount}"), "0");
             if (response.IsError || !response.TryGetPart("sessionid", out var sessionId) || string.IsNullOrEmpty(sessionId))
             {
@@ -183,7 +190,7 @@ public partial class Account
             Settings.LoginCount++;
             _loginResponse = response;
             IsLoggedIn = true;
-            Log.writeLog("Logged in as " + Name, LogWeight.Info, LogSource.Account);
+            Log.writeLog($"Logged in as {Name}: level {Level}, {Gold.Pretty()} gold, {Mushrooms} mushrooms, bag {Bag}", LogWeight.Info, LogSource.Account);
             return (true, response);
         }
     }
@@ -636,7 +643,7 @@ public partial class Account
         {
             foreach (var (type, item) in Fortress.Resources)
             {
-                item.Saved = SFTools.ConvertToInt64(data[SaveFortressSaved + (int)type - 1]);
+                item.Saved = SFTools.ConvertToInt64(data[SaveFortressSaved + FortressItem.getIntFromEnum(type) - 1]);
             }
         }
 

@@ -65,7 +65,7 @@ public class Bot {
     }
 
     /// <summary>
-    /// Interval of 45*60*1000 = 2,700,000 ms; no Elapsed handler is attached in this class.
+    /// Interval of 45*60*1000 = 2,700,000 ms; at each one the loaded accounts save a progress snapshot.
     /// </summary>
     private Timer StatsTimer { get; set; }
 
@@ -120,6 +120,7 @@ public class Bot {
     Bot() {
         Guild.load();
         StatsTimer = new Timer(45 * 60 * 1000);
+        StatsTimer.Elapsed += (_, _) => { foreach (var a in ThreadSafeAccounts.Where(a => a.IsLoaded)) a.SaveProgress(); };
         StatsTimer.Start();
         BaseProgram.Instance.ProcessMessageLoop();
         GlobalSettings.Settings.OnChanged += Settings_OnChanged;

@@ -88,11 +88,11 @@ namespace TorleLix.Common
         public int DungeonLevel { get; set; }
 
         /// <summary>
-        /// Keyed by element; each list is indexed by habitat number minus one. The constructor
-        /// reads it, so the list for the pet's element must already be present with enough entries,
-        /// or construction throws.
+        /// Keyed by element; each list is indexed by habitat number minus one. The game's own pet
+        /// names are not known here, so each pet is named after its element and habitat number.
         /// </summary>
-        internal static readonly Dictionary<PetClass, List<string>> _petNames = new();
+        internal static readonly Dictionary<PetClass, List<string>> _petNames = Enum.GetValues<PetClass>()
+            .Where(c => c != PetClass.None).ToDictionary(c => c, c => Enumerable.Range(1, 20).Select(i => $"{c} {i}").ToList());
 
         #region Implementation of IFighter
 

@@ -67,8 +67,9 @@ public class Response
 
     /// <summary>
     /// The ERR_ member named after the error text: "INVENTORY_FULL", "inventory full" and
-    /// "ERR_INVENTORY_FULL" all give ERR_INVENTORY_FULL. An error without such a member is Unknown,
-    /// an answer without error None.
+    /// "ERR_INVENTORY_FULL" all give ERR_INVENTORY_FULL; a member ERR_A_OR_B is named by A or B
+    /// ("LOGIN_FAILED" gives ERR_LOGIN_FAILED_OR_PLAYERNOTFOUND). An error without such a member is
+    /// Unknown, an answer without error None.
     /// </summary>
     public ResponseType ErrorType
     {
@@ -80,7 +81,8 @@ public class Response
             var name = new string(ErrorString.Trim().ToUpperInvariant().Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
             if (!name.StartsWith("ERR_"))
                 name = "ERR_" + name;
-            return Enum.TryParse<ResponseType>(name, out var type) && Enum.IsDefined(type) ? type : ResponseType.Unknown;
+            return Enum.GetValues<ResponseType>().FirstOrDefault(t => t.ToString() == name || t.ToString().StartsWith("ERR_")
+                && t.ToString()[4..].Split("_OR_").Contains(name[4..]), ResponseType.Unknown);
         }
     }
 

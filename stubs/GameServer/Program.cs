@@ -8,9 +8,15 @@
  * A request is GET /cmd.php?sid=<session id>&req=<percent-escaped "Name:args">. The login command
  * "AccountLogin:<user>/<sha1>/<login count>" answers "sessionid:<new id>" and the parts; any other command
  * needs a live session id. Errors answer "Error:<text>". Every command is appended to commands.log.
- * Usage: dotnet run --project stubs/GameServer -- <port> <data folder>
+ * A single-sign-on character logs in with a session that the sign-in stand-in (stubs/SignIn, on the same
+ * data folder) handed out, listed as "<session> <user>" in signin-sessions.txt, in place of the sha1.
+ * With a cert folder it answers over HTTPS (as single-sign-on characters need) with the self-signed
+ * certificate cert.pem/key.pem that the sign-in stand-in made in that folder (start that one first).
+ * Usage: dotnet run --project stubs/GameServer -- <port> <data folder> [<cert folder>]
  */
 using System.Collections.Concurrent;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
 
 var port = int.Parse(args[0]);
 var data = Path.GetFullPath(args[1]);
@@ -19,7 +25,11 @@ var logLock = new object();
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.ClearProviders();
-builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+if (args.Length > 2)
+    builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port, l => l.UseHttps(X509CertificateLoader.LoadPkcs12(
+        X509Certificate2.CreateFromPemFile(Path.Combine(args[2], "cert.pem"), Path.Combine(args[2], "key.pem")).Export(X509ContentType.Pkcs12), null))));
+else
+    builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
 var app = builder.Build();
 
 app.MapGet("/cmd.php", (string? sid, string? req) =>
@@ -34,7 +44,7 @@ app.MapGet("/cmd.php", (string? sid, string? req) =>
         var login = arguments.Split('/');
         user = login[0];
         var lines = ReadCharacter(user);
-        if (lines == null || login.Length < 2 || !lines.Contains("!password:" + login[1]))
+        if (lines == null || login.Length < 2 || !(lines.Contains("!password:" + login[1]) || SignedIn(user, login[1])))
         {
             answer = "Error:LOGIN_FAILED";
         }
@@ -84,4 +94,10 @@ static IEnumerable<string> Parts(IEnumerable<string> lines, string command)
             yield return line[(marker + 1)..];
         }
     }
+}
+
+bool SignedIn(string user, string session)
+{
+    var file = Path.Combine(data, "signin-sessions.txt");
+    return File.Exists(file) && File.ReadLines(file).Contains(session + " " + user);
 }

@@ -124,8 +124,12 @@ async Task<bool> Authenticate(string line, StreamReader reader, StreamWriter wri
         return fields.Length == 3 && fields[1] == user && fields[2] == password;
     }
 
-    await writer.WriteLineAsync("334 " + Convert.ToBase64String(Encoding.ASCII.GetBytes("Username:")));
-    var name = Decode(await reader.ReadLineAsync() ?? "");
+    // .NET's SmtpClient sends the user name with the command: "AUTH LOGIN <user>".
+    if (parts.Length < 3)
+    {
+        await writer.WriteLineAsync("334 " + Convert.ToBase64String(Encoding.ASCII.GetBytes("Username:")));
+    }
+    var name = Decode(parts.Length > 2 ? parts[2] : await reader.ReadLineAsync() ?? "");
     await writer.WriteLineAsync("334 " + Convert.ToBase64String(Encoding.ASCII.GetBytes("Password:")));
     return name == user && Decode(await reader.ReadLineAsync() ?? "") == password;
 }
