@@ -12,9 +12,19 @@ namespace TorleLix.Common;
 public class FightSimulator : IFightSimulator
 {
     /// <summary>
-    /// Fights played per fighter and foe when an item check measures the outcome.
+    /// Item checks play fights in batches of this many per copy of the fighter and foe ...
     /// </summary>
-    private const int ItemCheckRuns = 2000;
+    private const int BatchRuns = 250;
+
+    /// <summary>
+    /// ... until the boost is known to within this (standard error) ...
+    /// </summary>
+    private const double MaxBoostError = 0.005;
+
+    /// <summary>
+    /// ... or each copy of the fighter has fought this many fights, spread over the foes.
+    /// </summary>
+    private const int MaxRunsPerCopy = 30000;
 
     /// <summary>
     /// Smallest gain of the current item over the baseline that a boost is measured against, so
@@ -49,7 +59,8 @@ public class FightSimulator : IFightSimulator
     /// item leaves the slot empty. With a gem, empty sockets of candidate and worn item get it.
     /// Each copy is scored against every foe: the win rate for SimulationType.WinChance, otherwise
     /// the mean of (own hit point share - foe hit point share) at the end of each fight, which
-    /// still moves when every fight is won or lost. Returns [boost, candidate score, current score,
+    /// still moves when every fight is won or lost; fights are added in batches until the boost
+    /// is known closely enough or a cap is reached. Returns [boost, candidate score, current score,
     /// baseline score], where boost is how much more the candidate adds over the baseline than
     /// the worn item does: 0.05 means 5 % more.
     /// </summary>
@@ -67,26 +78,56 @@ public class FightSimulator : IFightSimulator
         var foes = simFoes.Where(f => f.getCanSimulateFight()).Select(f => ToFighter(f, foeBoni)).ToArray();
         if (foes.Length == 0)
             throw new FightSimException("None of the foes can be simulated");
-        var runs = Math.Max(ItemCheckRuns / foes.Length, 200);
 
-        double Score(IItem? item, bool fillSocket)
+        BattleFighter Equipped(IItem? item, bool fillSocket)
         {
             var copy = pal.Copy(true);
             if (item == null)
                 copy.DeleteItem(slot);
             else
                 copy.equipItem(fillSocket ? WithGem(item, gem) : item, slot);
-            var fighter = ToFighter(copy, charBoni);
-            return foes.Average(foe => simType == SimulationType.WinChance
-                ? new Battle(fighter, foe).CalcWinrate().Item1
-                : Balance(fighter, foe, runs));
+            return ToFighter(copy, charBoni);
         }
 
-        var newScore = Score(candidate, true);
-        var currentScore = Score(current, true);
-        var baseScore = Score(baseline, false);
-        var boost = (newScore - currentScore) / Math.Max(currentScore - baseScore, MinItemGain);
-        return [boost, newScore, currentScore, baseScore];
+        BattleFighter[] copies = [Equipped(candidate, true), Equipped(current, true), Equipped(baseline, false)];
+        double[] scores;
+        double Boost() => (scores[0] - scores[1]) / Math.Max(scores[1] - scores[2], MinItemGain);
+        if (simType == SimulationType.WinChance)
+        {
+            scores = copies.Select(c => foes.Average(foe => new Battle(c, foe).CalcWinrate().Item1)).ToArray();
+            return [Boost(), .. scores];
+        }
+
+        // Per copy and foe: sum and sum of squares of the end-of-fight balance.
+        var battles = copies.Select(c => foes.Select(foe => new Battle(c, foe)).ToArray()).ToArray();
+        var sum = new double[copies.Length, foes.Length];
+        var squares = new double[copies.Length, foes.Length];
+        var runs = 0;
+        var maxRuns = Math.Max(MaxRunsPerCopy / foes.Length, BatchRuns);
+        double error;
+        do
+        {
+            for (var c = 0; c < copies.Length; c++)
+            {
+                for (var f = 0; f < foes.Length; f++)
+                {
+                    for (var i = 0; i < BatchRuns; i++)
+                    {
+                        battles[c][f].Simulate();
+                        var balance = HpShare(copies[c]) - HpShare(foes[f]);
+                        sum[c, f] += balance;
+                        squares[c, f] += balance * balance;
+                    }
+                }
+            }
+            runs += BatchRuns;
+            scores = Enumerable.Range(0, copies.Length).Select(c => Enumerable.Range(0, foes.Length).Average(f => sum[c, f] / runs)).ToArray();
+            // Variance of a copy's score: the mean of the foes' sample means.
+            double Variance(int c) => Enumerable.Range(0, foes.Length)
+                .Sum(f => Math.Max(squares[c, f] / runs - Math.Pow(sum[c, f] / runs, 2), 0) / runs) / (foes.Length * foes.Length);
+            error = Math.Sqrt(Variance(0) + Variance(1)) / Math.Max(scores[1] - scores[2], MinItemGain);
+        } while (error > MaxBoostError && runs < maxRuns);
+        return [Boost(), .. scores];
     }
 
     public double Compare(IFighter oldAcc, IFighter newAcc, IFighter target,
@@ -214,22 +255,6 @@ public class FightSimulator : IFightSimulator
         var copy = i.Clone();
         copy.changeGem(gem);
         return copy;
-    }
-
-    /// <summary>
-    /// Mean over runs fights of the fighter's remaining hit point share minus the foe's, from -1
-    /// (always lost without scratching the foe) to 1 (always won untouched).
-    /// </summary>
-    private static double Balance(BattleFighter fighter, BattleFighter foe, int runs)
-    {
-        var battle = new Battle(fighter, foe);
-        double sum = 0;
-        for (var i = 0; i < runs; i++)
-        {
-            battle.Simulate();
-            sum += HpShare(fighter) - HpShare(foe);
-        }
-        return sum / runs;
     }
 
     private static double HpShare(BattleFighter f) => f.MaxHp <= 0 ? 0 : Math.Max(f.CurrentHp, 0) / (double)f.MaxHp;

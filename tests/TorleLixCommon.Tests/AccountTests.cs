@@ -29,12 +29,7 @@ public class AccountTests
     /// </summary>
     private static Account NewAccount(int port, string user = "hero", string password = "secret")
     {
-        if (BaseProgram.Instance == null)
-        {
-            GlobalSettings.Settings.ApiAddress = "http://127.0.0.1:1/";
-            _ = new ConsoleProgram();
-        }
-
+        Processes.InProcessHost();
         _ = Bot.CurrentBot;
 
         var settings = new Settings("ACCOUNTTESTS" + Guid.NewGuid().ToString("N"))

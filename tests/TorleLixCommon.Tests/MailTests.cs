@@ -20,13 +20,7 @@ public class MailTests
     /// </summary>
     private static (string Mails, string Common, Dictionary<string, string> Environment) MailStandIns(Processes processes)
     {
-        var sample = Path.Combine(Processes.RepositoryRoot, "stubs", "MakerApi", "data");
-        var api = Processes.NewFolder();
-        foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(api, Path.GetRelativePath(sample, file)))!);
-            File.Copy(file, Path.Combine(api, Path.GetRelativePath(sample, file)));
-        }
+        var api = Processes.CopyOf(Path.Combine(Processes.RepositoryRoot, "stubs", "MakerApi", "data"));
         var credentials = JsonNode.Parse(File.ReadAllText(Path.Combine(api, "mail.json")))!;
         var smtpPort = Processes.FreePort();
         credentials["port"] = smtpPort.ToString();
@@ -116,11 +110,7 @@ public class MailTests
             .Replace("ownplayersave:4711/hero/", "ownplayersave:4711/Hero/"));
         var port = Processes.FreePort();
         processes.StandIn("GameServer", port, data);
-        if (BaseProgram.Instance == null)
-        {
-            GlobalSettings.Settings.ApiAddress = "http://127.0.0.1:1/";
-            _ = new ConsoleProgram();
-        }
+        Processes.InProcessHost();
         var acc = new Account(new Settings("MAILTESTS" + Guid.NewGuid().ToString("N"))
         {
             User = "hero",

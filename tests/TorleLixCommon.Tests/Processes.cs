@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using TorleLix.Common;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -25,6 +26,40 @@ public sealed class Processes : IDisposable
     }
 
     public static string RepositoryRoot { get; } = FindRoot();
+
+    private static Processes? host;
+
+    /// <summary>
+    /// For tests that drive the program's classes in this process: the program's host, with the
+    /// maker's API pointed at a stand-in on a copy of its sample data, as the program's start would
+    /// have it. Both live as long as the test process; the first test to call it makes them.
+    /// </summary>
+    public static void InProcessHost()
+    {
+        if (BaseProgram.Instance != null)
+            return;
+        host = new Processes();
+        var port = FreePort();
+        host.StandIn("MakerApi", port, CopyOf(Path.Combine(RepositoryRoot, "stubs", "MakerApi", "data")));
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => host.Dispose();
+        GlobalSettings.Settings.ApiAddress = $"http://127.0.0.1:{port}/";
+        _ = new ConsoleProgram();
+    }
+
+    /// <summary>
+    /// A copy of a folder of sample data in a new temporary folder.
+    /// </summary>
+    public static string CopyOf(string sample)
+    {
+        var data = NewFolder();
+        foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(data, Path.GetRelativePath(sample, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(file, target);
+        }
+        return data;
+    }
 
     public static int FreePort()
     {

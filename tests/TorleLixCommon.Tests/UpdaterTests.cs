@@ -10,18 +10,7 @@ namespace TorleLix.Tests;
 /// </summary>
 public class UpdaterTests
 {
-    private static string CopyOfSampleData()
-    {
-        var data = Processes.NewFolder();
-        var sample = Path.Combine(Processes.RepositoryRoot, "stubs", "MakerApi", "data");
-        foreach (var file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-        {
-            var target = Path.Combine(data, Path.GetRelativePath(sample, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-            File.Copy(file, target);
-        }
-        return data;
-    }
+    private static string CopyOfSampleData() => Processes.CopyOf(Path.Combine(Processes.RepositoryRoot, "stubs", "MakerApi", "data"));
 
     private static string Read(string file)
     {
@@ -61,6 +50,8 @@ public class UpdaterTests
     [Fact]
     public void ResourcesComeFromTheApiAndFromTheCacheWhileItIsDown()
     {
+        // The dungeons and the portal monsters load once a process, from the host's stand-in.
+        Processes.InProcessHost();
         using var processes = new Processes();
         var port = Processes.FreePort();
         var api = processes.StandIn("MakerApi", port, CopyOfSampleData());
