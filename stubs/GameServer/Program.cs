@@ -16,7 +16,6 @@
  */
 using System.Collections.Concurrent;
 using System.Net;
-using System.Security.Cryptography.X509Certificates;
 
 var port = int.Parse(args[0]);
 var data = Path.GetFullPath(args[1]);
@@ -26,8 +25,7 @@ var logLock = new object();
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.ClearProviders();
 if (args.Length > 2)
-    builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port, l => l.UseHttps(X509CertificateLoader.LoadPkcs12(
-        X509Certificate2.CreateFromPemFile(Path.Combine(args[2], "cert.pem"), Path.Combine(args[2], "key.pem")).Export(X509ContentType.Pkcs12), null))));
+    builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port, l => l.UseHttps(SelfSignedCertificate.Load(args[2]))));
 else
     builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
 var app = builder.Build();

@@ -10,15 +10,13 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Authentication;
 using System.Net.Sockets;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 var port = int.Parse(args[0]);
 var folder = Directory.CreateDirectory(args[1]).FullName;
 var user = args[2];
 var password = args[3];
-var certificate = LoadCertificate(folder);
+var certificate = SelfSignedCertificate.Load(folder);
 var count = 0;
 
 var listener = new TcpListener(IPAddress.Loopback, port);
@@ -132,25 +130,4 @@ async Task<bool> Authenticate(string line, StreamReader reader, StreamWriter wri
     var name = Decode(parts.Length > 2 ? parts[2] : await reader.ReadLineAsync() ?? "");
     await writer.WriteLineAsync("334 " + Convert.ToBase64String(Encoding.ASCII.GetBytes("Password:")));
     return name == user && Decode(await reader.ReadLineAsync() ?? "") == password;
-}
-
-static X509Certificate2 LoadCertificate(string folder)
-{
-    var certFile = Path.Combine(folder, "cert.pem");
-    var keyFile = Path.Combine(folder, "key.pem");
-    if (!File.Exists(certFile) || !File.Exists(keyFile))
-    {
-        using var key = RSA.Create(2048);
-        var request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-        var names = new SubjectAlternativeNameBuilder();
-        names.AddIpAddress(IPAddress.Loopback);
-        request.CertificateExtensions.Add(names.Build());
-        request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-        using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5));
-        File.WriteAllText(certFile, created.ExportCertificatePem());
-        File.WriteAllText(keyFile, key.ExportRSAPrivateKeyPem());
-    }
-
-    using var pem = X509Certificate2.CreateFromPemFile(certFile, keyFile);
-    return X509CertificateLoader.LoadPkcs12(pem.Export(X509ContentType.Pkcs12), null);
 }

@@ -17,12 +17,11 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 var port = int.Parse(args[0]);
 var data = Path.GetFullPath(args[1]);
-var certificate = LoadCertificate(Directory.CreateDirectory(args[2]).FullName);
+var certificate = SelfSignedCertificate.Load(Directory.CreateDirectory(args[2]).FullName);
 var tokens = new ConcurrentDictionary<string, (string User, DateTime Until)>();
 var sessionLock = new object();
 const int TokenSeconds = 3600;
@@ -125,27 +124,6 @@ static IEnumerable<Character> Characters(SignInAccount account) =>
     account.Fields.Skip(2).Select((name, index) => new Character($"{account.Line}-{index + 1}", name, 1, index + 1, 0));
 
 static string Sha1(string text) => Convert.ToHexStringLower(SHA1.HashData(Encoding.UTF8.GetBytes(text)));
-
-static X509Certificate2 LoadCertificate(string folder)
-{
-    var certFile = Path.Combine(folder, "cert.pem");
-    var keyFile = Path.Combine(folder, "key.pem");
-    if (!File.Exists(certFile) || !File.Exists(keyFile))
-    {
-        using var key = RSA.Create(2048);
-        var request = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-        var names = new SubjectAlternativeNameBuilder();
-        names.AddIpAddress(IPAddress.Loopback);
-        request.CertificateExtensions.Add(names.Build());
-        request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-        using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5));
-        File.WriteAllText(certFile, created.ExportCertificatePem());
-        File.WriteAllText(keyFile, key.ExportRSAPrivateKeyPem());
-    }
-
-    using var pem = X509Certificate2.CreateFromPemFile(certFile, keyFile);
-    return X509CertificateLoader.LoadPkcs12(pem.Export(X509ContentType.Pkcs12), null);
-}
 
 record SignInAccount(int Line, string[] Fields);
 
