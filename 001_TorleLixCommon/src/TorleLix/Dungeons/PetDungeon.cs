@@ -9,7 +9,7 @@ using TorleLix.Common;
 
 namespace TorleLix.Dungeons;
 
-public class PetDungeon(Account acc, PetClass element) : GameElement(nameof(PetDungeon), acc), IDungeon
+public class PetDungeon(Account acc, PetClass element) : GameElement(nameof(PetDungeon), acc)
 {
     private const int HabitatCount = 20;
 
@@ -33,8 +33,6 @@ public class PetDungeon(Account acc, PetClass element) : GameElement(nameof(PetD
     }
 
     public PetClass Element { get; } = element;
-
-    public DungeonType Type => Element.GetDungeonType();
 
     public int Progress { get; set; }
 
