@@ -19,6 +19,8 @@ public class SsoTests
         var service = processes.StandIn("SignIn", signIn, data, certificates);
         processes.StandIn("GameServer", game, data, certificates);
         File.WriteAllText(Path.Combine(folder, "Acc.ini"), $"""
+            [COMMON]
+            API.ADDRESS=http://127.0.0.1:1/
             [SSO:MAIN]
             USER=sso
             PASSWORD=secret

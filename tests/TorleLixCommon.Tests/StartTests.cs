@@ -9,7 +9,7 @@ public class StartTests
     {
         using var processes = new Processes();
         var folder = Processes.NewFolder();
-        File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[HERO]\nUSER=hero\nPASSWORD=secret\nURL=127.0.0.1:1\n");
+        File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[COMMON]\nAPI.ADDRESS=http://127.0.0.1:1/\n[HERO]\nUSER=hero\nPASSWORD=secret\nURL=127.0.0.1:1\n");
 
         var bot = processes.Bot(folder);
         Processes.WaitFor(() => processes.Output(bot).Contains("1 account(s) loaded"));
