@@ -365,7 +365,7 @@ namespace TorleLix.Common
 
 
 
-        private static Monster parseMonster(JsonNode rawMonster)
+        internal static Monster parseMonster(JsonNode rawMonster)
         {
             var maximumDamage = rawMonster.Get<long>("max_dmg");
             var minimumDamage = rawMonster.Get<long>("min_dmg");

@@ -70,21 +70,6 @@ public class GuildPortal
             return null;
         }
 
-        return monsters.OfType<JsonNode>().Select((m, index) => new Monster
-        {
-            DungeonLevel = index + 1,
-            Name = m.Get<string>("name"),
-            ClassType = m.Get("class", ClassType.Warrior),
-            Level = m.Get<int>("level"),
-            Life = m.Get<long>("life"),
-            Strength = m.Get<long>("strength"),
-            Dexterity = m.Get<long>("dexterity"),
-            Intelligence = m.Get<long>("intelligence"),
-            Stamina = m.Get<long>("constitution"),
-            Luck = m.Get<long>("luck"),
-            Armor = m.Get<int>("armor"),
-            MinDamage = m.Get<long>("min_dmg"),
-            MaxDamage = m.Get<long>("max_dmg"),
-        }).ToList();
+        return monsters.OfType<JsonNode>().Select(DungeonCollection.parseMonster).ToList();
     }
 }

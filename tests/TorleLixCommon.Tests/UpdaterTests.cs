@@ -69,7 +69,7 @@ public class UpdaterTests
             var dungeons = new Account(new Settings("UPDATERTEST"), true).DungeonCollection;
             Assert.Equal(["Mummy Guard", "Sand Witch", "Pharaoh"], dungeons[DungeonType.Pyramids_of_Madness].Monsters.Select(m => m.Name));
             Assert.IsType<MirrorMonster>(dungeons[DungeonType.Tavern_of_the_Dark_Doppelgangers].Monsters[1]);
-            Assert.Equal("Portal_Demon", GuildPortal.Monster[0].Name);
+            Assert.Equal("Portal Demon", GuildPortal.Monster[0].Name);
 
             api.Kill(true);
             api.WaitForExit();
