@@ -10,14 +10,14 @@ namespace TorleLix.Tests;
 /// </summary>
 public class AccountTests
 {
-    private static string SampleData()
+    internal static string SampleData()
     {
         var folder = Processes.NewFolder();
         File.Copy(Path.Combine(Processes.RepositoryRoot, "stubs", "GameServer", "data", "hero.txt"), Path.Combine(folder, "hero.txt"));
         return folder;
     }
 
-    private static string Commands(string data)
+    internal static string Commands(string data)
     {
         var file = Path.Combine(data, "commands.log");
         return File.Exists(file) ? File.ReadAllText(file) : "";
@@ -27,7 +27,7 @@ public class AccountTests
     /// An account of a new ini section. Bot needs the program's host, and it is made before the
     /// section so that it does not load the section as an account of its own.
     /// </summary>
-    private static Account NewAccount(int port, string user = "hero", string password = "secret")
+    internal static Account NewAccount(int port, string user = "hero", string password = "secret")
     {
         Processes.InProcessHost();
         _ = Bot.CurrentBot;
@@ -42,7 +42,7 @@ public class AccountTests
         return new Account(settings, false);
     }
 
-    private static bool Logged(Account acc, string text) => acc.Log.Entries.ToArray().Any(e => e.Entry.Contains(text));
+    internal static bool Logged(Account acc, string text) => acc.Log.Entries.ToArray().Any(e => e.Entry.Contains(text));
 
     [Fact]
     public void LoginLoadsTheCharacter()
