@@ -442,6 +442,7 @@ public partial class Account
         Step("buying items", () => Taskers.Item.DoBuy());
         Step("enchanting", Taskers.Item.DoEnchanting);
         Step("buying potions", Taskers.Bottle.doBuyUsefulBottles);
+        if (Settings.OpenRewardMail) Step("reward mails", Mailbox.claimRewards);
         Step("using potions", () => Taskers.Bottle.DoUseBottles());
         Step("dismantling", Taskers.Blacksmith.DoDismantling);
         Step("tavern", Taskers.Tavern.DoTavern);

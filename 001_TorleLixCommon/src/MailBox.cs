@@ -3,7 +3,8 @@
  * server list strings into Mail objects, replace their own page, then rebuild AllMails from every
  * page, recount unread mail and raise the count-changed event when the total moves. Sending and
  * deleting go through account commands or Mail.delete and then call the public update, which
- * pauses and sends a poll command. Reward mails are parsed into a separate list.
+ * pauses and sends a poll command. Reward mails are parsed into a separate list and claimed by
+ * claimRewards.
  * GetPossibleCounterattacks uses the saved (marked) state of combat logs to decide which logs to
  * unmark and which to mark.
  */
@@ -264,6 +265,22 @@ namespace TorleLix.Common
           ClaimableUntil = Account.Server.GetLocalTime(long.Parse(part[5]))
         };
         AllRewardMails.Add(rwm);
+      }
+    }
+
+    /// <summary>
+    /// Claims every reward mail that is not claimed yet and still claimable, opening the unread
+    /// ones first. Each answer refills AllRewardMails, so the list is copied before the loop.
+    /// </summary>
+    public void claimRewards()
+    {
+      foreach (var mail in AllRewardMails.Where(m => m.Status != ClaimableStatus.Claimed && m.ClaimableUntil > DateTime.Now).ToList())
+      {
+        var response = mail.Status == ClaimableStatus.Unread ? Account.Send(new OpenRewardsMail(mail.MsgId)) : null;
+        if (response is not { IsError: true })
+          response = Account.Send(new ClaimRewardsMail(mail.MsgId));
+        Account.Log.writeLog(response.IsError ? $"Could not claim the reward mail {mail.Name}: {response.ErrorString}" : $"Claimed the reward mail {mail.Name}",
+          response.IsError ? LogWeight.Warn : LogWeight.Info, LogSource.Mailbox);
       }
     }
 
