@@ -443,6 +443,9 @@ public partial class Account
         Step("enchanting", Taskers.Item.DoEnchanting);
         Step("buying potions", Taskers.Bottle.doBuyUsefulBottles);
         if (Settings.OpenRewardMail) Step("reward mails", Mailbox.claimRewards);
+        if (Settings.BuyScrapbook) Step("scrapbook", CharmStore.BuyScrapbook);
+        if (Settings.BuyHourGlass) Step("hourglasses", CharmStore.BuyGlass);
+        if (Settings.PetsUseEggs) Step("eggs", CharmStore.BuyEgg);
         Step("using potions", () => Taskers.Bottle.DoUseBottles());
         Step("dismantling", Taskers.Blacksmith.DoDismantling);
         Step("tavern", Taskers.Tavern.DoTavern);
