@@ -9,7 +9,7 @@ using TorleLix.Common;
 
 namespace TorleLix.Dungeons;
 
-public class PetDungeon(Account acc, PetClass element) : GameElement(nameof(PetDungeon), acc)
+public class PetDungeon(Account acc, PetClass element) : GameElement(nameof(PetDungeon), acc), IDungeon
 {
     private const int HabitatCount = 20;
 
@@ -33,6 +33,8 @@ public class PetDungeon(Account acc, PetClass element) : GameElement(nameof(PetD
     }
 
     public PetClass Element { get; } = element;
+
+    public DungeonType Type => Element.GetDungeonType();
 
     public int Progress { get; set; }
 
