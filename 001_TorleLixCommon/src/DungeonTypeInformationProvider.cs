@@ -2,12 +2,16 @@
  * Where each dungeon stands in the server's data: its world and its game id, the 1-based position
  * of its progress in that world's dungeon list and the id the entry commands send. Light and shadow
  * versions of one dungeon share the game id; the Twister holds the Tower's place in the shadow
- * world. Tower, portal and pet habitats are in no world list.
+ * world, but it is fought with the light command, under an id of its own. Tower, portal and pet
+ * habitats are in no world list.
  */
 namespace TorleLix.Common;
 
 public static class DungeonTypeInformationProvider
 {
+    // Past the ids of the light list (1 to 20).
+    private const int TwisterEntryId = 21;
+
     private static readonly Dictionary<DungeonType, (DungeonSideType Side, int GameId)> Dungeons = new()
     {
         [DungeonType.Pyramids_of_Madness] = (DungeonSideType.Light, 9),
@@ -37,8 +41,8 @@ public static class DungeonTypeInformationProvider
         Dungeons.FirstOrDefault(d => d.Value.Side == side && d.Value.GameId == gameId).Key;
 
     /// <summary>
-    /// 0 for dungeons in no world list.
+    /// The id the entry commands send; 0 for dungeons in no world list.
     /// </summary>
     public static int GetGameIdFromDungeonType(DungeonType type) =>
-        Dungeons.TryGetValue(type, out var info) ? info.GameId : 0;
+        type == DungeonType.Twister ? TwisterEntryId : Dungeons.TryGetValue(type, out var info) ? info.GameId : 0;
 }
