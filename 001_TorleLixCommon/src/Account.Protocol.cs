@@ -446,6 +446,7 @@ public partial class Account
         Step("dismantling", Taskers.Blacksmith.DoDismantling);
         Step("tavern", Taskers.Tavern.DoTavern);
         Step("city guard", Taskers.Cityguard.doCityguard);
+        Step("dungeons", Taskers.Dungeon.DoDungeons);
         Step("arena", Taskers.Arena.startArenaThread);
         Step("pet arena", Taskers.Pet.startPetArenaThread);
         Step("guild fights", Taskers.Guild.StartGuildFightsTask);

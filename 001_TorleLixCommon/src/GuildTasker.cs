@@ -534,7 +534,7 @@ public class GuildTasker(Account a) : Tasker(a)
         }
     }
 
-    private bool IsAfterQuests()
+    internal bool IsAfterQuests()
     {
         // Until the tavern is finished, quests count as done only after 23:50 server time.
         if (!RefAccount.Taskers.Tavern.IsTavernFinished())
