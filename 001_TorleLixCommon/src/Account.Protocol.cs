@@ -256,7 +256,7 @@ public partial class Account
     #region Lifecycle
 
     /// <summary>
-    /// Creates and starts the timers and starts the loop; returns at once. IsLoaded turns true
+    /// Creates the timers and starts the loop; returns at once. IsLoaded turns true
     /// once the loop has logged in and read the character.
     /// </summary>
     public void start(CancellationToken token)
@@ -277,11 +277,11 @@ public partial class Account
 
         Log.writeLog("Starting", LogWeight.Info, LogSource.Account);
         AccountTimers ??= new AccountTimers(this);
-        AccountTimers.StartAll();
-        // The raid timer runs only while a raid is planned, as the raid settings keep it.
-        if (!Settings.StartGuildRaid)
+        // The gathering timers are started by their taskers' checks in the passes, once logged in.
+        // The raid timer runs only while a raid lies ahead, as the raid settings keep it.
+        if (Settings.StartGuildRaid && DateTime.Now <= Settings.StartGuildRaidDateTime.AddMinutes(4))
         {
-            AccountTimers.StopTimer(AccountTimers.GuildRaidTimer);
+            AccountTimers.StartTimer(AccountTimers.GuildRaidTimer, false, (Settings.StartGuildRaidDateTime - DateTime.Now).TotalMilliseconds);
         }
 
         _loopTask = Task.Run(() => RunLoop(cancel));
@@ -461,6 +461,8 @@ public partial class Account
             Step("fortress units", Taskers.Fortress.doUnitUpgrade);
             Step("gem search", Taskers.Fortress.doGemSearch);
         }
+
+        Step("underworld gathering", Taskers.Underworld.CheckTimerStatusForResourceGathering);
 
         Step("idle game", Taskers.IdleGame.doArenaManager);
         if (!token.IsCancellationRequested && IsActive)
