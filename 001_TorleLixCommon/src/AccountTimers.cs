@@ -348,8 +348,9 @@ public class AccountTimers : GameElement
                                 LogWeight.Info, LogSource.Guild);
                             // Clearing the flag only on success stops later ticks from starting
                             // again, while the other results leave it set so a tick inside the
-                            // window can retry.
+                            // window can retry. A recurring raid is planned again.
                             Account.Settings.StartGuildRaid = false;
+                            UpdateReoccuringRaid();
                             break;
                         default:
                             Account.Log.writeLog(Resources.ErrGuildFight + ": " + result,

@@ -30,4 +30,33 @@ public class TimerTests
         Assert.True(AccountTests.Logged(acc, "Gold in the underworld"));
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void RecurringRaidIsPlannedAgainAfterItRanAndAPastOneLeavesItsTimerStopped()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        var next = DateTime.Today.AddDays(2).AddHours(20);
+        acc.Settings.StartReoccuringGuildRaid = true;
+        acc.Settings.StartReoccuringGuildRaidDay = next.DayOfWeek;
+        acc.Settings.StartReoccuringGuildRaidTime = next.TimeOfDay;
+        acc.Settings.StartGuildRaid = true;
+        acc.Settings.StartGuildRaidDateTime = DateTime.Now.AddSeconds(3);
+
+        acc.start(CancellationToken.None);
+        Processes.WaitFor(() => acc.Settings.StartGuildRaidDateTime == next);
+        acc.stop();
+        Assert.Contains("GroupRaidDeclare:", AccountTests.Commands(data));
+        Assert.True(acc.Settings.StartGuildRaid);
+
+        acc.Settings.StartReoccuringGuildRaid = false;
+        acc.Settings.StartGuildRaidDateTime = DateTime.Now.AddHours(-1);
+        acc.start(CancellationToken.None);
+        Assert.False(acc.AccountTimers!.GuildRaidTimer.Enabled);
+        acc.stop();
+        acc.Settings.delete();
+    }
 }
