@@ -29,7 +29,7 @@ public abstract class BaseProgram
     /// fails while the first instance holds it. A file left behind after a hard exit does not block
     /// startup, because nobody holds it open.
     /// </summary>
-    private const string LOCK_FILE_NAME = ".bot.lock";
+    protected const string LOCK_FILE_NAME = ".bot.lock";
 
     private StreamWriter? _lock;
 

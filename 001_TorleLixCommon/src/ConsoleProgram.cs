@@ -34,6 +34,18 @@ public class ConsoleProgram : BaseProgram
 
     public static int Main()
     {
+        // A second start is refused before the host is built, so that it touches nothing of the
+        // running one (its log, the remote port); Start still refuses one that comes in between.
+        try
+        {
+            new FileStream(Path.Combine(AppContext.BaseDirectory, LOCK_FILE_NAME), FileMode.OpenOrCreate, FileAccess.Write, FileShare.None).Dispose();
+        }
+        catch (Exception)
+        {
+            Console.Error.WriteLine("TorleLix is already running in " + AppContext.BaseDirectory);
+            return 1;
+        }
+
         OnUpdateStatus += e => Console.WriteLine($"[{e.Progress,3:0}%] {e.Status}: {e.SubStatus}");
 
         var program = new ConsoleProgram();

@@ -17,6 +17,8 @@ public class StartTests
 
         var second = processes.Bot(folder);
         Assert.True(second.WaitForExit(30000));
+        // Also waits for the output it printed.
+        second.WaitForExit();
         Assert.Equal(1, second.ExitCode);
         Assert.Contains("already running", processes.Output(second));
 
@@ -24,7 +26,8 @@ public class StartTests
         Assert.True(bot.WaitForExit(60000));
         Assert.Equal(0, bot.ExitCode);
         Assert.False(File.Exists(Path.Combine(folder, ".bot.lock")));
-        Assert.True(File.Exists(Path.Combine(folder, "logs", "General.log")));
+        // The refused start wrote nothing into the running one's log.
+        Assert.Contains("Closed", File.ReadLines(Path.Combine(folder, "logs", "General.log")).Last());
         Assert.True(File.Exists(Path.Combine(folder, "TorleLix.db")));
         Assert.Contains("VERSION=", File.ReadAllText(Path.Combine(folder, "Acc.ini")));
     }
