@@ -3,8 +3,9 @@
  * [Setting] properties of the derived class. The constructor reads the attributes of the given
  * properties once and keeps, per key, the setting attribute, its validator and whether the value is
  * sensitive. Values are read and written as text through IniFile; a key missing from the section
- * reads as its validator's default, and a written value must pass its validator. Every change that
- * alters a value raises OnChanged. Anonymize gives the stored section with sensitive values hidden.
+ * reads as its validator's default. Values are written as given (the remote interface validates
+ * before it writes, the migrations may store older values). Every change that alters a value raises
+ * OnChanged. Anonymize gives the stored section with sensitive values hidden.
  */
 using System.Reflection;
 using System.Text;
@@ -105,15 +106,11 @@ public abstract class SettingBase
     }
 
     /// <summary>
-    /// Writes the value into the section without saving the file. A value its validator rejects
-    /// is not written and throws. OnChanged is raised only when the value read before differs.
+    /// Writes the value into the section without saving the file. OnChanged is raised only when
+    /// the value read before differs.
     /// </summary>
     protected void changeValue(string block, string key, string value)
     {
-        var validator = getValidator(key);
-        if (validator != null && !validator.Validate(value))
-            throw new ArgumentException($"Invalid value \"{value}\" for setting {key} ({validator.ValidationName})", nameof(value));
-
         string oldValue;
         lock (_iniLock)
         {

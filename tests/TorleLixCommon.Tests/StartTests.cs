@@ -5,11 +5,14 @@ namespace TorleLix.Tests;
 public class StartTests
 {
     [Fact]
-    public void StartLoadsAccountsRefusesASecondStartAndSavesWhenInputEnds()
+    public void StartMigratesAndLoadsAccountsRefusesASecondStartAndSavesWhenInputEnds()
     {
         using var processes = new Processes();
         var folder = Processes.NewFolder();
-        File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[COMMON]\nAPI.ADDRESS=http://127.0.0.1:1/\n[HERO]\nUSER=hero\nPASSWORD=secret\nURL=127.0.0.1:1\n");
+        // Written by an older version: the old hourglass minutes are migrated as they are, 30 although
+        // the new key's validator allows 1-20.
+        File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[COMMON]\nVERSION=5.0.0.0\nAPI.ADDRESS=http://127.0.0.1:1/\n" +
+            "[HERO]\nUSER=hero\nPASSWORD=secret\nURL=127.0.0.1:1\nTAVERN.USE_HOURGLASS=1\nTAVERN.HOURGLASS.MINUTES=30\n");
 
         var bot = processes.Bot(folder);
         Processes.WaitFor(() => processes.Output(bot).Contains("1 account(s) loaded"));
@@ -29,6 +32,9 @@ public class StartTests
         // The refused start wrote nothing into the running one's log.
         Assert.Contains("Closed", File.ReadLines(Path.Combine(folder, "logs", "General.log")).Last());
         Assert.True(File.Exists(Path.Combine(folder, "TorleLix.db")));
-        Assert.Contains("VERSION=", File.ReadAllText(Path.Combine(folder, "Acc.ini")));
+        var saved = File.ReadAllText(Path.Combine(folder, "Acc.ini"));
+        Assert.Contains("VERSION=6.0.0.0", saved);
+        Assert.Contains("TAVERN.SKIP_QUEST.GLASS=1", saved);
+        Assert.Contains("TAVERN.SKIP_QUEST.GLASS.MINUTES=30", saved);
     }
 }
