@@ -342,11 +342,12 @@ public partial class Account
         {
             while (!token.IsCancellationRequested)
             {
-                var wait = PassInterval + TimeSpan.FromMilliseconds(Random.Shared.Next(
-                    Math.Max(0, Math.Min(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime)),
-                    Math.Max(1, Math.Max(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime))));
+                var wait = PassInterval;
                 try
                 {
+                    wait += TimeSpan.FromMilliseconds(Random.Shared.Next(
+                        Math.Max(0, Math.Min(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime)),
+                        Math.Max(1, Math.Max(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime))));
                     if (DateTime.Now < _pausedUntil)
                     {
                         wait = _pausedUntil - DateTime.Now;
