@@ -256,7 +256,7 @@ public class Guild
         var lines = raw.Split(';', StringSplitOptions.RemoveEmptyEntries)
             .Select(line => line.Split('/'))
             .Where(f => f.Length >= 3)
-            .Select(f => new GuildMessage(Server.GetLocalTime(SFTools.ConvertToInt64(f[0])), f[1].GetSFDecString(), f[2].GetSFDecString()));
+            .Select(f => new GuildMessage(SFTools.TimeReturnUnix2DateUtc(SFTools.ConvertToInt64(f[0])), f[1].GetSFDecString(), f[2].GetSFDecString()));
         lock (_messageLock)
         {
             LoadMessages();
