@@ -486,7 +486,7 @@ public class LogEntry : BaseClass
         IsMultiLineEntry = multiline;
 
         // Send the error report
-        if (!IsMultiLineEntry && GlobalSettings.Settings.SendErrorMessages == SendErrorMessage.YES
+        if (!IsMultiLineEntry && !Sent && GlobalSettings.Settings.SendErrorMessages == SendErrorMessage.YES
                               && (ex is not null || weight >= LogWeight.Warn))
             send("", ex is not null || weight >= LogWeight.Warn);
 
