@@ -27,21 +27,22 @@ public sealed class Processes : IDisposable
 
     public static string RepositoryRoot { get; } = FindRoot();
 
-    private static Processes? host;
+    /// <summary>
+    /// The processes that live as long as the test run; TestRun ends them.
+    /// </summary>
+    internal static Processes Host { get; } = new();
 
     /// <summary>
     /// For tests that drive the program's classes in this process: the program's host, with the
     /// maker's API pointed at a stand-in on a copy of its sample data, as the program's start would
-    /// have it. Both live as long as the test process; the first test to call it makes them.
+    /// have it. Both live as long as the test run; the first test to call it makes them.
     /// </summary>
     public static void InProcessHost()
     {
         if (BaseProgram.Instance != null)
             return;
-        host = new Processes();
         var port = FreePort();
-        host.StandIn("MakerApi", port, CopyOf(Path.Combine(RepositoryRoot, "stubs", "MakerApi", "data")));
-        AppDomain.CurrentDomain.ProcessExit += (_, _) => host.Dispose();
+        Host.StandIn("MakerApi", port, CopyOf(Path.Combine(RepositoryRoot, "stubs", "MakerApi", "data")));
         GlobalSettings.Settings.ApiAddress = $"http://127.0.0.1:{port}/";
         _ = new ConsoleProgram();
     }
