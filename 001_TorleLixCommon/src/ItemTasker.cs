@@ -255,7 +255,7 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
             var (type, (pos, boost, it)) = kvp;
             var currentItem = fighter.getItem(type);
             ICommand comm = fighter is Account ? new EquipCommand(pos, it, type) : new EquipCompanionCommand(pos, fighter.GetClass(), it);
-            if (!RefAccount.Send(comm).IsSuccess) {
+            if (RefAccount.Send(comm).IsSuccess) {
                 if (currentItem is not null) {
                     LogInfo(string.Format(Resources.ItemEquipped, fighter.getName(), Math.Round(boost, 2), type.ToLocalizedString()));
                 } else {
