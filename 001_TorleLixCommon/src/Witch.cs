@@ -2,7 +2,7 @@
  * The witch of a game server: from a character level on she takes one item type at a time into
  * her cauldron and enchants worn items. Server keeps one instance and sets the wanted item type
  * through update when an answer carries it. DropItem gives her a bag item, EnchantAll asks her to
- * enchant every worn item that has no enchantment yet.
+ * enchant every worn item that has no enchantment yet and is not excluded by the settings.
  */
 namespace TorleLix.Common;
 
@@ -40,12 +40,14 @@ public class Witch
         acc.Send(new WitchCommand("PlayerWitchSpendItem", ICommand.ItemPos(pos)));
 
     /// <summary>
-    /// Sends one enchant request per worn item without enchantment whose slot has one; a refused
-    /// request (not unlocked yet, too little gold) is logged and the next item is tried.
+    /// Sends one enchant request per worn item without enchantment whose slot has one and is not
+    /// excluded by the settings; a refused request (not unlocked yet, too little gold) is logged and
+    /// the next item is tried.
     /// </summary>
     public void EnchantAll(Account acc)
     {
-        foreach (var item in acc.getItems().Where(i => i.Enchantment == Enchantment.None).ToList())
+        var excluded = acc.Settings.ExcludeItemsFromEnchantment;
+        foreach (var item in acc.getItems().Where(i => i.Enchantment == Enchantment.None && !excluded.Contains(i.Position)).ToList())
         {
             if (EnchantmentCode(item.Position) is not { } code)
                 continue;
