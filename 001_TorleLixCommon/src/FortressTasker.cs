@@ -113,8 +113,8 @@ public class FortressTasker : Tasker {
         }
 
         // Falls back to attemptAttackReroll unless the combat-log option is on and
-        // _nextCounterattackCheck still lies ahead of now.
-        if (!Fortress.Account.Settings.FortressAttackUseCombatlogForReroll || _nextCounterattackCheck < now) {
+        // _nextCounterattackCheck has passed.
+        if (!Fortress.Account.Settings.FortressAttackUseCombatlogForReroll || _nextCounterattackCheck > now) {
             attemptAttackReroll(opponent);
             return;
         }

@@ -1,0 +1,44 @@
+using TorleLix.Common;
+using Xunit;
+
+namespace TorleLix.Tests;
+
+/// <summary>
+/// Fortress fights of an account started against the game-server stand-in; the first check comes
+/// 30 to 89 seconds after the account is made.
+/// </summary>
+public class FortressTests
+{
+    [Fact]
+    public void CounterattackScanPicksTheSenderOfAFortressAttack()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        var character = Path.Combine(data, "hero.txt");
+        var text = File.ReadAllText(character);
+        var lookUp = text.Split('\n').Single(l => l.StartsWith("PlayerLookAt>otherplayer:"));
+        // mordred's fortress attack can be countered with the one soldier the server advises;
+        // the current enemy (lancelot, 28 advised) is not attacked, and no free reroll is due.
+        File.WriteAllText(character, text
+            .Replace("\ncombatloglist:", "\ncombatloglist:9003,mordred,0,9,1767259000,0;")
+            .Replace("/1767261540/81234/", "/1767265200/81234/")
+            + "\n" + lookUp.Replace("PlayerLookAt>otherplayer:81234/lancelot/", "PlayerLookAt:mordred>otherplayer:50212/mordred/").Replace("/28/2400/1100/", "/1/2400/1100/") + "\n");
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        acc.Settings.FortressAttacks = true;
+        acc.Settings.FortressAttackUseCombatlogForReroll = true;
+        acc.Settings.FortressAttackType = FortressAttackType.OneSoldier;
+
+        acc.start(CancellationToken.None);
+        Processes.WaitFor(() => AccountTests.Commands(data).Contains("FortressAttack:"), 120);
+        acc.stop();
+        var commands = AccountTests.Commands(data);
+        Assert.Contains("PlayerLookAt:81234", commands);
+        Assert.Contains("PlayerCombatLogMark:9003/1", commands);
+        Assert.Contains("PlayerLookAt:mordred", commands);
+        Assert.Contains("FortressEnemy:0/9003", commands);
+        Assert.Contains("FortressAttack:1\n", commands.Replace("\r", ""));
+        acc.Settings.delete();
+    }
+}
