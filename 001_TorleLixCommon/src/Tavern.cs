@@ -6,7 +6,8 @@
  *   quests      three quest records joined by ';' (see Quest)
  *   expeditions offered expeditions joined by ';', each target/aluSeconds/location1/location2
  *   expedition  the running expedition (see Expedition), empty when none
- * Adventure time (ALU) and the beers drunk today are the account's values. The actions send
+ * Adventure time (ALU) and the beers drunk today are the account's values; the beers allowed
+ * are the server's allowance within the account's beer settings. The actions send
  * their command and log a refusal; the new state comes with the answer.
  */
 namespace TorleLix.Common;
@@ -29,10 +30,24 @@ public class Tavern(Account account)
     /// </summary>
     public double CurrentALU => account.ALU;
 
+    private int _serverMaxBeer;
+
     /// <summary>
-    /// Beers the character may drink today.
+    /// Beers the character may drink today: the server's allowance, limited by the account's beer
+    /// setting, or by the event amount when that is larger and one of the listed events runs (the
+    /// weekend counts as the event WeekEnds).
     /// </summary>
-    public int MaxBeer { get; private set; }
+    public int MaxBeer
+    {
+        get
+        {
+            var settings = account.Settings;
+            var events = settings.BuyBeerOnEventEvents;
+            var weekend = account.Server.CurrentTime.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday;
+            var duringEvent = (account.Event & events) != Event.None || (weekend && events.HasFlag(Event.WeekEnds));
+            return Math.Min(_serverMaxBeer, duringEvent ? Math.Max(settings.Beer, settings.BuyBeerEventAmount) : settings.Beer);
+        }
+    }
 
     public int UsedBeer => account.UsedBeer;
 
@@ -54,7 +69,7 @@ public class Tavern(Account account)
     public void UpdateTavern(string raw)
     {
         var data = SFTools.MakeList(raw);
-        MaxBeer = data.Count > 0 ? SFTools.ConvertToInt32(data[0]) : MaxBeer;
+        _serverMaxBeer = data.Count > 0 ? SFTools.ConvertToInt32(data[0]) : _serverMaxBeer;
         IsHappyHour = data.Count > 1 && data[1] == "1";
         ExpeditionSetting = (data.Count > 2 ? SFTools.ConvertToInt32(data[2], -1) : -1) switch
         {
