@@ -25,8 +25,8 @@ public class DiceGameDiceType : BaseClass
     {
         this.DiceType = diceType;
 
-        // A dice type with no arm here (None and the faces of the older game) falls back to its
-        // name below.
+        // A dice type with no arm here makes the switch throw before the null fallback below is
+        // reached.
         this.Name = this.DiceType switch
         {
             DiceType.RollAgain => Resources.Dice_RollAgain,
@@ -37,7 +37,6 @@ public class DiceGameDiceType : BaseClass
             DiceType.Splinter => Resources.BlacksmithSplinters,
             DiceType.Hourglass => Resources.QuickSandGlass,
             DiceType.FiveHourglass => "Five Hourglasses",
-            _ => null,
         };
         if (this.Name == null)
         {

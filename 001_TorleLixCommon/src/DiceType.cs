@@ -1,8 +1,10 @@
 /*
  * Faces of the dice game. None (0) is no die. RollAgain to FiveHourglass are the faces of the
  * current game, valued with the server's face codes (DiceGame casts them); RollAgain is also what
- * the bot sends for a die it wants rolled again. ExperienceBonus to GoldPayout are the prizes of
- * the older dice game that the priority setting still names; the server sends none of them.
+ * the bot sends for a die it wants rolled again. ExperienceBonus to GoldPayout, the names of the
+ * priority setting's default list, are other names of the seven prize faces: GoldPayout the gold,
+ * HourGlass the hourglass, UnfinishedQuestTime the five hourglasses, and the others in turn
+ * stone, wood, souls and splinter.
  */
 namespace TorleLix.Common;
 
@@ -17,11 +19,11 @@ public enum DiceType
     Splinter = 6,
     Hourglass = 7,
     FiveHourglass = 8,
-    ExperienceBonus = 101,
-    UnfinishedQuestTime = 102,
-    MushroomsPayout = 103,
-    HourGlass = 104,
-    MissingAttributes = 105,
-    InstantSkill = 106,
-    GoldPayout = 107
+    ExperienceBonus = Stone,
+    UnfinishedQuestTime = FiveHourglass,
+    MushroomsPayout = Wood,
+    HourGlass = Hourglass,
+    MissingAttributes = Souls,
+    InstantSkill = Splinter,
+    GoldPayout = Gold
 }
