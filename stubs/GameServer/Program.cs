@@ -4,6 +4,10 @@
  *   !password:<sha1 of the password>   the login check
  *   key:value                          a part of every answer
  *   CommandName>key:value              a part only of the answers to that command
+ *   CommandName:argument>key:value     a part only of the answers to that command with that argument
+ *                                      (the whole argument, as commands.log shows it); it comes after
+ *                                      the command's own parts, so it takes the place of one with the
+ *                                      same key (the bot keeps the later of two)
  *   # ...                              a comment
  * A request is GET /cmd.php?sid=<session id>&req=<percent-escaped "Name:args">. The login command
  * "AccountLogin:<user>/<sha1>/<login count>" answers "sessionid:<new id>" and the parts; any other command
@@ -50,12 +54,12 @@ app.MapGet("/cmd.php", (string? sid, string? req) =>
         {
             var id = Guid.NewGuid().ToString("N");
             sessions[id] = user;
-            answer = string.Join("&", new[] { "sessionid:" + id }.Concat(Parts(lines, name)));
+            answer = string.Join("&", new[] { "sessionid:" + id }.Concat(Parts(lines, command)));
         }
     }
     else if (sid != null && sessions.TryGetValue(sid, out user))
     {
-        answer = string.Join("&", Parts(ReadCharacter(user) ?? [], name));
+        answer = string.Join("&", Parts(ReadCharacter(user) ?? [], command));
     }
     else
     {
@@ -77,20 +81,30 @@ string[]? ReadCharacter(string user)
     return File.Exists(file) ? File.ReadAllLines(file) : null;
 }
 
+// Keys of parts start with a lower-case letter, command names with an upper-case one.
 static IEnumerable<string> Parts(IEnumerable<string> lines, string command)
 {
+    var withArgument = new List<string>();
     foreach (var line in lines.Where(l => l.Length > 0 && l[0] != '#' && l[0] != '!'))
     {
         var marker = line.IndexOf('>');
         var colon = line.IndexOf(':');
-        if (marker < 0 || (colon >= 0 && colon < marker))
+        if (marker < 0 || (colon >= 0 && colon < marker && !char.IsUpper(line[0])))
         {
             yield return line;
         }
-        else if (line[..marker] == command)
+        else if (line[..marker] == command.Split(':')[0])
         {
             yield return line[(marker + 1)..];
         }
+        else if (line[..marker] == command)
+        {
+            withArgument.Add(line[(marker + 1)..]);
+        }
+    }
+    foreach (var part in withArgument)
+    {
+        yield return part;
     }
 }
 

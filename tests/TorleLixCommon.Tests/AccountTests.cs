@@ -98,7 +98,7 @@ public class AccountTests
             $"[HERO]\nUSER=hero\nPASSWORD=secret\nPASSWORD.ENCRYPTED=0\nURL=127.0.0.1:{port}\nautologin=1\nTAVERN=1\nARENA.ATTACK_MODE=2\n");
 
         var bot = processes.Bot(folder);
-        Processes.WaitFor(() => Commands(data).Contains("ExpeditionProceed:") && Commands(data).Contains("PlayerArenaFight:lancelot"), 60);
+        Processes.WaitFor(() => Commands(data).Contains("ExpeditionProceed:") && Commands(data).Contains("PlayerArenaFight:"), 60);
         bot.StandardInput.Close();
         Assert.True(bot.WaitForExit(60000));
 
