@@ -251,8 +251,8 @@ public abstract class BaseProgram
                 RestartAfterClose = false;
                 try
                 {
-                    ISqliteDao.Instance.Open();
                     restartTimes.Add(DateTime.Now);
+                    ISqliteDao.Instance.Open();
                     methodToRun();
                 } catch (Exception e)
                 {

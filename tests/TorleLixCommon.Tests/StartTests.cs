@@ -37,4 +37,18 @@ public class StartTests
         Assert.Contains("TAVERN.SKIP_QUEST.GLASS=1", saved);
         Assert.Contains("TAVERN.SKIP_QUEST.GLASS.MINUTES=30", saved);
     }
+
+    [Fact]
+    public void StartEndsWhenTheDatabaseCannotBeOpened()
+    {
+        using var processes = new Processes();
+        var folder = Processes.NewFolder();
+        File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[COMMON]\nAPI.ADDRESS=http://127.0.0.1:1/\n");
+        File.WriteAllText(Path.Combine(folder, "TorleLix.db"), string.Concat(Enumerable.Repeat("This is no SQLite database. ", 100)));
+
+        var bot = processes.Bot(folder);
+        // The open fails on every try, so the start gives up after the allowed restarts.
+        Assert.True(bot.WaitForExit(60000));
+        Assert.NotEqual(0, bot.ExitCode);
+    }
 }
