@@ -256,6 +256,7 @@ public class Log : BaseClass, ILogger
     private string _name;
 
     private StreamWriter? _writer;
+    private bool _openFailing;
 
     private string GetLogName()
     {
@@ -303,7 +304,12 @@ public class Log : BaseClass, ILogger
         }
         catch (Exception ex)
         {
+            // The entry's own write finds no file either and must not try to open it again.
+            if (_openFailing)
+                return;
+            _openFailing = true;
             writeLog(string.Format(Properties.Resources.WriteLogFileError, ex.Message), LogWeight.Error, LogSource.Core, null, false);
+            _openFailing = false;
         }
     }
 
@@ -373,6 +379,10 @@ public class Log : BaseClass, ILogger
         }
         else
             WriteStartHeader();
+
+        // The file could not be opened: the entries stay in memory only.
+        if (_writer == null)
+            return;
 
         var zeile = new StringBuilder();
         foreach (var entry in toSaveList)

@@ -1,3 +1,4 @@
+using TorleLix.Common;
 using Xunit;
 
 namespace TorleLix.Tests;
@@ -50,5 +51,19 @@ public class StartTests
         // The open fails on every try, so the start gives up after the allowed restarts.
         Assert.True(bot.WaitForExit(60000));
         Assert.NotEqual(0, bot.ExitCode);
+    }
+
+    [Fact]
+    public void ALogWrittenToDiskWhoseFileCannotBeOpenedKeepsItsEntries()
+    {
+        Processes.InProcessHost();
+        var name = "STARTTESTS" + Guid.NewGuid().ToString("N");
+        // A folder in the place of the log file.
+        Directory.CreateDirectory(Path.Combine("logs", name + ".log"));
+
+        var log = new Log(name, false, true);
+
+        Assert.NotNull(log.writeLog("an entry", LogWeight.Error, LogSource.Core, null, false));
+        Assert.Contains(log.Entries, e => e.Entry.StartsWith("Could not write the log file"));
     }
 }
