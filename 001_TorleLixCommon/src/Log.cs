@@ -275,7 +275,8 @@ public class Log : BaseClass, ILogger
                 }
             }
         }
-        var logName = Name.Trim(Path.GetInvalidFileNameChars());
+        // Invalid characters at the ends are dropped, those in the middle become "_".
+        var logName = string.Join("_", Name.Trim(Path.GetInvalidFileNameChars()).Split(Path.GetInvalidFileNameChars()));
         logName = logName.Trim(Path.GetInvalidPathChars());
 
         return !AppDataLogging
