@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -129,5 +130,25 @@ public class MailTests
         Assert.Equal((1000L, 1, 0L), (progress.Xp, progress.AccountLevelGained, progress.HonorGained));
         acc.logout();
         acc.Settings.delete();
+    }
+
+    [Fact]
+    public void ProgressIsFoundUnderANameThatTheCultureLowercasesDifferently()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        // Turkish lowercases "I" to a dotless "ı".
+        CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+        try
+        {
+            var dao = new CachedSqliteDao();
+            var name = "IRIS" + Guid.NewGuid().ToString("N");
+            dao.SaveProgress("127.0.0.1:1", null, name, 1000, 120, null, null, null, null, null);
+
+            Assert.Single(dao.GetProgress("127.0.0.1:1", name));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

@@ -114,6 +114,7 @@ public class CachedSqliteDao : ISqliteDao
 
     public void SaveProgress(string serverUrl, string guildName, string accountName, long? XP, int? level, int? petLevel, int? dungeonLevel, long? attributes, long? honor, int? fortressHonor)
     {
+        accountName = accountName.ToLower();
         Dao.SaveProgress(serverUrl, guildName, accountName, XP, level, petLevel, dungeonLevel, attributes, honor, fortressHonor);
     }
 
