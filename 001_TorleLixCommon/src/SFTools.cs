@@ -47,7 +47,7 @@ public static class SFTools
     /// </summary>
     public static string GetSFEncString(this string toEncrypt)
     {
-	    return toEncrypt.Replace("$", "$d").Replace(Environment.NewLine, "$b").Replace("\n", "$b").Replace(":", "$c")
+	    return toEncrypt.Replace("$", "$d").Replace("\r\n", "$b").Replace("\n", "$b").Replace(":", "$c")
 	                    .Replace("%", "$P").Replace("/", "$s").Replace("|", "$p").Replace("&", "$+").Replace("\"", "$q")
 	                    .Replace("#", "$r").Replace(";", "$S").Replace(",", "$C");
     }
