@@ -162,13 +162,13 @@ public class Mail : BaseClass, INotifyPropertyChanged
         if (!Type.IsDeletable())
             return false;
 
-        var a = new GenericEventArgs<Mail> { Value = this };
-        BaseProgram.InvokeEvent(OnDeletedMessage, this, a);
-
         if (MailBox.Account.Send(new DeleteMailCommand(Index)).IsError)
         {
             return false;
         }
+
+        var a = new GenericEventArgs<Mail> { Value = this };
+        BaseProgram.InvokeEvent(OnDeletedMessage, this, a);
 
         MailBox.AllMails.Remove(this);
         MailBox.MailCount = MailBox.AllMails.Count;
@@ -204,6 +204,6 @@ public class Mail : BaseClass, INotifyPropertyChanged
 
     public override int GetHashCode()
     {
-        return (Subject + Message + Date + Sender.Name + Receiver.Name).GetHashCode();
+        return (Subject + Date + Sender.Name + Receiver.Name).GetHashCode();
     }
 }
