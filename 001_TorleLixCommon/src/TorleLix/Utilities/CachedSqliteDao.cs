@@ -133,8 +133,9 @@ public class CachedSqliteDao : ISqliteDao
     {
         _runtimeData[name] = info;
         // The store write runs on a new thread, so this method returns before the value is
-        // persisted, while the cache already serves it.
-        new Thread(() => { Dao.SetRuntimeInfo(name, info); }).Start();
+        // persisted, while the cache already serves it. Each write stores the cached value, so
+        // the newest value is stored last whatever order the threads run in.
+        new Thread(() => { lock (_runtimeData) Dao.SetRuntimeInfo(name, _runtimeData[name]); }).Start();
     }
 
     public int UpdateAverageGemLevel(string serverUrl, Account account, int gemlevel, int gemMineLevel)
