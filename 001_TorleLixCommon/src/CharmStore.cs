@@ -72,7 +72,9 @@ public class CharmStore(Account acc, List<string> data) : Shop(acc, data)
         }
         
         try {
-            this.Buy(pos);
+            if(!this.Buy(pos).HasValue) {
+                return;
+            }
             this.Account.Log.writeLog(Resources.ScrapbookBuy, LogWeight.Info, LogSource.Shop);
             // update runs before UnlockableFeatures is read.
             this.Account.update();
