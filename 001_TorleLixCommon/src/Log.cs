@@ -256,6 +256,7 @@ public class Log : BaseClass, ILogger
     private string _name;
 
     private StreamWriter? _writer;
+    private bool _openFailing;
 
     private string GetLogName()
     {
@@ -274,7 +275,8 @@ public class Log : BaseClass, ILogger
                 }
             }
         }
-        var logName = Name.Trim(Path.GetInvalidFileNameChars());
+        // Invalid characters at the ends are dropped, those in the middle become "_".
+        var logName = string.Join("_", Name.Trim(Path.GetInvalidFileNameChars()).Split(Path.GetInvalidFileNameChars()));
         logName = logName.Trim(Path.GetInvalidPathChars());
 
         return !AppDataLogging
@@ -303,7 +305,12 @@ public class Log : BaseClass, ILogger
         }
         catch (Exception ex)
         {
+            // The entry's own write finds no file either and must not try to open it again.
+            if (_openFailing)
+                return;
+            _openFailing = true;
             writeLog(string.Format(Properties.Resources.WriteLogFileError, ex.Message), LogWeight.Error, LogSource.Core, null, false);
+            _openFailing = false;
         }
     }
 
@@ -373,6 +380,10 @@ public class Log : BaseClass, ILogger
         }
         else
             WriteStartHeader();
+
+        // The file could not be opened: the entries stay in memory only.
+        if (_writer == null)
+            return;
 
         var zeile = new StringBuilder();
         foreach (var entry in toSaveList)

@@ -1,3 +1,4 @@
+using TorleLix.Common;
 using Xunit;
 
 namespace TorleLix.Tests;
@@ -36,5 +37,33 @@ public class StartTests
         Assert.Contains("VERSION=6.0.0.0", saved);
         Assert.Contains("TAVERN.SKIP_QUEST.GLASS=1", saved);
         Assert.Contains("TAVERN.SKIP_QUEST.GLASS.MINUTES=30", saved);
+    }
+
+    [Fact]
+    public void StartEndsWhenTheDatabaseCannotBeOpened()
+    {
+        using var processes = new Processes();
+        var folder = Processes.NewFolder();
+        File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[COMMON]\nAPI.ADDRESS=http://127.0.0.1:1/\n");
+        File.WriteAllText(Path.Combine(folder, "TorleLix.db"), string.Concat(Enumerable.Repeat("This is no SQLite database. ", 100)));
+
+        var bot = processes.Bot(folder);
+        // The open fails on every try, so the start gives up after the allowed restarts.
+        Assert.True(bot.WaitForExit(60000));
+        Assert.NotEqual(0, bot.ExitCode);
+    }
+
+    [Fact]
+    public void ALogWrittenToDiskWhoseFileCannotBeOpenedKeepsItsEntries()
+    {
+        Processes.InProcessHost();
+        var name = "STARTTESTS" + Guid.NewGuid().ToString("N");
+        // A folder in the place of the log file.
+        Directory.CreateDirectory(Path.Combine("logs", name + ".log"));
+
+        var log = new Log(name, false, true);
+
+        Assert.NotNull(log.writeLog("an entry", LogWeight.Error, LogSource.Core, null, false));
+        Assert.Contains(log.Entries, e => e.Entry.StartsWith("Could not write the log file"));
     }
 }
