@@ -39,7 +39,8 @@ namespace TorleLix.Common
         public event EventHandler OnSave;
 
         /// <summary>
-        /// Set by RequestSave and cleared at the end of Save. The saver thread polls it.
+        /// Set by RequestSave and cleared by Save before it reads the sections. The saver thread
+        /// polls it.
         /// </summary>
         public bool HasPendingChanges { get; protected set; }
 
@@ -54,7 +55,8 @@ namespace TorleLix.Common
         private readonly CancellationTokenSource _waitObject;
 
         /// <summary>
-        /// Makes Save calls from the saver thread and from callers run one at a time.
+        /// Makes Save calls from the saver thread and from callers run one at a time, and keeps
+        /// SetKeyValue and RemoveSection from changing the sections while Save reads them.
         /// </summary>
         private readonly Lock saveLock = new();
 
@@ -124,6 +126,8 @@ namespace TorleLix.Common
             this.FileName = fileName;
 
             using var lck = this.saveLock.EnterScope();
+            // Cleared before the sections are read, so a save requested meanwhile is not lost.
+            this.HasPendingChanges = false;
 
             // Each section is written as "[NAME]" followed by its keys. A key whose value is empty
             // is written as its bare name. A null value takes the other branch and is written as
@@ -150,7 +154,6 @@ namespace TorleLix.Common
             this.backUp(this.GetKeyValue("COMMON", "BACKUP_INI") == "0");
             File.WriteAllText(this.FileName, writer.ToString());
 
-            this.HasPendingChanges = false;
             this.InvokeOnSave();
         }
 
@@ -566,6 +569,7 @@ namespace TorleLix.Common
 
             try
             {
+                using var lck = this.saveLock.EnterScope();
                 // Dictionary.Remove does not throw for a missing name, so this returns true once
                 // the section is non-null.
                 this._sections.Remove(section.Name);
@@ -611,6 +615,7 @@ namespace TorleLix.Common
         /// </summary>
         public bool SetKeyValue(string section, string key, string value)
         {
+            using var lck = this.saveLock.EnterScope();
             var sec = this.AddSection(section.ToUpper());
             if (sec == null)
             {
