@@ -453,18 +453,20 @@ namespace TorleLix.Common
         public void ImportBlockFromFile(string filename, string blockname)
         {
             // The temporary instance loads Acc.ini in its constructor before Load replaces that
-            // with the given file. It also starts its own saver thread.
+            // with the given file. It also starts its own saver thread, which Close ends.
             var i = new IniFile();
             i.Load(filename);
 
             blockname = blockname.ToUpper();
             // The local block is removed even when the other file lacks it. The imported section
-            // object is taken over as is, not cloned, and no save is requested.
+            // is cloned into this file, and no save is requested.
             this._sections.Remove(blockname);
             if (i._sections.ContainsKey(blockname))
             {
-                this._sections.Add(blockname, i._sections[blockname]);
+                this._sections.Add(blockname, i._sections[blockname].clone(this));
             }
+
+            i.Close();
         }
 
         public static bool isSpecialBlock(string BlockName, bool versionThree = false)
@@ -499,9 +501,8 @@ namespace TorleLix.Common
         /// <summary>
         /// If the source exists, the copy gets cloned keys under the new name, replacing any
         /// section already called that. When such a section exists, the copy keeps that section's
-        /// login and tavern values, and LOGINCOUNT, CRYPID, CRYPKEY and SID are blanked. That
-        /// existing section must contain all six keys read below, because their Value is read
-        /// without a null check.
+        /// login and tavern values, and LOGINCOUNT, CRYPID, CRYPKEY and SID are blanked. A key
+        /// that the existing section lacks gets a null value.
         /// </summary>
         public IniSection CopySection(string section, string newSection)
         {
@@ -511,23 +512,23 @@ namespace TorleLix.Common
             if (this._sections.ContainsKey(section))
             {
                 var oldSec = this.GetSection(section);
-                var newSec = oldSec.clone();
-                // The clone has no parent file, so its name is set directly; the dictionary entry
-                // is added under the same name below.
+                var newSec = oldSec.clone(this);
+                // The name is set directly; the dictionary entry is added under the same name
+                // below.
                 newSec.Name = newSection;
 
                 if (this._sections.ContainsKey(newSection))
                 {
                     var knownSection = this.GetSection(newSection);
                     // Temporary, save the new sections login data between crypto accounts (refs 号1494)
-                    newSec.AddKey("USER").Value = knownSection.GetKey("USER").Value;
-                    newSec.AddKey("PASSWORD").Value = knownSection.GetKey("PASSWORD").Value;
-                    newSec.AddKey("URL").Value = knownSection.GetKey("URL").Value;
+                    newSec.AddKey("USER").Value = knownSection.GetKey("USER")?.Value;
+                    newSec.AddKey("PASSWORD").Value = knownSection.GetKey("PASSWORD")?.Value;
+                    newSec.AddKey("URL").Value = knownSection.GetKey("URL")?.Value;
 
                     // we won't to have a character with no SMART TAVERN Averages from the old section or with a loginCount
-                    newSec.AddKey("TAVERN.SMART.XP_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.XP_AVERAGE").Value;
-                    newSec.AddKey("TAVERN.SMART.GOLD_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.GOLD_AVERAGE").Value;
-                    newSec.AddKey("TAVERN.SMART.QUEST_COUNT").Value = knownSection.GetKey("TAVERN.SMART.QUEST_COUNT").Value;
+                    newSec.AddKey("TAVERN.SMART.XP_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.XP_AVERAGE")?.Value;
+                    newSec.AddKey("TAVERN.SMART.GOLD_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.GOLD_AVERAGE")?.Value;
+                    newSec.AddKey("TAVERN.SMART.QUEST_COUNT").Value = knownSection.GetKey("TAVERN.SMART.QUEST_COUNT")?.Value;
                     newSec.AddKey("LOGINCOUNT").Value = "";
 
                     // we do not want to have a character with old TR crypto keys
@@ -716,7 +717,7 @@ namespace TorleLix.Common
         public class IniSection
         {
             /// <summary>
-            /// Null for clones, so they are not tied to any file.
+            /// Null for clones made without a parent file, so they are not tied to any file.
             /// </summary>
             private IniFile _iniFile;
 
@@ -727,19 +728,18 @@ namespace TorleLix.Common
             public string Name { get; set; }
 
             /// <summary>
-            /// Copies the key dictionary and every key. The cloned keys still hold a reference to
-            /// the section they were cloned from, so IniKey.SetName on them changes that section's
-            /// dictionary.
+            /// Copies the key dictionary and every key; the copied keys belong to the copy, and the
+            /// copy to parent.
             /// </summary>
-            public IniSection clone()
+            public IniSection clone(IniFile parent = null)
             {
                 var s = (IniSection)this.MemberwiseClone();
-                s._iniFile = null;
+                s._iniFile = parent;
 
                 s._keys = new Dictionary<string, IniKey>(s._keys, StringComparer.InvariantCultureIgnoreCase);
                 foreach (var key in s._keys.Keys.ToList())
                 {
-                    s._keys[key] = s._keys[key].clone();
+                    s._keys[key] = new IniKey(s, s._keys[key].Name) { Value = s._keys[key].Value };
                 }
 
                 return s;

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using TorleLix.Common;
 using Xunit;
 
@@ -21,13 +22,12 @@ public class IniFileTests
     public void SaveWhileSectionsAreAddedAndRemovedDoesNotThrow()
     {
         var ini = Loaded("");
-        var saves = 0;
         Exception? failed = null;
         var saver = new Thread(() =>
         {
             try
             {
-                for (; saves < 200; saves++)
+                for (var saves = 0; saves < 200; saves++)
                     ini.Save(ini.FileName);
             }
             catch (Exception e)
@@ -44,5 +44,54 @@ public class IniFileTests
         ini.Close();
 
         Assert.Null(failed);
+    }
+
+    [Fact]
+    public void ImportingABlockLeavesNoThreadRunning()
+    {
+        var ini = Loaded("");
+        var other = Loaded("[HERO]\nUSER=hero\n");
+        other.Close();
+        var threads = Process.GetCurrentProcess().Threads.Count;
+
+        for (var i = 0; i < 20; i++)
+            ini.ImportBlockFromFile(other.FileName, "hero");
+
+        Processes.WaitFor(() => Process.GetCurrentProcess().Threads.Count < threads + 10, 10);
+        Assert.Equal("hero", ini.GetKeyValue("HERO", "USER"));
+        ini.Close();
+    }
+
+    [Fact]
+    public void RenamedCopyOfASectionIsFoundByItsNewName()
+    {
+        var ini = Loaded("[HERO]\nUSER=hero\n");
+        ini.CopySection("HERO", "COPY");
+
+        Assert.True(ini.RenameSection("COPY", "RENAMED"));
+        Assert.Equal("hero", ini.GetKeyValue("RENAMED", "USER"));
+        Assert.Null(ini.GetSection("COPY"));
+        ini.Close();
+    }
+
+    [Fact]
+    public void RenamingAKeyOfACopyLeavesTheSourceAlone()
+    {
+        var ini = Loaded("[HERO]\nUSER=hero\n");
+        ini.CopySection("HERO", "COPY");
+
+        Assert.True(ini.RenameKey("COPY", "USER", "LOGIN"));
+        Assert.Equal(("hero", "", "hero"), (ini.GetKeyValue("HERO", "USER"), ini.GetKeyValue("HERO", "LOGIN"), ini.GetKeyValue("COPY", "LOGIN")));
+        ini.Close();
+    }
+
+    [Fact]
+    public void CopyOntoASectionWithoutTavernValuesKeepsItsLogin()
+    {
+        var ini = Loaded("[HERO]\nUSER=hero\nTAVERN=1\n[COPY]\nUSER=other\n");
+
+        ini.CopySection("HERO", "COPY");
+        Assert.Equal(("other", "1"), (ini.GetKeyValue("COPY", "USER"), ini.GetKeyValue("COPY", "TAVERN")));
+        ini.Close();
     }
 }
