@@ -203,9 +203,8 @@ namespace TorleLix.Common
                 for (int i = 0; i < 5; i++)
                 {
                     // "backup/.." resolves to the current directory, where backUp writes its
-                    // .ini.bak copies. These are tried before the timestamped copies, and any
-                    // *.ini.bak there qualifies, not only the target's own.
-                    var mostRecentBackup = Directory.EnumerateFiles(Path.GetFullPath(Path.Combine("backup", "..")), "*.ini.bak")
+                    // .ini.bak copies. The target's own one is tried before the timestamped copies.
+                    var mostRecentBackup = Directory.EnumerateFiles(Path.GetFullPath(Path.Combine("backup", "..")), Path.GetFileName(targetFileName) + ".bak")
                         .OrderByDescending(f => new FileInfo(f).LastWriteTimeUtc).FirstOrDefault();
                     if (mostRecentBackup == null)
                     {
@@ -260,9 +259,13 @@ namespace TorleLix.Common
                 catch (UnauthorizedAccessException)
                 {
                     // Fallback when the base directory is not writable. FileName then points into
-                    // the application data folder.
+                    // the application data folder, whose file is kept once it exists.
                     fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torlelix.de", GlobalFileTitle);
-                    File.Create(fileName).Close();
+                    Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                    if (!File.Exists(fileName))
+                    {
+                        File.Create(fileName).Close();
+                    }
                 }
 
                 forceSave = true; // Needed to save the correct path in the filename since we do this at the beginning of load
@@ -395,12 +398,12 @@ namespace TorleLix.Common
                     return;
                 }
 
-                // The copy is named "yyyy-MM-dd_HH-mm-ss_" followed by FileName.
-                File.Copy(this.FileName, Path.Combine(backUp, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss_") + this.FileName), true);
+                // The copy is named "yyyy-MM-dd_HH-mm-ss_" followed by the file's name.
+                File.Copy(this.FileName, Path.Combine(backUp, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss_") + Path.GetFileName(this.FileName)), true);
 
                 // Copies are sorted by creation time, oldest first, and the surplus is deleted
                 // from the front. For example, TIMES=3 with 5 copies deletes the 2 oldest.
-                var oldBackUpIniFiles = Directory.GetFiles(backUp, "*" + this.FileName).OrderBy(p => new FileInfo(p).CreationTime).ToArray();
+                var oldBackUpIniFiles = Directory.GetFiles(backUp, "*" + Path.GetFileName(this.FileName)).OrderBy(p => new FileInfo(p).CreationTime).ToArray();
                 if (oldBackUpIniFiles.Count() > iniBackUpTimes)
                 {
                     for (int i = 0; i < oldBackUpIniFiles.Count() - iniBackUpTimes; i++)

@@ -47,6 +47,33 @@ public class IniFileTests
     }
 
     [Fact]
+    public void FallbackFileInTheApplicationDataFolderKeepsItsSettingsOverStarts()
+    {
+        // A folder in the place of the file can't be created as a file, as in a read-only base
+        // directory.
+        var blocked = Processes.NewFolder();
+        var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Processes.NewFolder());
+        try
+        {
+            var ini = new IniFile(false);
+            ini.Load(blocked);
+            ini.SetKeyValue("COMMON", "BACKUP_INI", "0");
+            ini.Save(ini.FileName);
+            ini.Close();
+
+            var again = new IniFile(false);
+            again.Load(blocked);
+            again.Close();
+            Assert.Equal("0", again.GetKeyValue("COMMON", "BACKUP_INI"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        }
+    }
+
+    [Fact]
     public void ImportingABlockLeavesNoThreadRunning()
     {
         var ini = Loaded("");
