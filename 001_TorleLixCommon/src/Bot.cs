@@ -134,8 +134,8 @@ public class Bot {
     }
 
     /// <summary>
-    /// Reconciles the list with the ini: accounts whose section is gone are logged out and dropped,
-    /// then SSO sections and new character sections are loaded. Accounts whose section still exists
+    /// Reconciles the list with the ini: accounts whose section is gone are logged out and dropped
+    /// under the writer lock, raising OnRemoveAccount, then SSO sections and new character sections are loaded. Accounts whose section still exists
     /// are left as they are. Always returns true.
     /// </summary>
     public bool load() {
@@ -145,7 +145,8 @@ public class Bot {
                 acc.logout();
                 // The loop walks the snapshot, so removing from the live list inside it does not
                 // disturb the enumeration.
-                Accounts.Remove(acc);
+                deleteAccountInternal(acc);
+                OnRemoveAccount?.Invoke(this, new GenericEventArgs<Account> { Value = acc });
             }
         }
         loadAllSsoAccountsFromIni();

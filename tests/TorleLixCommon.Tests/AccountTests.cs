@@ -142,6 +142,25 @@ public class AccountTests
     }
 
     [Fact]
+    public void BotLoadDropsTheAccountOfARemovedSection()
+    {
+        var acc = NewAccount(1);
+        var bot = Bot.CurrentBot;
+        bot.addAccount(acc);
+        Account? removed = null;
+        EventHandler<GenericEventArgs<Account>> remember = (_, e) => removed = e.Value;
+        bot.OnRemoveAccount += remember;
+
+        IniFile.Instance.RemoveSection(acc.Settings.Block);
+        bot.load();
+        bot.OnRemoveAccount -= remember;
+
+        Assert.DoesNotContain(acc, bot.ThreadSafeAccounts);
+        Assert.Same(acc, removed);
+        acc.Settings.delete();
+    }
+
+    [Fact]
     public void ExpiredSessionLogsTheAccountOut()
     {
         using var processes = new Processes();
