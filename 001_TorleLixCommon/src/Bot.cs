@@ -290,13 +290,14 @@ public class Bot {
 
     /// <summary>
     /// Progress is (i+1)*100/count with integer division, e.g. the 2nd of 3 accounts reports 66;
-    /// only logged-in accounts report. The snapshot is read again on each access.
+    /// only logged-in accounts report. One snapshot is taken for the whole walk.
     /// </summary>
     public void logoutAllAccounts(IProgress<ProgressEventArgs> progress = null, bool force = false) {
-        for (var i = 0; i < ThreadSafeAccounts.Length; i++) {
-            var acc = ThreadSafeAccounts[i];
+        var accs = ThreadSafeAccounts;
+        for (var i = 0; i < accs.Length; i++) {
+            var acc = accs[i];
             if(acc.IsLoggedIn) {
-                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / ThreadSafeAccounts.Length), false));
+                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / accs.Length), false));
                 acc.stop(force);
                 acc.logout();
             }
@@ -328,10 +329,11 @@ public class Bot {
     /// logoutAllAccounts.
     /// </summary>
     public void stopAllAccounts(IProgress<ProgressEventArgs> progress = null, bool force = false) {
-        for (var i = 0; i < ThreadSafeAccounts.Length; i++) {
-            var acc = ThreadSafeAccounts[i];
+        var accs = ThreadSafeAccounts;
+        for (var i = 0; i < accs.Length; i++) {
+            var acc = accs[i];
             if(acc.IsStarted) {
-                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / ThreadSafeAccounts.Length), false));
+                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / accs.Length), false));
                 acc.stop(force);
             }
         }
@@ -478,7 +480,7 @@ public class Bot {
                 acc.cancelCurrentAction();
                 Thread.Sleep(Random.Shared.Next(Math.Min(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime), Math.Max(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime)));
                 acc.Taskers.Cityguard.work(hours);
-                Thread.Sleep(Random.Shared.Next(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime));
+                Thread.Sleep(Random.Shared.Next(Math.Min(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime), Math.Max(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime)));
             }
         }
     }
