@@ -2216,8 +2216,8 @@ namespace TorleLix.Common
             // Reads the size without its sign, e.g. -45 gives 45.
             get { return Math.Abs(FortressAttacksMaxSoldiers); }
             // Keeps the current sign and replaces the size, e.g. stored -30 and a new size of 45
-            // store -45. When the stored value is 0 its sign is 0, so any size is stored as 0.
-            set { FortressAttacksMaxSoldiers = Math.Sign(FortressAttacksMaxSoldiers) * value; }
+            // store -45. A stored 0 counts as positive.
+            set { FortressAttacksMaxSoldiers = (FortressAttacksMaxSoldiers < 0 ? -1 : 1) * value; }
         }
 
         [Setting("FORTRESS.ATTACKS.MAX_SOLDIERS"), NumberValidation(-100, 100, 0, 100)]

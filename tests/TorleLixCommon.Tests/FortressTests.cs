@@ -5,7 +5,7 @@ namespace TorleLix.Tests;
 
 /// <summary>
 /// Fortress fights of an account started against the game-server stand-in; the first check comes
-/// 30 to 89 seconds after the account is made.
+/// 30 to 89 seconds after the account is made. The fortress settings on their own need no server.
 /// </summary>
 public class FortressTests
 {
@@ -40,5 +40,15 @@ public class FortressTests
         Assert.Contains("FortressEnemy:0/9003", commands);
         Assert.Contains("FortressAttack:1\n", commands.Replace("\r", ""));
         acc.Settings.delete();
+    }
+
+    [Fact]
+    public void MaximumSoldiersCanBeRaisedFromZero()
+    {
+        var settings = new Settings("FORTRESSTESTS" + Guid.NewGuid().ToString("N")) { FortressAttacksMaxSoldiers = 0 };
+
+        settings.FortressAttacksMaxSoldiersAbsolute = 30;
+        Assert.Equal(30, settings.FortressAttacksMaxSoldiers);
+        settings.delete();
     }
 }
