@@ -134,8 +134,8 @@ public class Bot {
     }
 
     /// <summary>
-    /// Reconciles the list with the ini: accounts whose section is gone are logged out and dropped,
-    /// then SSO sections and new character sections are loaded. Accounts whose section still exists
+    /// Reconciles the list with the ini: accounts whose section is gone are logged out and dropped
+    /// under the writer lock, raising OnRemoveAccount, then SSO sections and new character sections are loaded. Accounts whose section still exists
     /// are left as they are. Always returns true.
     /// </summary>
     public bool load() {
@@ -145,7 +145,8 @@ public class Bot {
                 acc.logout();
                 // The loop walks the snapshot, so removing from the live list inside it does not
                 // disturb the enumeration.
-                Accounts.Remove(acc);
+                deleteAccountInternal(acc);
+                OnRemoveAccount?.Invoke(this, new GenericEventArgs<Account> { Value = acc });
             }
         }
         loadAllSsoAccountsFromIni();
@@ -289,13 +290,14 @@ public class Bot {
 
     /// <summary>
     /// Progress is (i+1)*100/count with integer division, e.g. the 2nd of 3 accounts reports 66;
-    /// only logged-in accounts report. The snapshot is read again on each access.
+    /// only logged-in accounts report. One snapshot is taken for the whole walk.
     /// </summary>
     public void logoutAllAccounts(IProgress<ProgressEventArgs> progress = null, bool force = false) {
-        for (var i = 0; i < ThreadSafeAccounts.Length; i++) {
-            var acc = ThreadSafeAccounts[i];
+        var accs = ThreadSafeAccounts;
+        for (var i = 0; i < accs.Length; i++) {
+            var acc = accs[i];
             if(acc.IsLoggedIn) {
-                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / ThreadSafeAccounts.Length), false));
+                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / accs.Length), false));
                 acc.stop(force);
                 acc.logout();
             }
@@ -327,10 +329,11 @@ public class Bot {
     /// logoutAllAccounts.
     /// </summary>
     public void stopAllAccounts(IProgress<ProgressEventArgs> progress = null, bool force = false) {
-        for (var i = 0; i < ThreadSafeAccounts.Length; i++) {
-            var acc = ThreadSafeAccounts[i];
+        var accs = ThreadSafeAccounts;
+        for (var i = 0; i < accs.Length; i++) {
+            var acc = accs[i];
             if(acc.IsStarted) {
-                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / ThreadSafeAccounts.Length), false));
+                progress?.Report(new ProgressEventArgs(Resources.StoppingAccounts, string.Format(Resources.Stopping, acc), ((i + 1) * 100 / accs.Length), false));
                 acc.stop(force);
             }
         }
@@ -477,7 +480,7 @@ public class Bot {
                 acc.cancelCurrentAction();
                 Thread.Sleep(Random.Shared.Next(Math.Min(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime), Math.Max(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime)));
                 acc.Taskers.Cityguard.work(hours);
-                Thread.Sleep(Random.Shared.Next(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime));
+                Thread.Sleep(Random.Shared.Next(Math.Min(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime), Math.Max(GlobalSettings.Settings.MinWaitTime, GlobalSettings.Settings.MaxWaitTime)));
             }
         }
     }

@@ -39,7 +39,8 @@ namespace TorleLix.Common
         public event EventHandler OnSave;
 
         /// <summary>
-        /// Set by RequestSave and cleared at the end of Save. The saver thread polls it.
+        /// Set by RequestSave and cleared by Save before it reads the sections. The saver thread
+        /// polls it.
         /// </summary>
         public bool HasPendingChanges { get; protected set; }
 
@@ -54,7 +55,8 @@ namespace TorleLix.Common
         private readonly CancellationTokenSource _waitObject;
 
         /// <summary>
-        /// Makes Save calls from the saver thread and from callers run one at a time.
+        /// Makes Save calls from the saver thread and from callers run one at a time, and keeps
+        /// SetKeyValue and RemoveSection from changing the sections while Save reads them.
         /// </summary>
         private readonly Lock saveLock = new();
 
@@ -124,6 +126,8 @@ namespace TorleLix.Common
             this.FileName = fileName;
 
             using var lck = this.saveLock.EnterScope();
+            // Cleared before the sections are read, so a save requested meanwhile is not lost.
+            this.HasPendingChanges = false;
 
             // Each section is written as "[NAME]" followed by its keys. A key whose value is empty
             // is written as its bare name. A null value takes the other branch and is written as
@@ -150,7 +154,6 @@ namespace TorleLix.Common
             this.backUp(this.GetKeyValue("COMMON", "BACKUP_INI") == "0");
             File.WriteAllText(this.FileName, writer.ToString());
 
-            this.HasPendingChanges = false;
             this.InvokeOnSave();
         }
 
@@ -200,9 +203,8 @@ namespace TorleLix.Common
                 for (int i = 0; i < 5; i++)
                 {
                     // "backup/.." resolves to the current directory, where backUp writes its
-                    // .ini.bak copies. These are tried before the timestamped copies, and any
-                    // *.ini.bak there qualifies, not only the target's own.
-                    var mostRecentBackup = Directory.EnumerateFiles(Path.GetFullPath(Path.Combine("backup", "..")), "*.ini.bak")
+                    // .ini.bak copies. The target's own one is tried before the timestamped copies.
+                    var mostRecentBackup = Directory.EnumerateFiles(Path.GetFullPath(Path.Combine("backup", "..")), Path.GetFileName(targetFileName) + ".bak")
                         .OrderByDescending(f => new FileInfo(f).LastWriteTimeUtc).FirstOrDefault();
                     if (mostRecentBackup == null)
                     {
@@ -257,9 +259,13 @@ namespace TorleLix.Common
                 catch (UnauthorizedAccessException)
                 {
                     // Fallback when the base directory is not writable. FileName then points into
-                    // the application data folder.
+                    // the application data folder, whose file is kept once it exists.
                     fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torlelix.de", GlobalFileTitle);
-                    File.Create(fileName).Close();
+                    Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                    if (!File.Exists(fileName))
+                    {
+                        File.Create(fileName).Close();
+                    }
                 }
 
                 forceSave = true; // Needed to save the correct path in the filename since we do this at the beginning of load
@@ -392,12 +398,12 @@ namespace TorleLix.Common
                     return;
                 }
 
-                // The copy is named "yyyy-MM-dd_HH-mm-ss_" followed by FileName.
-                File.Copy(this.FileName, Path.Combine(backUp, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss_") + this.FileName), true);
+                // The copy is named "yyyy-MM-dd_HH-mm-ss_" followed by the file's name.
+                File.Copy(this.FileName, Path.Combine(backUp, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss_") + Path.GetFileName(this.FileName)), true);
 
                 // Copies are sorted by creation time, oldest first, and the surplus is deleted
                 // from the front. For example, TIMES=3 with 5 copies deletes the 2 oldest.
-                var oldBackUpIniFiles = Directory.GetFiles(backUp, "*" + this.FileName).OrderBy(p => new FileInfo(p).CreationTime).ToArray();
+                var oldBackUpIniFiles = Directory.GetFiles(backUp, "*" + Path.GetFileName(this.FileName)).OrderBy(p => new FileInfo(p).CreationTime).ToArray();
                 if (oldBackUpIniFiles.Count() > iniBackUpTimes)
                 {
                     for (int i = 0; i < oldBackUpIniFiles.Count() - iniBackUpTimes; i++)
@@ -450,18 +456,20 @@ namespace TorleLix.Common
         public void ImportBlockFromFile(string filename, string blockname)
         {
             // The temporary instance loads Acc.ini in its constructor before Load replaces that
-            // with the given file. It also starts its own saver thread.
+            // with the given file. It also starts its own saver thread, which Close ends.
             var i = new IniFile();
             i.Load(filename);
 
             blockname = blockname.ToUpper();
             // The local block is removed even when the other file lacks it. The imported section
-            // object is taken over as is, not cloned, and no save is requested.
+            // is cloned into this file, and no save is requested.
             this._sections.Remove(blockname);
             if (i._sections.ContainsKey(blockname))
             {
-                this._sections.Add(blockname, i._sections[blockname]);
+                this._sections.Add(blockname, i._sections[blockname].clone(this));
             }
+
+            i.Close();
         }
 
         public static bool isSpecialBlock(string BlockName, bool versionThree = false)
@@ -496,9 +504,8 @@ namespace TorleLix.Common
         /// <summary>
         /// If the source exists, the copy gets cloned keys under the new name, replacing any
         /// section already called that. When such a section exists, the copy keeps that section's
-        /// login and tavern values, and LOGINCOUNT, CRYPID, CRYPKEY and SID are blanked. That
-        /// existing section must contain all six keys read below, because their Value is read
-        /// without a null check.
+        /// login and tavern values, and LOGINCOUNT, CRYPID, CRYPKEY and SID are blanked. A key
+        /// that the existing section lacks gets a null value.
         /// </summary>
         public IniSection CopySection(string section, string newSection)
         {
@@ -508,23 +515,23 @@ namespace TorleLix.Common
             if (this._sections.ContainsKey(section))
             {
                 var oldSec = this.GetSection(section);
-                var newSec = oldSec.clone();
-                // The clone has no parent file, so its name is set directly; the dictionary entry
-                // is added under the same name below.
+                var newSec = oldSec.clone(this);
+                // The name is set directly; the dictionary entry is added under the same name
+                // below.
                 newSec.Name = newSection;
 
                 if (this._sections.ContainsKey(newSection))
                 {
                     var knownSection = this.GetSection(newSection);
                     // Temporary, save the new sections login data between crypto accounts (refs 号1494)
-                    newSec.AddKey("USER").Value = knownSection.GetKey("USER").Value;
-                    newSec.AddKey("PASSWORD").Value = knownSection.GetKey("PASSWORD").Value;
-                    newSec.AddKey("URL").Value = knownSection.GetKey("URL").Value;
+                    newSec.AddKey("USER").Value = knownSection.GetKey("USER")?.Value;
+                    newSec.AddKey("PASSWORD").Value = knownSection.GetKey("PASSWORD")?.Value;
+                    newSec.AddKey("URL").Value = knownSection.GetKey("URL")?.Value;
 
                     // we won't to have a character with no SMART TAVERN Averages from the old section or with a loginCount
-                    newSec.AddKey("TAVERN.SMART.XP_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.XP_AVERAGE").Value;
-                    newSec.AddKey("TAVERN.SMART.GOLD_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.GOLD_AVERAGE").Value;
-                    newSec.AddKey("TAVERN.SMART.QUEST_COUNT").Value = knownSection.GetKey("TAVERN.SMART.QUEST_COUNT").Value;
+                    newSec.AddKey("TAVERN.SMART.XP_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.XP_AVERAGE")?.Value;
+                    newSec.AddKey("TAVERN.SMART.GOLD_AVERAGE").Value = knownSection.GetKey("TAVERN.SMART.GOLD_AVERAGE")?.Value;
+                    newSec.AddKey("TAVERN.SMART.QUEST_COUNT").Value = knownSection.GetKey("TAVERN.SMART.QUEST_COUNT")?.Value;
                     newSec.AddKey("LOGINCOUNT").Value = "";
 
                     // we do not want to have a character with old TR crypto keys
@@ -566,6 +573,7 @@ namespace TorleLix.Common
 
             try
             {
+                using var lck = this.saveLock.EnterScope();
                 // Dictionary.Remove does not throw for a missing name, so this returns true once
                 // the section is non-null.
                 this._sections.Remove(section.Name);
@@ -611,6 +619,7 @@ namespace TorleLix.Common
         /// </summary>
         public bool SetKeyValue(string section, string key, string value)
         {
+            using var lck = this.saveLock.EnterScope();
             var sec = this.AddSection(section.ToUpper());
             if (sec == null)
             {
@@ -711,7 +720,7 @@ namespace TorleLix.Common
         public class IniSection
         {
             /// <summary>
-            /// Null for clones, so they are not tied to any file.
+            /// Null for clones made without a parent file, so they are not tied to any file.
             /// </summary>
             private IniFile _iniFile;
 
@@ -722,19 +731,18 @@ namespace TorleLix.Common
             public string Name { get; set; }
 
             /// <summary>
-            /// Copies the key dictionary and every key. The cloned keys still hold a reference to
-            /// the section they were cloned from, so IniKey.SetName on them changes that section's
-            /// dictionary.
+            /// Copies the key dictionary and every key; the copied keys belong to the copy, and the
+            /// copy to parent.
             /// </summary>
-            public IniSection clone()
+            public IniSection clone(IniFile parent = null)
             {
                 var s = (IniSection)this.MemberwiseClone();
-                s._iniFile = null;
+                s._iniFile = parent;
 
                 s._keys = new Dictionary<string, IniKey>(s._keys, StringComparer.InvariantCultureIgnoreCase);
                 foreach (var key in s._keys.Keys.ToList())
                 {
-                    s._keys[key] = s._keys[key].clone();
+                    s._keys[key] = new IniKey(s, s._keys[key].Name) { Value = s._keys[key].Value };
                 }
 
                 return s;
