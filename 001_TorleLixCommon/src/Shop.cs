@@ -176,12 +176,14 @@ public abstract class Shop : GameElement
     {
         var (pos, item, profit) = GetMostWanted(target);
         // Asks for the best item again after each purchase, because buying changes the offer and
-        // the bag. A full bag ends the loop.
+        // the bag. A full bag or a purchase that failed ends the loop, as the offer then stays the
+        // same.
         while (pos != null && profit >= Account.Settings.MinItemBoughtBoostInPercent)
         {
             try
             {
-                Buy(pos.Value);
+                if (Buy(pos.Value) == null)
+                    break;
             }
             catch (BagIsFullException)
             {
