@@ -745,10 +745,9 @@ public class TavernTasker : CityTasker
     }
 
     /// <summary>
-    /// Picks a quest by walking every PreferPriority entry in order. No entry ends the loop, so a
-    /// later entry that finds a quest replaces an earlier choice and its log mode. The last
-    /// matching entry wins. It then checks the gold cap and the bag, starts the quest, updates the
-    /// running averages and tries one kind of skip.
+    /// Picks a quest by walking the PreferPriority entries in order until one finds a quest, so the
+    /// first matching entry wins. It then checks the gold cap and the bag, starts the quest, updates
+    /// the running averages and tries one kind of skip.
     /// </summary>
     public void startQuest()
     {
@@ -946,6 +945,9 @@ public class TavernTasker : CityTasker
                     }
                     break;
             }
+            // The first entry that finds a quest wins; later entries are not asked.
+            if (bestQuest != null)
+                break;
         }
         // Reached when no preference entry produced a quest.
         if (bestQuest == null)

@@ -56,4 +56,24 @@ public class TavernTests
         acc.logout();
         settings.delete();
     }
+
+    [Fact]
+    public void FirstQuestPreferenceThatFindsAQuestWins()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        Assert.True(acc.login().Item1);
+        // Quest 1 pays the most gold per minute; quest 3 is the red one.
+        acc.Settings.TavernMode = TavernMode.Gold;
+        acc.Settings.PreferPriority = [new QuestPreferMode(PreferMode.RedQuests), new QuestPreferMode(PreferMode.Normal)];
+
+        acc.Taskers.Tavern.startQuest();
+
+        Assert.Contains(" PlayerAdventureStart:3", AccountTests.Commands(data));
+        acc.logout();
+        acc.Settings.delete();
+    }
 }
