@@ -333,11 +333,10 @@ public class Bag : GameElement {
     /// Determines the sell type based on account preferences and dispatches the sell operation.
     /// If selling is disabled in settings, no action is taken.
     public void Sell() {
-        // Only MostValuable or UnusedBottle is chosen here; LeastValuable is never used by this
-        // overload.
+        // Without the most-expensive setting, the cheapest item is sold.
         if (Account.Settings.SellItems) Sell(Account.Settings.SellMostExpensiveItem
                                                  ? SellType.MostValuable
-                                                 : SellType.UnusedBottle);
+                                                 : SellType.LeastValuable);
     }
 
     /// <summary>
