@@ -106,9 +106,9 @@ namespace TorleLix.Common
                 Pet[] feedable = candidates.Where((Pet p) => p.Element == petType && p.Level > 0 && p.Level < maxLevel && p.FedToday < fedLimit).ToArray();
                 if (feedable.Length == 0)
                 {
-                    // The loop ends at the first element whose pets are all capped or fed out, so
-                    // later fruit types are not handled on this call.
-                    break;
+                    // An element whose pets are all capped or fed out is skipped; later fruit
+                    // types are still handled on this call.
+                    continue;
                 }
                 pickPet(feedable)?.FeedIt(feedsMax);
             }
