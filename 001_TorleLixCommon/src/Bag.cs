@@ -43,6 +43,11 @@ public class Bag : GameElement {
     private Item[] Items { get; set; }
 
     /// <summary>
+    /// Update locks on this rather than on Items, which it may replace inside the lock.
+    /// </summary>
+    private readonly object itemsLock = new();
+
+    /// <summary>
     /// ElementAtOrDefault returns null for an index outside the array instead of throwing.
     /// </summary>
     public Item this[BagPosition i] => Items.ElementAtOrDefault(i.RawIndex);
@@ -117,7 +122,7 @@ public class Bag : GameElement {
 
         bool changed = false;
 
-        lock (Items) {
+        lock (itemsLock) {
             // When the server reports more slots than the array has, the array grows and keeps its
             // existing entries. Slots past the new item count keep their old values.
             if (newItems.Count > Items.Length) {
