@@ -96,6 +96,7 @@ public abstract class Shop : GameElement
 	    var itemCopy = this[shopPos];
 	    if (!expectMushrooms && itemCopy.MushroomPrice > 0)
 	    {
+		    this[shopPos].buyDesire = false;
 		    Account.Log.writeLog(string.Format(Properties.Resources.ItemBuyShroomCanceled, itemCopy.MushroomPrice), LogWeight.Debug, LogSource.Mushrooms);
 		    return null;
 	    }
@@ -214,7 +215,7 @@ public abstract class Shop : GameElement
 		{
 			// Passing BuyEgg as the callback lets the money saver retry the purchase once enough
 			// gold is saved.
-			Account.Taskers.MoneySaver.saveMoney(25, BuyEgg, Account, "Egg", string.Format(Properties.Resources.SaveMoneyBuyEgg, 1000, EggName));
+			Account.Taskers.MoneySaver.saveMoney(25, BuyEgg, Account, "Egg", string.Format(Properties.Resources.SaveMoneyBuyEgg, 25, EggName));
 			return;
 		}
 
