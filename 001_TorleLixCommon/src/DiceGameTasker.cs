@@ -82,8 +82,8 @@ namespace TorleLix.Common
                 this.LogInfo($"    {string.Format(Resources.DiceGameRoundTypeResult, round, string.Join(", ", DiceGame.LatestDices.Select(x => new DiceGameDiceType(x).Name)))}");
 
                 // When every die equals the first one, a further free round with nothing kept is
-                // played; if it wins, the game ends here, otherwise the code falls through to the
-                // keep-and-reroll step.
+                // played; if it wins, the game ends here, otherwise the code falls through and, as
+                // that round has reset the dice, the game ends at the check below.
                 if (DiceGame.LatestDices.All(d => d == DiceGame.LatestDices[0]) && playRound(RollDiceType.Free, [], ++round))
                 {
                     return true;
@@ -97,9 +97,10 @@ namespace TorleLix.Common
                                             .TakeWhile(e => e.DiceType != DiceType.None)
                                             .Select(e => e.DiceType).ToList();
 
+            // The extra round of equal dice has ended the game; later games may still be played.
             if (DiceGame.LatestDices == null)
             {
-                return false;
+                return true;
             }
             var countable = DiceGame.LatestDices.Where(relevantTypesFromSetting.Contains);
             // The most frequent listed type wins, and ties go to the earlier priority entry. With
