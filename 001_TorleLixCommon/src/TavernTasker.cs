@@ -251,9 +251,9 @@ public class TavernTasker : CityTasker
                 int typeIndexA = expeditionTypePriority.IndexOf(a.Target);
                 int typeIndexB = expeditionTypePriority.IndexOf(b.Target);
                 // IndexOf gives -1 for a target missing from the priority list. A candidate
-                // replaces the current best only when it is listed and strictly earlier, so ties
-                // keep the earlier expedition.
-                if (typeIndexB < typeIndexA && typeIndexB != -1)
+                // replaces the current best only when it is listed and strictly earlier, or the
+                // current best is not listed, so ties keep the earlier expedition.
+                if (typeIndexB != -1 && (typeIndexB < typeIndexA || typeIndexA == -1))
                 {
                     idx = i;
                 }
