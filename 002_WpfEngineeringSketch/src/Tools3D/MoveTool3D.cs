@@ -94,6 +94,8 @@ public class MoveTool3D : I3DTool
             {
                 // 2. SECOND CLICK: FINISH MOVE (No Dropping Logic)
                 _isMoving = false;
+                // The next move takes its grab point from its own first click.
+                _startPoint = null;
                 // Ending a move leaves the object at its last position; there is no undo back to
                 // the original position.
                 CleanupFeedback(vm);
