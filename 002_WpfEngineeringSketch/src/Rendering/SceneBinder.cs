@@ -32,6 +32,13 @@ namespace WpfEngineeringSketch.Rendering
         /// </summary>
         private static CombinedManipulator? _currentManipulator;
         private static Visual3D? _currentManipulatorTarget;
+        /// <summary>
+        /// The selected visual and the handler that writes a handle drag of it back to its object;
+        /// hooked until the selection changes.
+        /// </summary>
+        private static (Visual3D Visual, EventHandler Handler)? _dragWriteBack;
+        private static readonly System.ComponentModel.DependencyPropertyDescriptor _transformDescriptor =
+            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(Visual3D.TransformProperty, typeof(ModelVisual3D));
         
         /// <summary>
         /// Resolves a hit visual to its scene object, walking up the parents so a hit on a child of
@@ -334,6 +341,10 @@ namespace WpfEngineeringSketch.Rendering
             {
                 var newObj = e.NewValue as SceneObject;
 
+                if (_dragWriteBack is { } drag)
+                    _transformDescriptor.RemoveValueChanged(drag.Visual, drag.Handler);
+                _dragWriteBack = null;
+
                 // Remove previous manipulator
                 if (_currentManipulator != null)
                 {
@@ -350,6 +361,12 @@ namespace WpfEngineeringSketch.Rendering
                     _currentManipulator.Bind(model3D);
                     viewport.Children.Add(_currentManipulator);
                     _currentManipulatorTarget = visual;
+                    // A drag changes only the visual's transform; its translation is written back
+                    // to the object, or the next rebuild from the object (e.g. on deselection)
+                    // would put the object back where it was.
+                    EventHandler writeBack = (s, _) => newObj.Position = model3D.Transform.Transform(new Point3D(0, 0, 0));
+                    _transformDescriptor.AddValueChanged(model3D, writeBack);
+                    _dragWriteBack = (model3D, writeBack);
                 }
             }
         }
