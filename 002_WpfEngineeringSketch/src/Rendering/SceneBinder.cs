@@ -194,7 +194,7 @@ namespace WpfEngineeringSketch.Rendering
         }
 
         /// <summary>
-        /// Only Add, Remove and Reset are handled; Replace and Move produce no visual change.
+        /// Add, Remove, Replace and Reset are handled; Move produces no visual change.
         /// </summary>
         private static void OnCollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e, HelixViewport3D viewport)
         {
@@ -212,6 +212,17 @@ namespace WpfEngineeringSketch.Rendering
                 foreach (SceneObject obj in e.OldItems!)
                 {
                     RemoveVisual(viewport, obj);
+                }
+            }
+            else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
+            {
+                foreach (SceneObject obj in e.OldItems!)
+                {
+                    RemoveVisual(viewport, obj);
+                }
+                foreach (SceneObject obj in e.NewItems!)
+                {
+                    AddVisual(viewport, obj);
                 }
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
