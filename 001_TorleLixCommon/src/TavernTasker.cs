@@ -251,9 +251,9 @@ public class TavernTasker : CityTasker
                 int typeIndexA = expeditionTypePriority.IndexOf(a.Target);
                 int typeIndexB = expeditionTypePriority.IndexOf(b.Target);
                 // IndexOf gives -1 for a target missing from the priority list. A candidate
-                // replaces the current best only when it is listed and strictly earlier, so ties
-                // keep the earlier expedition.
-                if (typeIndexB < typeIndexA && typeIndexB != -1)
+                // replaces the current best only when it is listed and strictly earlier, or the
+                // current best is not listed, so ties keep the earlier expedition.
+                if (typeIndexB != -1 && (typeIndexB < typeIndexA || typeIndexA == -1))
                 {
                     idx = i;
                 }
@@ -745,10 +745,9 @@ public class TavernTasker : CityTasker
     }
 
     /// <summary>
-    /// Picks a quest by walking every PreferPriority entry in order. No entry ends the loop, so a
-    /// later entry that finds a quest replaces an earlier choice and its log mode. The last
-    /// matching entry wins. It then checks the gold cap and the bag, starts the quest, updates the
-    /// running averages and tries one kind of skip.
+    /// Picks a quest by walking the PreferPriority entries in order until one finds a quest, so the
+    /// first matching entry wins. It then checks the gold cap and the bag, starts the quest, updates
+    /// the running averages and tries one kind of skip.
     /// </summary>
     public void startQuest()
     {
@@ -946,6 +945,9 @@ public class TavernTasker : CityTasker
                     }
                     break;
             }
+            // The first entry that finds a quest wins; later entries are not asked.
+            if (bestQuest != null)
+                break;
         }
         // Reached when no preference entry produced a quest.
         if (bestQuest == null)

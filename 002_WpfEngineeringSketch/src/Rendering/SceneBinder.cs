@@ -32,6 +32,13 @@ namespace WpfEngineeringSketch.Rendering
         /// </summary>
         private static CombinedManipulator? _currentManipulator;
         private static Visual3D? _currentManipulatorTarget;
+        /// <summary>
+        /// The selected visual and the handler that writes a handle drag of it back to its object;
+        /// hooked until the selection changes.
+        /// </summary>
+        private static (Visual3D Visual, EventHandler Handler)? _dragWriteBack;
+        private static readonly System.ComponentModel.DependencyPropertyDescriptor _transformDescriptor =
+            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(Visual3D.TransformProperty, typeof(ModelVisual3D));
         
         /// <summary>
         /// Resolves a hit visual to its scene object, walking up the parents so a hit on a child of
@@ -187,7 +194,7 @@ namespace WpfEngineeringSketch.Rendering
         }
 
         /// <summary>
-        /// Only Add, Remove and Reset are handled; Replace and Move produce no visual change.
+        /// Add, Remove, Replace and Reset are handled; Move produces no visual change.
         /// </summary>
         private static void OnCollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e, HelixViewport3D viewport)
         {
@@ -205,6 +212,17 @@ namespace WpfEngineeringSketch.Rendering
                 foreach (SceneObject obj in e.OldItems!)
                 {
                     RemoveVisual(viewport, obj);
+                }
+            }
+            else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
+            {
+                foreach (SceneObject obj in e.OldItems!)
+                {
+                    RemoveVisual(viewport, obj);
+                }
+                foreach (SceneObject obj in e.NewItems!)
+                {
+                    AddVisual(viewport, obj);
                 }
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
@@ -334,6 +352,10 @@ namespace WpfEngineeringSketch.Rendering
             {
                 var newObj = e.NewValue as SceneObject;
 
+                if (_dragWriteBack is { } drag)
+                    _transformDescriptor.RemoveValueChanged(drag.Visual, drag.Handler);
+                _dragWriteBack = null;
+
                 // Remove previous manipulator
                 if (_currentManipulator != null)
                 {
@@ -350,6 +372,12 @@ namespace WpfEngineeringSketch.Rendering
                     _currentManipulator.Bind(model3D);
                     viewport.Children.Add(_currentManipulator);
                     _currentManipulatorTarget = visual;
+                    // A drag changes only the visual's transform; its translation is written back
+                    // to the object, or the next rebuild from the object (e.g. on deselection)
+                    // would put the object back where it was.
+                    EventHandler writeBack = (s, _) => newObj.Position = model3D.Transform.Transform(new Point3D(0, 0, 0));
+                    _transformDescriptor.AddValueChanged(model3D, writeBack);
+                    _dragWriteBack = (model3D, writeBack);
                 }
             }
         }
