@@ -38,11 +38,12 @@ public class AccountTimers : GameElement
             {
                 // Re-arms the raid flag that the raid handler clears after a successful start.
                 Account.Settings.StartGuildRaid = true;
-                // The search starts at tomorrow at the configured time of day, so today is never
-                // chosen. Example: on a Monday with Wednesday 20:00 configured, the candidate
-                // starts at Tuesday 20:00 and the loop steps one day to Wednesday 20:00.
-                System.DateTime newTime = System.DateTime.Today.AddDays(1).Add(Account.Settings.StartReoccuringGuildRaidTime);
-                while (newTime.DayOfWeek != Account.Settings.StartReoccuringGuildRaidDay)
+                // The search starts at today at the configured time of day and steps a day at a
+                // time to the configured weekday at a time still ahead. Example: on a Monday with
+                // Wednesday 20:00 configured, the candidate starts at Monday 20:00 and the loop
+                // steps to Wednesday 20:00; on a Wednesday at 10:00 it stays at today 20:00.
+                System.DateTime newTime = System.DateTime.Today.Add(Account.Settings.StartReoccuringGuildRaidTime);
+                while (newTime.DayOfWeek != Account.Settings.StartReoccuringGuildRaidDay || newTime < System.DateTime.Now)
                 {
                     newTime = newTime.AddDays(1);
                 }

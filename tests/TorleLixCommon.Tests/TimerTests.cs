@@ -59,4 +59,20 @@ public class TimerTests
         acc.stop();
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void RecurringRaidLaterTodayIsPlannedForToday()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+        var next = DateTime.Now.AddHours(1);
+        next = next.Date.AddHours(next.Hour);
+        acc.Settings.StartReoccuringGuildRaid = true;
+        acc.Settings.StartReoccuringGuildRaidDay = next.DayOfWeek;
+        acc.Settings.StartReoccuringGuildRaidTime = next.TimeOfDay;
+        acc.Settings.StartGuildRaidDateTime = DateTime.Now.AddDays(-1);
+
+        new AccountTimers(acc).UpdateReoccuringRaid();
+        Assert.Equal(next, acc.Settings.StartGuildRaidDateTime);
+        acc.Settings.delete();
+    }
 }
