@@ -125,20 +125,23 @@ public class AccountTimers : GameElement
                 // Remembers the interval the timer had before stopping, so its normal rhythm is
                 // restored afterwards.
                 double remainingTime = t.Interval;
+                // A timer whose next tick would have fallen inside the pause runs at once when the
+                // pause ends.
+                bool triggerImmediately = System.DateTime.Now.AddMilliseconds(t.Interval) < until;
                 if (t == GuildRaidTimer) // don't start the raid early
                 {
-                    // The raid timer is instead restarted with an interval equal to the pause
-                    // length measured at this moment. Example: pausing for two hours restarts it
-                    // with a two-hour interval.
-                    remainingTime = (until - System.DateTime.Now).TotalMilliseconds;
+                    // The raid timer is instead restarted with the time from the pause end to the
+                    // planned raid. Example: pausing until 19:00 with a raid at 20:00 restarts it
+                    // with a one-hour interval. A raid due by the pause end is run at once, and
+                    // the timer keeps its interval.
+                    double untilRaid = (Account.Settings.StartGuildRaidDateTime - until).TotalMilliseconds;
+                    triggerImmediately = untilRaid <= 0;
+                    remainingTime = triggerImmediately ? remainingTime : untilRaid;
                 }
 
                 timers.Add(() =>
                 {
-                    // The immediate-trigger condition is evaluated when the restart runs, not when
-                    // pausing, and it uses the timer's interval at that time.
-                    StartTimer(t, triggerImmediately: System.DateTime.Now.AddMilliseconds(t.Interval) < until,
-                        remainingTime);
+                    StartTimer(t, triggerImmediately, remainingTime);
                 });
             }
         }
@@ -150,12 +153,21 @@ public class AccountTimers : GameElement
         }
 
         // Math.Max keeps the helper interval positive even when the pause end is already past.
+        // The helper fires once and is then disposed; an account stopped during the pause keeps
+        // its timers stopped.
         System.Timers.Timer timer = new System.Timers.Timer
         {
-            Interval = Math.Max(1, (until - System.DateTime.Now).TotalMilliseconds)
+            Interval = Math.Max(1, (until - System.DateTime.Now).TotalMilliseconds),
+            AutoReset = false
         };
         timer.Elapsed += (_, _) =>
         {
+            timer.Dispose();
+            if (!Account.IsStarted)
+            {
+                return;
+            }
+
             foreach (Action t in timers)
             {
                 t();

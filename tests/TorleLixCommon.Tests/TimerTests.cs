@@ -75,4 +75,55 @@ public class TimerTests
         Assert.Equal(next, acc.Settings.StartGuildRaidDateTime);
         acc.Settings.delete();
     }
+
+    // The pause cases start an account with no game server behind it: it can't log in, so no pass
+    // touches the timers.
+
+    [Fact]
+    public void PauseRestartsTheTimersOnlyOnce()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+        acc.start(CancellationToken.None);
+        var timers = acc.AccountTimers!;
+        timers.StartTimer(timers.FortressTimer, false, 60000);
+
+        timers.PauseTimers(DateTime.Now.AddMilliseconds(300));
+        Processes.WaitFor(() => timers.FortressTimer.Enabled);
+        AccountTimers.StopTimer(timers.FortressTimer);
+        Thread.Sleep(1000);
+        Assert.False(timers.FortressTimer.Enabled);
+        acc.stop();
+        acc.Settings.delete();
+    }
+
+    [Fact]
+    public void TimersOfAnAccountStoppedDuringAPauseStayStopped()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+        acc.start(CancellationToken.None);
+        var timers = acc.AccountTimers!;
+        timers.StartTimer(timers.FortressTimer, false, 60000);
+
+        timers.PauseTimers(DateTime.Now.AddMilliseconds(300));
+        acc.stop();
+        Thread.Sleep(1000);
+        Assert.False(timers.FortressTimer.Enabled);
+        acc.Settings.delete();
+    }
+
+    [Fact]
+    public void RaidTimerIsDueAtThePlannedRaidAfterAPause()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+        acc.Settings.StartGuildRaid = true;
+        acc.Settings.StartGuildRaidDateTime = DateTime.Now.AddHours(1);
+        acc.start(CancellationToken.None);
+        var timers = acc.AccountTimers!;
+
+        timers.PauseTimers(DateTime.Now.AddMilliseconds(300));
+        Processes.WaitFor(() => timers.GuildRaidTimer.Enabled);
+        Assert.InRange(timers.GuildRaidTimer.Interval, 3_590_000, 3_600_000);
+        acc.stop();
+        acc.Settings.delete();
+    }
 }
