@@ -3,7 +3,7 @@
  * quest start and the global sleep-night window. doCityguard checks the preconditions, then
  * optionally spends gold on skills and guild upgrades, then calls calculateTime and work and
  * stores the hours on the account. calculateTime works with times of day. It uses realWorkTime to
- * shift a duration by one day whenever it falls outside one to under twenty-four hours, and it
+ * shift a duration by one day whenever it falls outside zero to under twenty-four hours, and it
  * caps the result at 10.
  */
 using TorleLix.Properties;
@@ -100,15 +100,15 @@ public class CityguardTasker(Account a) : CityTasker(a)
     }
 
     /// <summary>
-    /// Examples: 26 hours becomes 2, and -3 hours becomes 21. Any duration under one hour gains a
-    /// day, so 30 minutes becomes 24.5 hours.
+    /// Examples: 26 hours becomes 2, and -3 hours becomes 21. A duration under one hour stays, so
+    /// 30 minutes left until the window end stay 30 minutes.
     /// </summary>
     private static TimeSpan realWorkTime(TimeSpan workTime) {
         if(workTime.TotalHours >= 24) {
             return workTime - ONEDAY;
         }
 
-        if(workTime.TotalHours < 1) {
+        if(workTime.TotalHours < 0) {
             return workTime + ONEDAY;
         }
 
