@@ -34,20 +34,20 @@ public class CityguardTasker(Account a) : CityTasker(a)
             this.RefAccount.upgradeGuildBuildings();
         }
 
-        // A result of zero hours sends nothing and leaves WorkHours unchanged.
-        if(citguardTime > 0) {
-            this.work(citguardTime);
+        // A result of zero hours sends nothing, and a refused start leaves WorkHours unchanged.
+        if(citguardTime > 0 && this.work(citguardTime)) {
             this.RefAccount.WorkHours = citguardTime;
         }
     }
 
-    public void work(int hours) {
+    public bool work(int hours) {
         var resp = this.RefAccount.Send(new CityGuardCommand(hours));
         if(resp.IsError) {
             this.LogError("Could not start city guard: " + resp.ErrorString);
         } else {
             this.LogInfo(string.Format(Resources.StadtwacheAngefangen, hours));
         }
+        return !resp.IsError;
     }
 
     /// <summary>
