@@ -142,16 +142,15 @@ public class GuildTasker(Account a) : Tasker(a)
         int randomWaitMinutes = Random.Shared.Next(userMinWaitMinutes, userMaxWaitMinutes);
 
         // make sure we attach at least 10 minutes before the due time
-        int timeUntilAttach = (nextFight - DateTime.Now).Minutes;
+        int timeUntilAttach = (int)(nextFight - DateTime.Now).TotalMinutes;
         // Example: a fight 40 minutes away with settings 5 and 20. timeUntilAttach is 40, so the
         // due limit is 30. Next excludes its upper bound, so the random pick lies in 5..19; say
-        // 12. The wait is then 12 minutes plus 0–59 seconds. Only the minutes component of the
-        // remaining time is read.
+        // 12. The wait is then 12 minutes plus 0–59 seconds. A fight 70 minutes away gives 70.
         int timeUntilDueAttach = Math.Max(0, timeUntilAttach - 10);
         int minutesToAttach = Math.Min(randomWaitMinutes, timeUntilDueAttach);
 
-        // When that minutes component is 0, the minute part is already capped to 0, so no seconds
-        // are added and the wait is zero.
+        // When under a minute is left, the minute part is already capped to 0, so no seconds are
+        // added and the wait is zero.
         int seconds = timeUntilAttach == 0 ? 0 : Random.Shared.Next(0, 60);
 
         return TimeSpan.FromSeconds((minutesToAttach * 60) + seconds);

@@ -23,4 +23,28 @@ public class GuildTests
         acc.logout();
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void GuildFightMoreThanAnHourAheadIsJoinedAfterTheConfiguredWait()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        var hero = Path.Combine(data, "hero.txt");
+        // hero has signed up for neither the attack nor the defense (save list 308).
+        File.WriteAllText(hero, File.ReadAllText(hero).Replace("/0/3/1749981600/", "/0/0/1749981600/"));
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        acc.Settings.GuildFights = true;
+        acc.Settings.GuildMinWaitTime = 30;
+        acc.Settings.GuildMaxWaitTime = 31;
+        Assert.True(acc.login().Item1);
+
+        // The sample guild's next attack is 90 minutes ahead; the run goes on waiting after the test.
+        _ = acc.Taskers.Guild.DoGuildFights();
+        Processes.WaitFor(() => AccountTests.Logged(acc, "Next guild fight check in"));
+        Assert.True(AccountTests.Logged(acc, "Next guild fight check in 00:30:"));
+        acc.logout();
+        acc.Settings.delete();
+    }
 }
