@@ -304,9 +304,11 @@ public class GuildTasker(Account a) : Tasker(a)
                 default:
                     continue;
             }
-            // Reached only for Ok; every other result moves on to the next favourite.
+            // Reached only for Ok; every other result moves on to the next favourite. One planned
+            // attack ends the loop.
             success = true;
             LogInfo(string.Format(Properties.Resources.GuildAttackPlanned, guildName, RefAccount.Guild?.Name));
+            break;
         }
         if (!success)
         {

@@ -47,4 +47,28 @@ public class GuildTests
         acc.logout();
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void GuildAttackStopsAfterTheFirstFavouriteStarted()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        var hero = Path.Combine(data, "hero.txt");
+        // The guild's last attack lies behind it.
+        File.WriteAllText(hero, File.ReadAllText(hero).Replace("owngroupsave:301/Iron Wolves/1767267000/", "owngroupsave:301/Iron Wolves/1767250000/"));
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        var now = DateTime.Now.TimeOfDay;
+        acc.Settings.StartGuildFight1 = true;
+        acc.Settings.StartGuildFightsTime1 = now > TimeSpan.FromMinutes(10) ? now - TimeSpan.FromMinutes(10) : TimeSpan.Zero;
+        acc.Settings.StartGuildFight2 = false;
+        acc.Settings.GuildFightsFavoriteGuilds = ["Red Dragons", "Black Lotus"];
+        Assert.True(acc.login().Item1);
+
+        acc.Taskers.Guild.DoGuildAttack();
+        Assert.Single(AccountTests.Commands(data).Split('\n'), l => l.Contains("GroupAttackDeclare:"));
+        acc.logout();
+        acc.Settings.delete();
+    }
 }
