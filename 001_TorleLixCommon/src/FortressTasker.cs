@@ -258,10 +258,10 @@ public class FortressTasker : Tasker {
             }
 
             // Compares each configured percentage as a fraction with the loot as a fraction of
-            // MaxSave, e.g. 20 against 3000 / 10000 = 0.3, and that case returns null.
+            // MaxSave, e.g. 20 against 3000 / 10000 = 0.3 passes, while 40 returns null.
             if (RefAccount.Settings.FortressAttacksMinResourcesEnable
                 && resourcesToCheck.Any(a =>
-                    a.minResourcePercentage / 100d < (double)loot[a.costType] / Fortress.Resources[a.itemType].MaxSave)) {
+                    a.minResourcePercentage / 100d > (double)loot[a.costType] / Fortress.Resources[a.itemType].MaxSave)) {
                 return null;
             }
         }

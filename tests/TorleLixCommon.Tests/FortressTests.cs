@@ -4,8 +4,9 @@ using Xunit;
 namespace TorleLix.Tests;
 
 /// <summary>
-/// Fortress fights of an account started against the game-server stand-in; the first check comes
-/// 30 to 89 seconds after the account is made.
+/// Fortress fights of an account started against the game-server stand-in (the first check comes
+/// 30 to 89 seconds after the account is made), its gathering, and the fortress's own checks on an
+/// account without a server.
 /// </summary>
 public class FortressTests
 {
@@ -39,6 +40,32 @@ public class FortressTests
         Assert.Contains("PlayerLookAt:mordred", commands);
         Assert.Contains("FortressEnemy:0/9003", commands);
         Assert.Contains("FortressAttack:1\n", commands.Replace("\r", ""));
+        acc.Settings.delete();
+    }
+
+    [Fact]
+    public void OpponentWithMoreLootThanTheMinimumIsAttacked()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        var character = Path.Combine(data, "hero.txt");
+        // lancelot, the current enemy, is advised at one soldier; his loot (2400 wood, 1100 stone) is
+        // about 3% of hero's stores (80000, 40000).
+        File.WriteAllLines(character, File.ReadAllLines(character)
+            .Select(l => l.StartsWith("PlayerLookAt>otherplayer:") ? l.Replace("/28/2400/1100/", "/1/2400/1100/") : l));
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        acc.Settings.FortressAttacks = true;
+        acc.Settings.FortressAttacksOnlyIfWorth = true;
+        acc.Settings.FortressAttacksMinResourcesEnable = true;
+        acc.Settings.FortressAttacksMinResourcesWood = 1;
+        acc.Settings.FortressAttacksMinResourcesStone = 1;
+
+        acc.start(CancellationToken.None);
+        Processes.WaitFor(() => AccountTests.Commands(data).Contains("FortressAttack:") || AccountTests.Commands(data).Contains("FortressEnemy:"), 120);
+        acc.stop();
+        Assert.Contains("FortressAttack:1\n", AccountTests.Commands(data).Replace("\r", ""));
         acc.Settings.delete();
     }
 }
