@@ -568,13 +568,12 @@ public class FortressTasker : Tasker {
         // Gatherable amount is the store, limited by the free saving space: MaxSave 1000, Saved
         // 800 and 500 in store give 200.
         var maxToBeGathered = (long)fortressItem.CurrentInStore > fortressItem.MaxSave - fortressItem.Saved ? fortressItem.MaxSave - fortressItem.Saved : (long)fortressItem.CurrentInStore;
-        // With those numbers a stone cost of 900 fits in 800 + 200, but 900 <= 800 is false, so
-        // stone is not gathered.
+        // With those numbers a stone cost of 900 fits in 800 + 200, so stone is gathered.
         if (UpgradeThis.Costs[CostType.Stone] > Fortress.Resources[FortressItemType.Stone].Saved + maxToBeGathered) {
             allEnough = false;
         }
         else {
-            isStoneEnough = UpgradeThis.Costs[CostType.Stone] <= Fortress.Resources[FortressItemType.Stone].Saved;
+            isStoneEnough = UpgradeThis.Costs[CostType.Stone] <= Fortress.Resources[FortressItemType.Stone].Saved + maxToBeGathered;
         }
 
         if (allEnough) {
@@ -586,7 +585,7 @@ public class FortressTasker : Tasker {
             }
             else {
                 //Collect if Wood is already enough or if wood will be enough after collection
-                isWoodEnough = UpgradeThis.Costs[CostType.Wood] < Fortress.Resources[FortressItemType.Wood].Saved;
+                isWoodEnough = UpgradeThis.Costs[CostType.Wood] <= Fortress.Resources[FortressItemType.Wood].Saved + maxToBeGathered;
             }
         }
 

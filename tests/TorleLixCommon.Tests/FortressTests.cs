@@ -68,4 +68,26 @@ public class FortressTests
         Assert.Contains("FortressAttack:1\n", AccountTests.Commands(data).Replace("\r", ""));
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void BuildingUpgradeGathersTheStoneThatCoversItsCost()
+    {
+        using var processes = new Processes();
+        var port = Processes.FreePort();
+        var data = AccountTests.SampleData();
+        processes.StandIn("GameServer", port, data);
+        var acc = AccountTests.NewAccount(port);
+        acc.Settings.UpgradeFortressBuilding = true;
+        Assert.True(acc.login().Item1);
+
+        // No stone saved and 9000 in the quarry's store; the next building costs 500 stone alone.
+        acc.Fortress.Resources[FortressItemType.Stone].Saved = 0;
+        var building = acc.Fortress.GetNextFortressBuilding();
+        building.Costs = new() { [CostType.Time] = 0, [CostType.Silver] = 0, [CostType.Wood] = 0, [CostType.Stone] = 500 };
+
+        acc.Taskers.Fortress.doBuildingUpgrade();
+        Assert.Contains("FortressGather:2", AccountTests.Commands(data));
+        acc.logout();
+        acc.Settings.delete();
+    }
 }
