@@ -396,11 +396,16 @@ public class Fortress : GameElement
             }
 
             // When the custom list is used up and fallback is on, the setting is switched to Even
-            // for good. Later calls then go straight to the even rules below.
+            // for good. Later calls then go straight to the even rules below. Without fallback
+            // nothing is upgraded.
             if (Account.Settings.FortressCustomBuildingOrderFallback)
             {
                 Account.Log.writeLog(TorleLix.Properties.Resources.CustomOrderFinished, LogWeight.Info, LogSource.Fortress);
                 Account.Settings.FortressBuildingOrder = BuildingOrder.Even;
+            }
+            else
+            {
+                return null;
             }
         }
 

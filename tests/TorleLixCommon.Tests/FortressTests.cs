@@ -90,4 +90,31 @@ public class FortressTests
         acc.logout();
         acc.Settings.delete();
     }
+
+    /// <summary>
+    /// Fortress level 5 with a wood cutter at level 1 that an even build order would upgrade; the
+    /// other buildings have no prices and so can't be upgraded.
+    /// </summary>
+    private static Account FortressWithAWoodCutter()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+        acc.Fortress.Buildings[FortressBuildingType.Fortress].Level = 5;
+        acc.Fortress.Buildings[FortressBuildingType.Wooder].Level = 1;
+        acc.Fortress.Buildings[FortressBuildingType.Wooder].Costs = new() { [CostType.Time] = 0, [CostType.Silver] = 100, [CostType.Wood] = 10, [CostType.Stone] = 10 };
+        acc.Fortress.Resources[FortressItemType.Wood].MaxSave = 1000;
+        acc.Fortress.Resources[FortressItemType.Stone].MaxSave = 1000;
+        return acc;
+    }
+
+    [Fact]
+    public void CustomBuildOrderWithoutFallbackPicksNoOtherBuilding()
+    {
+        var acc = FortressWithAWoodCutter();
+        acc.Settings.FortressBuildingOrder = BuildingOrder.Custom;
+        acc.Settings.FortressOrderPriority = [(LocalizedFortressBuildingType)FortressBuildingType.Treasury];
+        acc.Settings.FortressCustomBuildingOrderFallback = false;
+
+        Assert.Null(acc.Fortress.GetNextFortressBuilding());
+        acc.Settings.delete();
+    }
 }
