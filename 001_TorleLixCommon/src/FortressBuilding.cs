@@ -137,7 +137,7 @@ namespace TorleLix.Common
 
             #region Check if the store is big enough
 
-            if (this.Costs[CostType.Wood] > this.Fortress.Resources[FortressItemType.Wood].MaxSave &&
+            if (this.Costs[CostType.Wood] > this.Fortress.Resources[FortressItemType.Wood].MaxSave ||
                 this.Costs[CostType.Stone] > this.Fortress.Resources[FortressItemType.Stone].MaxSave)
                 return BuildingUpgradeRequirements.ResourceStoresNotBigEnough;
 

@@ -117,4 +117,15 @@ public class FortressTests
         Assert.Null(acc.Fortress.GetNextFortressBuilding());
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void BuildingWhoseWoodExceedsTheStoreIsReportedSo()
+    {
+        var acc = FortressWithAWoodCutter();
+        var building = acc.Fortress.Buildings[FortressBuildingType.Wooder];
+        building.Costs[CostType.Wood] = 2000;
+
+        Assert.Equal(BuildingUpgradeRequirements.ResourceStoresNotBigEnough, building.checkUpgradeRequirementsMet(false));
+        acc.Settings.delete();
+    }
 }
