@@ -253,7 +253,7 @@ public class FortressTasker : Tasker {
 
             // Rejects when the soldiers' training cost in wood or stone is above the loot of that
             // resource, e.g. 30 soldiers at 50 wood each is 1500 against a loot of 1200.
-            if (resourcesToCheck.Any(a => attemptingSoldiers * Soldiers.TrainingCosts[a.costType] > loot[a.costType])) {
+            if (resourcesToCheck.Any(a => (long)attemptingSoldiers * Soldiers.TrainingCosts[a.costType] > loot[a.costType])) {
                 return null;
             }
 

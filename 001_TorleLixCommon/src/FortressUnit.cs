@@ -55,8 +55,8 @@ public class FortressUnit {
             count = PossibleForQueue;
         }
 
-        return TrainingCosts[CostType.Stone] * count <= Fortress.Resources[FortressItemType.Stone].Saved
-               && TrainingCosts[CostType.Wood] * count <= Fortress.Resources[FortressItemType.Wood].Saved;
+        return (long)TrainingCosts[CostType.Stone] * count <= Fortress.Resources[FortressItemType.Stone].Saved
+               && (long)TrainingCosts[CostType.Wood] * count <= Fortress.Resources[FortressItemType.Wood].Saved;
     }
 
     /// <summary>

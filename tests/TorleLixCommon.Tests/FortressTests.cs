@@ -128,4 +128,13 @@ public class FortressTests
         Assert.Equal(BuildingUpgradeRequirements.ResourceStoresNotBigEnough, building.checkUpgradeRequirementsMet(false));
         acc.Settings.delete();
     }
+
+    [Fact]
+    public void TrainingAtUnreadPricesIsNotPossible()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+
+        Assert.False(acc.Fortress.Units[FortressUnitType.Soldier].TrainingPossible(2));
+        acc.Settings.delete();
+    }
 }
