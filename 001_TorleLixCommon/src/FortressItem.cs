@@ -46,6 +46,9 @@ namespace TorleLix.Common
         {
             get
             {
+                // A store that produces nothing never fills.
+                if (this.PerHour == 0)
+                    return TimeSpan.MaxValue;
                 double remaining = this.MaxInStore - this.CurrentInStore;
                 if (remaining < 0)
                     remaining = 0;

@@ -130,6 +130,15 @@ public class FortressTests
     }
 
     [Fact]
+    public void StoreThatProducesNothingNeverFills()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+
+        Assert.Equal(TimeSpan.MaxValue, acc.Fortress.Resources[FortressItemType.Wood].FinishDate);
+        acc.Settings.delete();
+    }
+
+    [Fact]
     public void TrainingAtUnreadPricesIsNotPossible()
     {
         var acc = AccountTests.NewAccount(Processes.FreePort());
