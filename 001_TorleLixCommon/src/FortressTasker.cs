@@ -150,8 +150,8 @@ public class FortressTasker : Tasker {
 
             // Rerolls to the mail at counterAttack.Index so the fortress attack targets that
             // sender; a failure here ends the run without a fallback.
-            if (RefAccount.Send(new FortressRerollEnemyCommand(false, counterAttack.Index)).IsError) {
-                LogError("Could not reroll opponent to: " + name + " => " + res.ErrorString);
+            if (RefAccount.Send(new FortressRerollEnemyCommand(false, counterAttack.Index)) is { IsError: true } reroll) {
+                LogError("Could not reroll opponent to: " + name + " => " + reroll.ErrorString);
                 return;
             }
 
