@@ -150,8 +150,8 @@ public class FortressTasker : Tasker {
 
             // Rerolls to the mail at counterAttack.Index so the fortress attack targets that
             // sender; a failure here ends the run without a fallback.
-            if (RefAccount.Send(new FortressRerollEnemyCommand(false, counterAttack.Index)).IsError) {
-                LogError("Could not reroll opponent to: " + name + " => " + res.ErrorString);
+            if (RefAccount.Send(new FortressRerollEnemyCommand(false, counterAttack.Index)) is { IsError: true } reroll) {
+                LogError("Could not reroll opponent to: " + name + " => " + reroll.ErrorString);
                 return;
             }
 
@@ -253,15 +253,15 @@ public class FortressTasker : Tasker {
 
             // Rejects when the soldiers' training cost in wood or stone is above the loot of that
             // resource, e.g. 30 soldiers at 50 wood each is 1500 against a loot of 1200.
-            if (resourcesToCheck.Any(a => attemptingSoldiers * Soldiers.TrainingCosts[a.costType] > loot[a.costType])) {
+            if (resourcesToCheck.Any(a => (long)attemptingSoldiers * Soldiers.TrainingCosts[a.costType] > loot[a.costType])) {
                 return null;
             }
 
             // Compares each configured percentage as a fraction with the loot as a fraction of
-            // MaxSave, e.g. 20 against 3000 / 10000 = 0.3, and that case returns null.
+            // MaxSave, e.g. 20 against 3000 / 10000 = 0.3 passes, while 40 returns null.
             if (RefAccount.Settings.FortressAttacksMinResourcesEnable
                 && resourcesToCheck.Any(a =>
-                    a.minResourcePercentage / 100d < (double)loot[a.costType] / Fortress.Resources[a.itemType].MaxSave)) {
+                    a.minResourcePercentage / 100d > (double)loot[a.costType] / Fortress.Resources[a.itemType].MaxSave)) {
                 return null;
             }
         }
@@ -568,13 +568,12 @@ public class FortressTasker : Tasker {
         // Gatherable amount is the store, limited by the free saving space: MaxSave 1000, Saved
         // 800 and 500 in store give 200.
         var maxToBeGathered = (long)fortressItem.CurrentInStore > fortressItem.MaxSave - fortressItem.Saved ? fortressItem.MaxSave - fortressItem.Saved : (long)fortressItem.CurrentInStore;
-        // With those numbers a stone cost of 900 fits in 800 + 200, but 900 <= 800 is false, so
-        // stone is not gathered.
+        // With those numbers a stone cost of 900 fits in 800 + 200, so stone is gathered.
         if (UpgradeThis.Costs[CostType.Stone] > Fortress.Resources[FortressItemType.Stone].Saved + maxToBeGathered) {
             allEnough = false;
         }
         else {
-            isStoneEnough = UpgradeThis.Costs[CostType.Stone] <= Fortress.Resources[FortressItemType.Stone].Saved;
+            isStoneEnough = UpgradeThis.Costs[CostType.Stone] <= Fortress.Resources[FortressItemType.Stone].Saved + maxToBeGathered;
         }
 
         if (allEnough) {
@@ -586,7 +585,7 @@ public class FortressTasker : Tasker {
             }
             else {
                 //Collect if Wood is already enough or if wood will be enough after collection
-                isWoodEnough = UpgradeThis.Costs[CostType.Wood] < Fortress.Resources[FortressItemType.Wood].Saved;
+                isWoodEnough = UpgradeThis.Costs[CostType.Wood] <= Fortress.Resources[FortressItemType.Wood].Saved + maxToBeGathered;
             }
         }
 
