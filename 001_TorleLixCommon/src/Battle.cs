@@ -431,9 +431,9 @@ public sealed class Battle
             ? 1.0
             : 1.0 - Math.Min(armor / attacker.Level / 100.0, maxReduction);
         // Harp, minion and swoop multipliers each depend on the attacker's current class effect;
-        // otherwise the value stays at 1.
+        // otherwise the value stays at 1. A harp effect with no turns remaining adds nothing.
         double extraBonus = 1;
-        if (attacker.ClassEffect is BardClassEffect bce && defender.Class != ClassType.Mage)
+        if (attacker.ClassEffect is BardClassEffect { Remaining: > 0 } bce && defender.Class != ClassType.Mage)
         {
             extraBonus = bce.Quality switch
             {
