@@ -92,8 +92,9 @@ public class BattleReward
         if (GoldChange != 0 || showZero)
         {
             append(message, Resources.Gold, Math.Abs((long)GoldChange).Pretty());
-            // This takes the fractional hundredths: for 123.45, 0.45 × 100 gives 45 silver.
-            append(message, Resources.Silber, Math.Floor((GoldChange - Math.Truncate(GoldChange))* 100).Pretty());
+            // This takes the fractional hundredths: for 123.45, 0.45 × 100 gives 45 silver. Rounding
+            // keeps 0.29 × 100 = 28.999… at 29.
+            append(message, Resources.Silber, Math.Abs(Math.Round((GoldChange - Math.Truncate(GoldChange)) * 100)).Pretty());
         }
 
         if (XPChange != 0 || showZero)
