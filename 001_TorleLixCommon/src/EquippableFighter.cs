@@ -432,8 +432,8 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 
         /// <summary>
         /// Fighters are equal when their computed level, portal damage modifier, life, maximum
-        /// damage, attributes, armour, average weapon damage and enchantments match. Identity,
-        /// items and name are not compared.
+        /// damage, attributes, armour, average weapon damage, enchantments and name match, the
+        /// same values that Get64HashCode hashes. Identity and items are not compared.
         /// </summary>
         public override bool Equals(object? obj)
         {
@@ -454,7 +454,8 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 						&& ((EquippableFighter)obj).getLuck() == getLuck()
 						&& ((EquippableFighter)obj).getArmor() == getArmor()
 						&& ((EquippableFighter)obj).getAverageWeaponDamage() == getAverageWeaponDamage()
-						&& ((IFighter)obj).GetEnchantments() == ((IFighter)this).GetEnchantments();
+						&& ((IFighter)obj).GetEnchantments() == ((IFighter)this).GetEnchantments()
+						&& ((EquippableFighter)obj).getName() == getName();
 		}
 
         public override int GetHashCode()
