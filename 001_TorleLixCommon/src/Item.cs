@@ -130,7 +130,7 @@ public class Item : BaseClass, IItem {
 	
 	/// <summary>
 	/// ignoreIdentifier lets two items with the same stats but different image identifiers compare
-	/// equal. The gem is compared through its own Equals.
+	/// equal. The gem is compared through its own Equals, the rune by type and value.
 	/// </summary>
 	public bool Equals(object obj, bool ignoreIdentifier) {
 		if (ReferenceEquals(this, obj)) return true;
@@ -152,13 +152,15 @@ public class Item : BaseClass, IItem {
 		       && Stinks == i.Stinks
 		       && Strength == i.Strength
 		       && Equals(Gem, i.Gem)
+		       && Rune?.RuneType == i.Rune?.RuneType && Rune?.Value == i.Rune?.Value
 		       && (ignoreIdentifier || Identifier == i.Identifier);
 	}
 
 	public override bool Equals(object obj) => Equals(obj, false);
 
 	/// <summary>
-	/// A missing rune or gem is hashed as -1 so that it differs from a real value.
+	/// A missing rune or gem is hashed as -1 so that it differs from a real value. The gem goes in
+	/// by type and value, as Gem.Equals compares it.
 	/// </summary>
 	public override int GetHashCode() {
 		var hashCode = new HashCode();
@@ -178,7 +180,7 @@ public class Item : BaseClass, IItem {
 		hashCode.Add(Rune?.Value ?? -1);
 		hashCode.Add((int?)Rune?.RuneType ?? -1);
 		hashCode.Add(Gem?.Value ?? -1);
-		hashCode.Add(Gem?.GemIdentifier ?? -1);
+		hashCode.Add((int?)Gem?.GemType ?? -1);
 		return hashCode.ToHashCode();
 	}
 
