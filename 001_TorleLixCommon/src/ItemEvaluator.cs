@@ -157,9 +157,14 @@ public class ItemEvaluator : IItemEvaluator {
 			if (iItem == null)
 				return 999.99;
 			IItem item2 = iItem.Clone(true);
-			var num2 = Math.Min(999.99, Math.Round(fightSimulator.checkItem(
-				iFighter, (WithGem(i, g, considerGem), WithGem(iItem, g, considerGem), item2), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, ItemType.Shield,
-				!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange)[0] * 100.0, 2));
+			double num2;
+			try {
+				num2 = Math.Min(999.99, Math.Round(fightSimulator.checkItem(
+					iFighter, (WithGem(i, g, considerGem), WithGem(iItem, g, considerGem), item2), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, ItemType.Shield,
+					!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange)[0] * 100.0, 2));
+			} catch(FightSimException) {
+				return -999.99;
+			}
 			if(num2 > num)
 				num = num2;
 		}
