@@ -153,7 +153,7 @@ public class CachedFightSimulator : IFightSimulator
     public int reverseSimulateWeaponDamage(IFighter pPal, IFighter pFoe, int foeDamage) => Simulator.reverseSimulateWeaponDamage(pPal, pFoe, foeDamage);
 
     public double simulate(IFighter pPal, IFighter pFoe, (DSkillJar, DSkillJar) skillBoniPal, (DSkillJar, DSkillJar) skillBoniFoe, SimulationType simType = SimulationType.WinChance, bool decreaseLife = false) 
-        => Simulator.simulate(pPal, pFoe, skillBoniPal, skillBoniFoe, simType, decreaseLife: false);
+        => Simulator.simulate(pPal, pFoe, skillBoniPal, skillBoniFoe, simType, decreaseLife);
 
     public double simulate(Guild g1, Guild g2, SimulationType simType) => Simulator.simulate(g1, g2, simType);
 
