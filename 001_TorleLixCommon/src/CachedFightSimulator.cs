@@ -6,6 +6,7 @@
  * An hourly timer drops entries older than an hour, and reset empties the cache; both take the
  * same lock on the dictionary that checkItem holds while filling it.
  */
+using System.Collections.Concurrent;
 using System.Timers;
 
 namespace TorleLix.Common;
@@ -37,9 +38,10 @@ public class CachedFightSimulator : IFightSimulator
     private readonly System.Timers.Timer timer;
     /// <summary>
     /// The key is (fighter hash, item hash). The value holds the simulation result and the
-    /// LastAccess time that the hourly eviction reads.
+    /// LastAccess time that the hourly eviction reads. Concurrent, because hits are read without
+    /// the lock while another thread fills or evicts.
     /// </summary>
-    private readonly Dictionary<Tuple<long, long>, CacheEntry> cache = [];
+    private readonly ConcurrentDictionary<Tuple<long, long>, CacheEntry> cache = new();
     /// <summary>
     /// Maps each hash to every distinct string seen for it; more than one string under a hash means
     /// a collision.
@@ -131,12 +133,12 @@ public class CachedFightSimulator : IFightSimulator
                 if(result.Length == 0) {
                     result = Simulator.checkItem(pal, simItems, simFoes, charBoni, foeBoni, gem, position, simType);
 
-                    // The key can already be present when a collision forced a miss. Add would
-                    // throw in that case, so the entry is overwritten instead.
+                    // The key can already be present when a collision forced a miss. TryAdd would
+                    // keep the old entry in that case, so the entry is overwritten instead.
                     if(cache.ContainsKey(charItemHash)) {
                         cache[charItemHash] = new CacheEntry(result);
                     } else {
-                        cache.Add(charItemHash, new CacheEntry(result));
+                        cache.TryAdd(charItemHash, new CacheEntry(result));
                     }
                     return result;
                 } else {
@@ -163,13 +165,13 @@ public class CachedFightSimulator : IFightSimulator
 
     /// <summary>
     /// Removes entries whose LastAccess is more than an hour old. The keys are copied to a list
-    /// first, because removing from a dictionary while enumerating it would throw.
+    /// first, so nothing is removed while the entries are enumerated.
     /// </summary>
     private void Timer_Elapsed(object sender, ElapsedEventArgs e) {
         lock(cache) {
             var deadline = DateTime.Now.AddHours(-1);
             foreach(var h in cache.Where(kvp => kvp.Value.LastAccess < deadline).Select(kvp => kvp.Key).ToList()) {
-                cache.Remove(h);
+                cache.TryRemove(h, out _);
             }
         }
     }
