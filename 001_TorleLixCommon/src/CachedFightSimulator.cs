@@ -51,13 +51,14 @@ public class CachedFightSimulator : IFightSimulator
 
     /// <summary>
     /// Records value under hash and returns true once that hash has been seen with at least two
-    /// distinct strings. Both list creation and insertion are checked again inside
-    /// collisionCacheWriteLock, so concurrent callers add the same string only once. Each new
-    /// colliding string is logged and appended to Collisions.txt in the working directory. Example:
-    /// hash 1F first seen with "a" gives a count of 1 and false; a later "b" gives a count of 2,
-    /// one log line, and true from then on.
+    /// distinct strings. The whole check holds collisionCacheWriteLock, so no caller reads the
+    /// dictionary or a list while another writes it, and the same string is added only once.
+    /// Each new colliding string is logged and appended to Collisions.txt in the working
+    /// directory. Example: hash 1F first seen with "a" gives a count of 1 and false; a later "b"
+    /// gives a count of 2, one log line, and true from then on.
     /// </summary>
     private bool CheckCollisionHash(long hash, string value, string source) {
+        using var scope = this.collisionCacheWriteLock.EnterScope();
         if(!(collisionCache.ContainsKey(hash) && collisionCache[hash].Contains(value))) {
             if(!collisionCache.ContainsKey(hash)) {
                 using(this.collisionCacheWriteLock.EnterScope()) {
