@@ -184,11 +184,12 @@ public class CachedFightSimulator : IFightSimulator
     }
 
     /// <summary>
-    /// LastAccess starts at the moment the entry is created.
+    /// LastAccess starts at the moment the entry is created. A class, so that a hit updates the
+    /// stored entry rather than a copy.
     /// </summary>
-    private struct CacheEntry(double[] result) {
-        public double[] Result { readonly get => result; private set => result = value; }
-        public DateTime LastAccess { readonly get => lastAccess; set => lastAccess = value; }
+    private sealed class CacheEntry(double[] result) {
+        public double[] Result { get => result; private set => result = value; }
+        public DateTime LastAccess { get => lastAccess; set => lastAccess = value; }
         private double[] result = result;
         private DateTime lastAccess = DateTime.Now;
     }
