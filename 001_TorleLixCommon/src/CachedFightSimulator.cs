@@ -200,7 +200,7 @@ public class CachedFightSimulator : IFightSimulator
     /// Joins level, stats, armor, average weapon damage and the enchantment flags as an int,
     /// separated by dashes. The result is used only as collision-check text.
     /// </summary>
-    private string getStatsString(IEquippableFighter target) => $"{target.getLevel()}-{target.getPortalDamageModifier()}{target.getLife()}-{target.getMaxDamage()}-{target.getStrength()}-{target.getIntelligence()}-{target.getDexterity()}-{target.getStamina()}-{target.getLuck()}-{target.getArmor()}-{target.getAverageWeaponDamage()}-{(int)target.GetEnchantments()}";
+    private string getStatsString(IEquippableFighter target) => $"{target.getLevel()}-{target.getPortalDamageModifier()}-{target.getLife()}-{target.getMaxDamage()}-{target.getStrength()}-{target.getIntelligence()}-{target.getDexterity()}-{target.getStamina()}-{target.getLuck()}-{target.getArmor()}-{target.getAverageWeaponDamage()}-{(int)target.GetEnchantments()}";
 
     #endregion
 }
