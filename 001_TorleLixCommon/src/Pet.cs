@@ -358,13 +358,14 @@ namespace TorleLix.Common
                     break;
             }
 
-            // Runs after the switch, so for ClassType.All the totals passed on are the values that
-            // existed before the call.
-            Skills.changeBaseValue(Skilltype.Strength, Strength);
-            Skills.changeBaseValue(Skilltype.Dexterity, Dexterity);
-            Skills.changeBaseValue(Skilltype.Intelligence, Intelligence);
-            Skills.changeBaseValue(Skilltype.Endurance, Endurance);
-            Skills.changeBaseValue(Skilltype.Luck, Luck);
+            // Runs after the switch, so for ClassType.All the base values passed on are the values
+            // that existed before the call. The properties read base plus bonus, so the bonus is
+            // taken off again.
+            Skills.changeBaseValue(Skilltype.Strength, Strength - Skills.getSkillList(true)[Skilltype.Strength].BonusValue);
+            Skills.changeBaseValue(Skilltype.Dexterity, Dexterity - Skills.getSkillList(true)[Skilltype.Dexterity].BonusValue);
+            Skills.changeBaseValue(Skilltype.Intelligence, Intelligence - Skills.getSkillList(true)[Skilltype.Intelligence].BonusValue);
+            Skills.changeBaseValue(Skilltype.Endurance, Endurance - Skills.getSkillList(true)[Skilltype.Endurance].BonusValue);
+            Skills.changeBaseValue(Skilltype.Luck, Luck - Skills.getSkillList(true)[Skilltype.Luck].BonusValue);
             
             // Keeps the floor when it is even and takes the ceiling otherwise. For example, 22.5
             // becomes 22 and 13.5 becomes 14, while a whole odd value such as 5.0 stays 5 because
