@@ -71,7 +71,7 @@ public class PetDungeonFightResponse : BaseResponse
         // A pet whose Life is 0 calls RefreshInfos before its life is printed.
         if (userPet.Life == 0) userPet.RefreshInfos();
 
-        str.AppendLine($"{userPet.Name} ({userPet.getLife()}) <=> {foe.Name} ({foe.getLife()})");
+        str.AppendLine($"{userPet.Name} ({userPet.getLife()}) <=> {foe?.Name} ({foe?.getLife()})");
 
         foreach (var round in Rounds)
         {
@@ -79,9 +79,10 @@ public class PetDungeonFightResponse : BaseResponse
         }
 
         var lastRound = Rounds.Last();
-        // The percentage is left out when the foe's remaining life is negative or its full life is
-        // 0, which also avoids dividing by zero. For example, 250 left of 1000 prints 25%.
-        if (lastRound.FoeNewLife < 0 || foe.getLife() == 0)
+        // The percentage is left out when the foe's remaining life is negative, the foe is not
+        // known or its full life is 0, which also avoids dividing by zero. For example, 250 left
+        // of 1000 prints 25%.
+        if (lastRound.FoeNewLife < 0 || foe == null || foe.getLife() == 0)
         {
             str.AppendLine(
                 $"{Properties.Resources.Restleben}: {lastRound.YourNewLife} <=> {lastRound.FoeNewLife}");

@@ -59,6 +59,19 @@ public class DungeonTests
         acc.Settings.delete();
     }
 
+    [Fact]
+    public void PetDungeonFightOfAHabitatNotYetRecordedIsLogged()
+    {
+        var acc = AccountTests.NewAccount(Processes.FreePort());
+        var pet = new Pet(acc, 1, 30, 0, false);
+
+        var response = new PetDungeonFightResponse(new BattleReward("0/0/0"), [new FightRound()], acc, new PetDungeonFightCommand(PetClass.Shadow, 0, pet));
+
+        Assert.Equal(0, response.NewLevel);
+        Assert.True(AccountTests.Logged(acc, $"{pet.Name} ({pet.getLife()}) <=>"));
+        acc.Settings.delete();
+    }
+
     [Theory]
     [InlineData("DUNGEON.LEVEL.MIN.ENABLED=1;DUNGEON.LEVEL.MIN=0", "PlayerDungeonBattle:14/0")]
     [InlineData("DUNGEON.LEVEL.MAX.ENABLED=1;DUNGEON.LEVEL.MAX=-40", null)]
