@@ -343,8 +343,9 @@ public class ArenaTasker(Account a) : Tasker(a)
             }
         }
 
-        // should be ordered: favorized first
-        if (refAccount.Settings.ArenaFavoriteChars.Any(x => enemyList.Any(y => y.Name == x)))
+        // Favorized first: they alone are kept when one of them has a chance above the minimum.
+        if (refAccount.Settings.ArenaFavoriteChars.Any(x => enemyList.Any(y => y.Name == x &&
+                winChances.TryGetValue(y, out double chance) && chance > GlobalSettings.Settings.MinArenaChance)))
         {
             enemyList = enemyList.Where(p => refAccount.Settings.ArenaFavoriteChars.Contains(p.Name)).ToList();
         }
