@@ -6,6 +6,7 @@
  * An hourly timer drops entries older than an hour, and reset empties the cache; both take the
  * same lock on the dictionary that checkItem holds while filling it.
  */
+using System.Collections.Concurrent;
 using System.Timers;
 
 namespace TorleLix.Common;
@@ -37,9 +38,10 @@ public class CachedFightSimulator : IFightSimulator
     private readonly System.Timers.Timer timer;
     /// <summary>
     /// The key is (fighter hash, item hash). The value holds the simulation result and the
-    /// LastAccess time that the hourly eviction reads.
+    /// LastAccess time that the hourly eviction reads. Concurrent, because hits are read without
+    /// the lock while another thread fills or evicts.
     /// </summary>
-    private readonly Dictionary<Tuple<long, long>, CacheEntry> cache = [];
+    private readonly ConcurrentDictionary<Tuple<long, long>, CacheEntry> cache = new();
     /// <summary>
     /// Maps each hash to every distinct string seen for it; more than one string under a hash means
     /// a collision.
@@ -49,13 +51,14 @@ public class CachedFightSimulator : IFightSimulator
 
     /// <summary>
     /// Records value under hash and returns true once that hash has been seen with at least two
-    /// distinct strings. Both list creation and insertion are checked again inside
-    /// collisionCacheWriteLock, so concurrent callers add the same string only once. Each new
-    /// colliding string is logged and appended to Collisions.txt in the working directory. Example:
-    /// hash 1F first seen with "a" gives a count of 1 and false; a later "b" gives a count of 2,
-    /// one log line, and true from then on.
+    /// distinct strings. The whole check holds collisionCacheWriteLock, so no caller reads the
+    /// dictionary or a list while another writes it, and the same string is added only once.
+    /// Each new colliding string is logged and appended to Collisions.txt in the working
+    /// directory. Example: hash 1F first seen with "a" gives a count of 1 and false; a later "b"
+    /// gives a count of 2, one log line, and true from then on.
     /// </summary>
     private bool CheckCollisionHash(long hash, string value, string source) {
+        using var scope = this.collisionCacheWriteLock.EnterScope();
         if(!(collisionCache.ContainsKey(hash) && collisionCache[hash].Contains(value))) {
             if(!collisionCache.ContainsKey(hash)) {
                 using(this.collisionCacheWriteLock.EnterScope()) {
@@ -131,12 +134,12 @@ public class CachedFightSimulator : IFightSimulator
                 if(result.Length == 0) {
                     result = Simulator.checkItem(pal, simItems, simFoes, charBoni, foeBoni, gem, position, simType);
 
-                    // The key can already be present when a collision forced a miss. Add would
-                    // throw in that case, so the entry is overwritten instead.
+                    // The key can already be present when a collision forced a miss. TryAdd would
+                    // keep the old entry in that case, so the entry is overwritten instead.
                     if(cache.ContainsKey(charItemHash)) {
                         cache[charItemHash] = new CacheEntry(result);
                     } else {
-                        cache.Add(charItemHash, new CacheEntry(result));
+                        cache.TryAdd(charItemHash, new CacheEntry(result));
                     }
                     return result;
                 } else {
@@ -153,7 +156,7 @@ public class CachedFightSimulator : IFightSimulator
     public int reverseSimulateWeaponDamage(IFighter pPal, IFighter pFoe, int foeDamage) => Simulator.reverseSimulateWeaponDamage(pPal, pFoe, foeDamage);
 
     public double simulate(IFighter pPal, IFighter pFoe, (DSkillJar, DSkillJar) skillBoniPal, (DSkillJar, DSkillJar) skillBoniFoe, SimulationType simType = SimulationType.WinChance, bool decreaseLife = false) 
-        => Simulator.simulate(pPal, pFoe, skillBoniPal, skillBoniFoe, simType, decreaseLife: false);
+        => Simulator.simulate(pPal, pFoe, skillBoniPal, skillBoniFoe, simType, decreaseLife);
 
     public double simulate(Guild g1, Guild g2, SimulationType simType) => Simulator.simulate(g1, g2, simType);
 
@@ -163,13 +166,13 @@ public class CachedFightSimulator : IFightSimulator
 
     /// <summary>
     /// Removes entries whose LastAccess is more than an hour old. The keys are copied to a list
-    /// first, because removing from a dictionary while enumerating it would throw.
+    /// first, so nothing is removed while the entries are enumerated.
     /// </summary>
     private void Timer_Elapsed(object sender, ElapsedEventArgs e) {
         lock(cache) {
             var deadline = DateTime.Now.AddHours(-1);
             foreach(var h in cache.Where(kvp => kvp.Value.LastAccess < deadline).Select(kvp => kvp.Key).ToList()) {
-                cache.Remove(h);
+                cache.TryRemove(h, out _);
             }
         }
     }
@@ -181,11 +184,12 @@ public class CachedFightSimulator : IFightSimulator
     }
 
     /// <summary>
-    /// LastAccess starts at the moment the entry is created.
+    /// LastAccess starts at the moment the entry is created. A class, so that a hit updates the
+    /// stored entry rather than a copy.
     /// </summary>
-    private struct CacheEntry(double[] result) {
-        public double[] Result { readonly get => result; private set => result = value; }
-        public DateTime LastAccess { readonly get => lastAccess; set => lastAccess = value; }
+    private sealed class CacheEntry(double[] result) {
+        public double[] Result { get => result; private set => result = value; }
+        public DateTime LastAccess { get => lastAccess; set => lastAccess = value; }
         private double[] result = result;
         private DateTime lastAccess = DateTime.Now;
     }
@@ -196,7 +200,7 @@ public class CachedFightSimulator : IFightSimulator
     /// Joins level, stats, armor, average weapon damage and the enchantment flags as an int,
     /// separated by dashes. The result is used only as collision-check text.
     /// </summary>
-    private string getStatsString(IEquippableFighter target) => $"{target.getLevel()}-{target.getPortalDamageModifier()}{target.getLife()}-{target.getMaxDamage()}-{target.getStrength()}-{target.getIntelligence()}-{target.getDexterity()}-{target.getStamina()}-{target.getLuck()}-{target.getArmor()}-{target.getAverageWeaponDamage()}-{(int)target.GetEnchantments()}";
+    private string getStatsString(IEquippableFighter target) => $"{target.getLevel()}-{target.getPortalDamageModifier()}-{target.getLife()}-{target.getMaxDamage()}-{target.getStrength()}-{target.getIntelligence()}-{target.getDexterity()}-{target.getStamina()}-{target.getLuck()}-{target.getArmor()}-{target.getAverageWeaponDamage()}-{(int)target.GetEnchantments()}";
 
     #endregion
 }
