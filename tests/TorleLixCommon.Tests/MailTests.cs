@@ -142,7 +142,7 @@ public class MailTests
         {
             var dao = new CachedSqliteDao();
             var name = "IRIS" + Guid.NewGuid().ToString("N");
-            dao.SaveProgress("127.0.0.1:1", null, name, 1000, 120, null, null, null, null, null);
+            dao.SaveProgress("127.0.0.1:1", null!, name, 1000, 120, null, null, null, null, null);
 
             Assert.Single(dao.GetProgress("127.0.0.1:1", name));
         }

@@ -46,6 +46,9 @@ public class StartTests
         var folder = Processes.NewFolder();
         File.WriteAllText(Path.Combine(folder, "Acc.ini"), "[COMMON]\nAPI.ADDRESS=http://127.0.0.1:1/\n");
         File.WriteAllText(Path.Combine(folder, "TorleLix.db"), string.Concat(Enumerable.Repeat("This is no SQLite database. ", 100)));
+        // Empty journal files keep those of the in-process tests' store from being copied along.
+        File.WriteAllText(Path.Combine(folder, "TorleLix.db-wal"), "");
+        File.WriteAllText(Path.Combine(folder, "TorleLix.db-shm"), "");
 
         var bot = processes.Bot(folder);
         // The open fails on every try, so the start gives up after the allowed restarts.
