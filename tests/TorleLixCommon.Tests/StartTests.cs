@@ -69,4 +69,17 @@ public class StartTests
         Assert.NotNull(log.writeLog("an entry", LogWeight.Error, LogSource.Core, null, false));
         Assert.Contains(log.Entries, e => e.Entry.StartsWith("Could not write the log file"));
     }
+
+    [Fact]
+    public void ALogWrittenToDiskHoldsEachEntryOnceAfterItCloses()
+    {
+        Processes.InProcessHost();
+        var name = "STARTTESTS" + Guid.NewGuid().ToString("N");
+        var log = new Log(name, false, true);
+
+        log.writeLog("an entry", LogWeight.Info, LogSource.Core, null, false);
+        log.CloseLog();
+
+        Assert.Single(File.ReadLines(Path.Combine("logs", name + ".log")), l => l.Contains("an entry"));
+    }
 }
