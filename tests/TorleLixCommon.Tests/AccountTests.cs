@@ -131,7 +131,11 @@ public class AccountTests
         Assert.False(acc.IsActive);
         bot.CancelAllActions();
         Assert.Contains("ExpeditionCancel:", Commands(data));
+        // A minimum wait above the maximum still lets the city guard run through.
+        var minWait = GlobalSettings.Settings.MinWaitTime;
+        GlobalSettings.Settings.MinWaitTime = GlobalSettings.Settings.MaxWaitTime + 1;
         bot.StartCityGuardNow(2);
+        GlobalSettings.Settings.MinWaitTime = minWait;
         Assert.Contains("PlayerWorkStart:2", Commands(data));
         bot.stopAllAccounts();
         Assert.False(acc.IsStarted);
