@@ -92,13 +92,13 @@ namespace WpfEngineeringSketch.Rendering
         {
             if (d is HelixViewport3D viewport)
             {
-                if (e.OldValue is MainViewModel oldVm)
+                if (e.OldValue is MainViewModel)
                 {
                     viewport.MouseDown -= OnMouseDown;
                     viewport.MouseMove -= OnMouseMove;
                     viewport.MouseUp -= OnMouseUp;
                 }
-                if (e.NewValue is MainViewModel newVm)
+                if (e.NewValue is MainViewModel)
                 {
                     viewport.MouseDown += OnMouseDown;
                     viewport.MouseMove += OnMouseMove;
@@ -264,12 +264,10 @@ namespace WpfEngineeringSketch.Rendering
                     visual = new BoxVisual3D { Width = 0.2, Length = 2.0, Height = 3.0 };
                     break;
                 case BlockType.Connection:
-                    visual = new SphereVisual3D { Radius = 0.15 };
-                    if (visual is SphereVisual3D conn) conn.Material = Materials.Red;
+                    visual = new SphereVisual3D { Radius = 0.15, Material = Materials.Red };
                     break;
                 case BlockType.GridLine:
-                    visual = new TruncatedConeVisual3D { BaseRadius = 0.02, TopRadius = 0.02, Height = 10 };
-                    if (visual is TruncatedConeVisual3D gl) gl.Material = Materials.DarkGray;
+                    visual = new TruncatedConeVisual3D { BaseRadius = 0.02, TopRadius = 0.02, Height = 10, Material = Materials.DarkGray };
                     break;
                 case BlockType.UIIndicator:
                     visual = new BillboardTextVisual3D 

@@ -151,7 +151,6 @@ namespace WpfEngineeringSketch.Tools3D
                 }
 
                 // Fallback: Raycast to Ground intersected within 3D space
-                var hits = Viewport3DHelper.FindHits(viewport3D, pos);
                 Point3D? hitPos = null;
                 Vector3D? hitNormal = null;
                 

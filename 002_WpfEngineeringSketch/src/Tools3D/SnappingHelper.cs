@@ -83,8 +83,6 @@ namespace WpfEngineeringSketch.Tools3D
                 Vector3D axis = axisLock.Value;
                 axis.Normalize();
 
-                Vector3D w = P1 - P0;
-
                 Vector3D cross2 = Vector3D.CrossProduct(V0, axis);
                 double crossLenSq = cross2.LengthSquared;
 
@@ -95,8 +93,7 @@ namespace WpfEngineeringSketch.Tools3D
                     return refPoint; 
                 }
 
-                Vector3D n2 = cross2; 
-                Vector3D cross1 = Vector3D.CrossProduct(V0, n2);
+                Vector3D cross1 = Vector3D.CrossProduct(V0, cross2);
 
                 double den = Vector3D.DotProduct(axis, cross1);
                 
