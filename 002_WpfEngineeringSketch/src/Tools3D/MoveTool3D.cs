@@ -44,7 +44,7 @@ public class MoveTool3D : I3DTool
         {
             if (!_isMoving)
             {
-                // 1. FIRST CLICK: INITIATE MOVE (No Dropping Logic)
+                // 1. FIRST CLICK: INITIATE MOVE
                 if (vm.SelectedObject == null) return;
 
                 var mousePos = e.GetPosition(viewport);
@@ -92,7 +92,7 @@ public class MoveTool3D : I3DTool
             }
             else
             {
-                // 2. SECOND CLICK: FINISH MOVE (No Dropping Logic)
+                // 2. SECOND CLICK: FINISH MOVE
                 _isMoving = false;
                 // The next move takes its grab point from its own first click.
                 _startPoint = null;
@@ -172,7 +172,6 @@ public class MoveTool3D : I3DTool
 
     public void OnMouseUp(MainViewModel vm, HelixViewport3D viewport, System.Windows.Input.MouseButtonEventArgs e)
     {
-        // MouseUp now does nothing during a move operation
     }
 
     /// <summary>
