@@ -101,11 +101,11 @@ public static class MailHelper
                 return;
             }
 
-            var fromAddress = new MailAddress(receiver);
+            var toAddress = new MailAddress(receiver);
 
-            // The service account and title form the sender, and fromAddress, which holds the
+            // The service account and title form the sender, and toAddress, which holds the
             // receiver, is the To address.
-            var message = new MailMessage(new MailAddress(mailInformation.User, mailInformation.UserTitle), fromAddress)
+            var message = new MailMessage(new MailAddress(mailInformation.User, mailInformation.UserTitle), toAddress)
             {
                 Subject = subject,
                 Body = text,
