@@ -74,8 +74,6 @@ public static class MailHelper
 
         try
         {
-            using var client = new HttpClient();
-
             var values = new Dictionary<string, string>
             {
                 { "mail", receiver },
