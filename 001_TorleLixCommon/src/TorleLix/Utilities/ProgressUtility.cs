@@ -31,12 +31,12 @@ public static class ProgressUtility
         // Null when there is no pet collection; otherwise the sum of each pet's Item2 level.
         int? petLevel = a.PetCollection?.Pets?.Sum(v => v.Value.Item2.Level);
         // Dungeons with negative progress are left out of the sum.
-        int? dlvl = a.DungeonCollection.Dungeons.Values.Where(v => v.Progress >= 0).Sum(v => v.Progress);
-        long? attr = a.Skills.getSkillList(true).Sum(v => v.Value.BaseValue);
+        int? dungeonLevel = a.DungeonCollection.Dungeons.Values.Where(v => v.Progress >= 0).Sum(v => v.Progress);
+        long? attributes = a.Skills.getSkillList(true).Sum(v => v.Value.BaseValue);
         long? honor = a.Honor;
         var fortressHonor = a?.Fortress?.Honor;
 
-        dao.SaveProgress(serverUrl, guildName, accountName, xp, level, petLevel, dlvl, attr, honor, fortressHonor);
+        dao.SaveProgress(serverUrl, guildName, accountName, xp, level, petLevel, dungeonLevel, attributes, honor, fortressHonor);
     }
 
     public static AccountProgress[] GetStatistics(this Account a)

@@ -22,17 +22,17 @@ public static class PerformanceHelper
     /// <param name="onlyonce">refuse (return null) while a thread of this name is alive</param>
     /// <param name="saveBackground">run as a background thread, which does not keep the process
     /// alive</param>
-    public static Thread? createThread(Action a, string name, bool onlyonce = false, bool saveBackground = false)
-        => createThread(_ => a(), name, onlyonce, saveBackground);
+    public static Thread? createThread(Action action, string name, bool onlyonce = false, bool saveBackground = false)
+        => createThread(_ => action(), name, onlyonce, saveBackground);
 
-    public static Thread? createThread(Action<CancellationToken> a, string name, bool onlyonce = false, bool saveBackground = false)
+    public static Thread? createThread(Action<CancellationToken> action, string name, bool onlyonce = false, bool saveBackground = false)
     {
         Thread? thread = null;
         thread = new Thread(() =>
         {
             try
             {
-                a(_stopping.Token);
+                action(_stopping.Token);
             }
             catch (OperationCanceledException) when (_stopping.IsCancellationRequested)
             {

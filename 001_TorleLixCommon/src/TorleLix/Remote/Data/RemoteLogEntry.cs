@@ -25,12 +25,12 @@ public class RemoteLogEntry : RemoteBaseClass
     {
     }
 
-    public RemoteLogEntry(LogEntry l) : base(nameof(RemoteLogEntry))
+    public RemoteLogEntry(LogEntry entry) : base(nameof(RemoteLogEntry))
     {
-        Entry = l.Entry;
+        Entry = entry.Entry;
         // Weight and Source have private setters, so only this constructor sets them.
-        Weight = l.Weight;
-        Source = l.Source;
-        Time = l.Time;
+        Weight = entry.Weight;
+        Source = entry.Source;
+        Time = entry.Time;
     }
 }
