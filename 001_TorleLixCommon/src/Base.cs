@@ -79,9 +79,9 @@ public static class Extensions
     /// Returns true for anything double.TryParse accepts in the current culture, so "-3.5" and
     /// "1e3" count as well as plain digits.
     /// </summary>
-    public static bool IsDigit(this string strtc)
+    public static bool IsDigit(this string text)
     {
-        return double.TryParse(strtc, out _);
+        return double.TryParse(text, out _);
     }
 
     /// <summary>
@@ -97,33 +97,33 @@ public static class Extensions
     {
         // A missing property gives null here, and every branch below turns that null into its
         // fallback.
-        var useless = node[name];
+        var property = node[name];
 
         // Ints are read as double and converted with Convert.ChangeType, which rounds to the
         // nearest even integer, so 2.5 becomes 2 and 3.7 becomes 4. A number outside the int range
         // throws OverflowException instead of falling back.
         if (typeof(T) == typeof(int))
-            return useless != null && useless.AsValue().TryGetValue<double>(out var val)
+            return property != null && property.AsValue().TryGetValue<double>(out var val)
                 ? (T)Convert.ChangeType(val, typeof(T))
                 : missingDefault;
 
         // A number that does not fit the requested type, such as 1.5 for long, returns
         // missingDefault.
         if (typeof(T) == typeof(long) || typeof(T) == typeof(double))
-            return useless != null && useless.AsValue().TryGetValue<T>(out var val2) ? val2 : (T)(object)missingDefault;
+            return property != null && property.AsValue().TryGetValue<T>(out var val) ? val : (T)(object)missingDefault;
 
         // Strings ignore missingDefault and fall back to an empty string.
         if (typeof(T) == typeof(string))
         {
-            return useless != null && useless.AsValue().TryGetValue<T>(out var val2) ? val2 : (T)(object)"";
+            return property != null && property.AsValue().TryGetValue<T>(out var val) ? val : (T)(object)"";
         }
 
         // A null, object or scalar value yields a new empty JsonArray, not missingDefault, so
         // callers can iterate the result without a null check.
         if (typeof(T) == typeof(JsonArray))
         {
-            if (useless != null && useless.GetValueKind() == JsonValueKind.Array)
-                return (T)(object)useless.AsArray();
+            if (property != null && property.GetValueKind() == JsonValueKind.Array)
+                return (T)(object)property.AsArray();
             return (T)(object)new JsonArray();
         }
 
@@ -131,7 +131,7 @@ public static class Extensions
         // the match is case-sensitive. A name that matches no member returns missingDefault.
         if (typeof(T).IsEnum)
         {
-            var newval = useless is { } && useless.AsValue().TryGetValue(out string val2) ? val2 : "";
+            var newval = property is { } && property.AsValue().TryGetValue(out string val) ? val : "";
 
             return (T)(object)(Enum.TryParse(typeof(T), newval, out var cval) ? (T)cval : missingDefault);
         }

@@ -1,5 +1,5 @@
 /*
- * Abstract base that keeps a class name, passed in by each subclass constructor, in the field nw.
+ * Abstract base that keeps a class name, passed in by each subclass constructor, in the field _className.
  */
 using System;
 using System.Runtime.CompilerServices;
@@ -15,14 +15,14 @@ public abstract class BaseClass {
     /// <summary>
     /// Set only in the constructor and readable by subclasses.
     /// </summary>
-    protected readonly string nw;
+    protected readonly string _className;
 
     #endregion
 
     #region Constructors
 
     //----------Constructor / Destructor-----------------------
-    protected BaseClass(string className) => nw = className;
+    protected BaseClass(string className) => _className = className;
 
     #endregion Constructors
 

@@ -154,8 +154,8 @@ public static class SFTools
 	{
 		// The Kind of dt is ignored by the subtraction. Fractional seconds are cut toward zero by
 		// the int cast.
-		var time2 = dt - new DateTime(1970, 1, 1);
-		return (int)time2.TotalSeconds;
+		var sinceEpoch = dt - new DateTime(1970, 1, 1);
+		return (int)sinceEpoch.TotalSeconds;
 	}
 
 	public static DateTime RoundUpToSeconds(this DateTime date)
@@ -165,10 +165,10 @@ public static class SFTools
         return new DateTime(date.Ticks - date.Ticks % TimeSpan.TicksPerSecond + TimeSpan.TicksPerSecond, date.Kind);
 	}
 
-	public static bool doyNotToday(int p)
+	public static bool doyNotToday(int dayOfYear)
 	{
 		// Compares against the local day of the year, which runs from 1 to 366.
-		return (DateTime.Now.DayOfYear != p);
+		return (DateTime.Now.DayOfYear != dayOfYear);
 	}
 
 	/// <summary>
