@@ -62,7 +62,7 @@ public class AccountTimers : GameElement
         // AutoReset is left at its default, so the raid timer keeps ticking; the handler's
         // four-minute window and the cleared StartGuildRaid flag stop repeated starts.
         GuildRaidTimer            =  new System.Timers.Timer();
-        GuildRaidTimer.Elapsed    += StartRaidTaimer_Elapsed;
+        GuildRaidTimer.Elapsed    += GuildRaidTimer_Elapsed;
         UpdateReoccuringRaid();
         if (Account.Settings.StartGuildRaid)
         {
@@ -116,7 +116,7 @@ public class AccountTimers : GameElement
     {
         // Collects one deferred restart per running timer; the restarts run together when the
         // pause ends.
-        List<Action> timers = [];
+        List<Action> restarts = [];
         foreach (var t in AllTimers)
         {
             if (t is { Enabled: true })
@@ -139,7 +139,7 @@ public class AccountTimers : GameElement
                     remainingTime = triggerImmediately ? remainingTime : untilRaid;
                 }
 
-                timers.Add(() =>
+                restarts.Add(() =>
                 {
                     StartTimer(t, triggerImmediately, remainingTime);
                 });
@@ -147,7 +147,7 @@ public class AccountTimers : GameElement
         }
 
         // If no timer was running, there is nothing to resume, so no helper timer is created.
-        if (timers.Count == 0)
+        if (restarts.Count == 0)
         {
             return;
         }
@@ -168,9 +168,9 @@ public class AccountTimers : GameElement
                 return;
             }
 
-            foreach (Action t in timers)
+            foreach (Action restart in restarts)
             {
-                t();
+                restart();
             }
         };
         timer.Start();
@@ -228,7 +228,7 @@ public class AccountTimers : GameElement
         }
         else if (timer == GuildRaidTimer)
         {
-            StartRaidTaimer_Elapsed(null, null);
+            GuildRaidTimer_Elapsed(null, null);
         }
         else if (timer == UnderworldTimer)
         {
@@ -325,7 +325,7 @@ public class AccountTimers : GameElement
         }
     }
 
-    private void StartRaidTaimer_Elapsed(object? sender, System.Timers.ElapsedEventArgs? e)
+    private void GuildRaidTimer_Elapsed(object? sender, System.Timers.ElapsedEventArgs? e)
     {
         try
         {

@@ -170,7 +170,7 @@ public class Bot {
         foreach(var s in IniFile.Instance.Sections) {
             // Skips special blocks and sections that already back an account, so a load after a
             // reload adds only new sections.
-            if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(tmp => tmp.Settings.Block == s.Name).Any()) {
+            if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(a => a.Settings.Block == s.Name).Any()) {
                 if (!isIniBlockSsoBlock(s) && validateAccountSection(s)) {
                     var account = new Account(new Settings(s.Name), true);
                     // Accounts with no resolvable server, an empty address or an empty server URL
@@ -190,7 +190,7 @@ public class Bot {
     /// non-empty value under the key that Settings.Address maps to.
     /// </summary>
     private bool validateAccountSection(IniFile.IniSection s) {
-        if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(tmp => tmp.Settings.Block == s.Name).Any()) {
+        if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(a => a.Settings.Block == s.Name).Any()) {
             // Reading the key name from the SettingAttribute on Settings.Address keeps this check
             // in step with the key that Settings uses.
             var key = typeof (Settings).GetProperty(nameof(TorleLix.Common.Settings.Address))?.GetCustomAttributes(false).OfType<SettingAttribute>().FirstOrDefault()?.Key;

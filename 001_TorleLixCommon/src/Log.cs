@@ -178,8 +178,8 @@ public class Log : BaseClass, ILogger
                     else if (Entries.Count > MAX_ENTRIES + SAVE_BATCH_SIZE)
                     {
                         // Schreibe ältere Einträge in die Datei
-                        var remainingEntries = Entries.GetRange(0, Entries.Count - MAX_ENTRIES);
-                        saveInternal(remainingEntries);
+                        var olderEntries = Entries.GetRange(0, Entries.Count - MAX_ENTRIES);
+                        saveInternal(olderEntries);
                         Entries.RemoveRange(0, Entries.Count - MAX_ENTRIES);
                     }
                 }
@@ -190,10 +190,10 @@ public class Log : BaseClass, ILogger
             }
             return null;
         }
-        catch (Exception ex1)
+        catch (Exception logError)
         {
             TorleLixUpdater.Instance.reportError(new LogEntry(LogSource.Core, LogWeight.Error, "Fehler in WriteLog! - LogEntry",
-                "errorLogEx", ex1, false), []);
+                "errorLogEx", logError, false), []);
             return null;
         }
     }
@@ -563,28 +563,28 @@ public class LogEntry : BaseClass
 
 public static class LoggerExtensionsWithOptionalParameters
 {
-    public static LogEntry writeLog(this ILogger logger, string entryLazy, LogWeight weight, LogSource source, Exception? ex = null, bool suppressReporting = false)
+    public static LogEntry writeLog(this ILogger logger, string entry, LogWeight weight, LogSource source, Exception? ex = null, bool suppressReporting = false)
     {
-        return logger.writeLog(entryLazy, weight, source, ex, suppressReporting);
+        return logger.writeLog(entry, weight, source, ex, suppressReporting);
     }
 
-    public static void Warn(this ILogger logger, string entryLazy, LogSource source, Exception? ex = null, bool suppressReporting = false)
+    public static void Warn(this ILogger logger, string entry, LogSource source, Exception? ex = null, bool suppressReporting = false)
     {
-        logger.writeLog(entryLazy, LogWeight.Warn, source, ex, suppressReporting);
+        logger.writeLog(entry, LogWeight.Warn, source, ex, suppressReporting);
     }
 
-    public static void Info(this ILogger logger, string entryLazy, LogSource source, Exception? ex = null, bool suppressReporting = false)
+    public static void Info(this ILogger logger, string entry, LogSource source, Exception? ex = null, bool suppressReporting = false)
     {
-        logger.writeLog(entryLazy, LogWeight.Info, source, ex, suppressReporting);
+        logger.writeLog(entry, LogWeight.Info, source, ex, suppressReporting);
     }
 
-    public static void Error(this ILogger logger, string entryLazy, LogSource source, Exception? ex = null, bool suppressReporting = false)
+    public static void Error(this ILogger logger, string entry, LogSource source, Exception? ex = null, bool suppressReporting = false)
     {
-        logger.writeLog(entryLazy, LogWeight.Error, source, ex, suppressReporting);
+        logger.writeLog(entry, LogWeight.Error, source, ex, suppressReporting);
     }
 
-    public static void Debug(this ILogger logger, string entryLazy, LogSource source, Exception? ex = null, bool suppressReporting = false)
+    public static void Debug(this ILogger logger, string entry, LogSource source, Exception? ex = null, bool suppressReporting = false)
     {
-        logger.writeLog(entryLazy, LogWeight.Debug, source, ex, suppressReporting);
+        logger.writeLog(entry, LogWeight.Debug, source, ex, suppressReporting);
     }
 }

@@ -92,7 +92,7 @@ public class GameServerInformationProvider
             }
 
             var serverCountries = Enum.GetValues<ServerCountry>().ToList();
-            var vals = new List<GameServerInformation>();
+            var servers = new List<GameServerInformation>();
             foreach (var server in serversArray.EnumerateArray())
             {
                 var countryCode = server.GetProperty("c").GetString();
@@ -100,7 +100,7 @@ public class GameServerInformationProvider
                 // gives the enum's default value.
                 var country = serverCountries.FirstOrDefault(s => s.GetCountryCode() == countryCode);
 
-                vals.Add(new GameServerInformation(
+                servers.Add(new GameServerInformation(
                         server.GetProperty("i").GetInt32(),   // i → Id
                         server.GetProperty("d").GetString()!, // d → Domain
                         country,                              // c → Country
@@ -111,7 +111,7 @@ public class GameServerInformationProvider
                 );
             }
 
-            return vals;
+            return servers;
         }
         catch (Exception e)
         {
