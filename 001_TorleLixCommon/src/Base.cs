@@ -110,7 +110,7 @@ public static class Extensions
         // A number that does not fit the requested type, such as 1.5 for long, returns
         // missingDefault.
         if (typeof(T) == typeof(long) || typeof(T) == typeof(double))
-            return property != null && property.AsValue().TryGetValue<T>(out var val) ? val : (T)(object)missingDefault;
+            return property != null && property.AsValue().TryGetValue<T>(out var val) ? val : missingDefault;
 
         // Strings ignore missingDefault and fall back to an empty string.
         if (typeof(T) == typeof(string))
@@ -133,7 +133,7 @@ public static class Extensions
         {
             var newval = property is { } && property.AsValue().TryGetValue(out string val) ? val : "";
 
-            return (T)(object)(Enum.TryParse(typeof(T), newval, out var cval) ? (T)cval : missingDefault);
+            return Enum.TryParse(typeof(T), newval, out var cval) ? (T)cval : missingDefault;
         }
         // Any other T, such as bool or float, throws.
         throw new NotImplementedException();

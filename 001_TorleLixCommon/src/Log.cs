@@ -158,7 +158,7 @@ public class Log : BaseClass, ILogger
 
         try
         {
-            if ((int)weight >= (int)Minweight || GlobalSettings.Settings.GLOBALDEBUG)
+            if (weight >= Minweight || GlobalSettings.Settings.GLOBALDEBUG)
             {
                 var textToUse = entry.Value.Trim('\n');
                 LogEntry lne = new LogEntry(source, weight, textToUse, Name, ex, suppressReporting, ShowNotifications, false, CreateSettingsForLogEntry(weight));
