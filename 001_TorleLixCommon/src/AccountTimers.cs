@@ -195,7 +195,7 @@ public class AccountTimers : GameElement
         {
             // Clamps to int.MaxValue because a timer rejects larger intervals; that limit is
             // roughly 24.8 days.
-            timer.Interval = interval > 2147483647 ? 2147483647 : interval;
+            timer.Interval = interval > int.MaxValue ? int.MaxValue : interval;
         }
         else
         {

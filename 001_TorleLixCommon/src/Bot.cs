@@ -78,7 +78,7 @@ public class Bot {
     /// </summary>
     public Account[] ThreadSafeAccounts {
         get {
-            _lock.AcquireReaderLock(-1);
+            _lock.AcquireReaderLock(Timeout.Infinite);
             try {
                 return Accounts.ToArray();
             } finally {
@@ -393,7 +393,7 @@ public class Bot {
     /// deleting its settings or saving the ini.
     /// </summary>
     public void deleteAllAccounts() {
-        _lock.AcquireWriterLock(-1);
+        _lock.AcquireWriterLock(Timeout.Infinite);
         try {
             foreach (Account acc in ThreadSafeAccounts) {
                 Accounts.Remove(acc);
@@ -410,7 +410,7 @@ public class Bot {
     /// ThreadSafeAccounts; save=true asks the ini file to persist.
     /// </summary>
     void addAccountInternal(Account acc, bool save) {
-        _lock.AcquireWriterLock(-1);
+        _lock.AcquireWriterLock(Timeout.Infinite);
         try {
             Accounts.Add(acc);
         } finally {
@@ -424,7 +424,7 @@ public class Bot {
     }
 
     void deleteAccountInternal(Account acc) {
-        _lock.AcquireWriterLock(-1);
+        _lock.AcquireWriterLock(Timeout.Infinite);
         try {
             Accounts.Remove(acc);
         } finally {
