@@ -367,9 +367,7 @@ public class Bot {
             }
             return (true, null);
         } else {
-            var result = acc.login();
-            var success = result.Item1;
-            var resp = result.Item2;
+            var (success, resp) = acc.login();
             if(success) {
                 addAccountInternal(acc, save);
             }

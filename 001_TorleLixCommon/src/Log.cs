@@ -399,8 +399,7 @@ public class Log : BaseClass, ILogger
 
             if (entry.Exception != null)
             {
-                var str = entry.Exception.getExceptionDetails();
-                zeile.AppendLine(str);
+                zeile.AppendLine(entry.Exception.getExceptionDetails());
             }
 
             lock (_writer)
