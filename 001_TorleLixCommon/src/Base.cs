@@ -131,9 +131,9 @@ public static class Extensions
         // the match is case-sensitive. A name that matches no member returns missingDefault.
         if (typeof(T).IsEnum)
         {
-            var newval = property is { } && property.AsValue().TryGetValue(out string val) ? val : "";
+            var memberName = property is { } && property.AsValue().TryGetValue(out string val) ? val : "";
 
-            return Enum.TryParse(typeof(T), newval, out var cval) ? (T)cval : missingDefault;
+            return Enum.TryParse(typeof(T), memberName, out var member) ? (T)member : missingDefault;
         }
         // Any other T, such as bool or float, throws.
         throw new NotImplementedException();

@@ -194,9 +194,9 @@ public class Player : EquippableFighter
     private long WeaponDamage(Func<Weapon, int> pick)
     {
         double dmg = Weapon is { } w ? pick(w) : 1;
-        if (OffHand is Weapon w2)
+        if (OffHand is Weapon offHand)
         {
-            dmg += pick(w2);
+            dmg += pick(offHand);
         }
 
         dmg = Math.Max(1, dmg) * DamageFactor;
