@@ -78,7 +78,7 @@ public class Bot {
     /// </summary>
     public Account[] ThreadSafeAccounts {
         get {
-            _lock.AcquireReaderLock(-1);
+            _lock.AcquireReaderLock(Timeout.Infinite);
             try {
                 return Accounts.ToArray();
             } finally {
@@ -170,7 +170,7 @@ public class Bot {
         foreach(var s in IniFile.Instance.Sections) {
             // Skips special blocks and sections that already back an account, so a load after a
             // reload adds only new sections.
-            if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(tmp => tmp.Settings.Block == s.Name).Any()) {
+            if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(a => a.Settings.Block == s.Name).Any()) {
                 if (!isIniBlockSsoBlock(s) && validateAccountSection(s)) {
                     var account = new Account(new Settings(s.Name), true);
                     // Accounts with no resolvable server, an empty address or an empty server URL
@@ -190,7 +190,7 @@ public class Bot {
     /// non-empty value under the key that Settings.Address maps to.
     /// </summary>
     private bool validateAccountSection(IniFile.IniSection s) {
-        if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(tmp => tmp.Settings.Block == s.Name).Any()) {
+        if(!IniFile.isSpecialBlock(s.Name, false) && !ThreadSafeAccounts.Where(a => a.Settings.Block == s.Name).Any()) {
             // Reading the key name from the SettingAttribute on Settings.Address keeps this check
             // in step with the key that Settings uses.
             var key = typeof (Settings).GetProperty(nameof(TorleLix.Common.Settings.Address))?.GetCustomAttributes(false).OfType<SettingAttribute>().FirstOrDefault()?.Key;
@@ -367,9 +367,7 @@ public class Bot {
             }
             return (true, null);
         } else {
-            var result = acc.login();
-            var success = result.Item1;
-            var resp = result.Item2;
+            var (success, resp) = acc.login();
             if(success) {
                 addAccountInternal(acc, save);
             }
@@ -393,7 +391,7 @@ public class Bot {
     /// deleting its settings or saving the ini.
     /// </summary>
     public void deleteAllAccounts() {
-        _lock.AcquireWriterLock(-1);
+        _lock.AcquireWriterLock(Timeout.Infinite);
         try {
             foreach (Account acc in ThreadSafeAccounts) {
                 Accounts.Remove(acc);
@@ -410,7 +408,7 @@ public class Bot {
     /// ThreadSafeAccounts; save=true asks the ini file to persist.
     /// </summary>
     void addAccountInternal(Account acc, bool save) {
-        _lock.AcquireWriterLock(-1);
+        _lock.AcquireWriterLock(Timeout.Infinite);
         try {
             Accounts.Add(acc);
         } finally {
@@ -424,7 +422,7 @@ public class Bot {
     }
 
     void deleteAccountInternal(Account acc) {
-        _lock.AcquireWriterLock(-1);
+        _lock.AcquireWriterLock(Timeout.Infinite);
         try {
             Accounts.Remove(acc);
         } finally {
