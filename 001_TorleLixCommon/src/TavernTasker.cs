@@ -314,13 +314,13 @@ public class TavernTasker : CityTasker
     private void PickExpeditionReward(ExpeditionRewardStage expeditionRewardStage)
     {
         int idx = 0;
-        List<RewardType> RewardType = expeditionRewardStage.Rewards.Select(a => a.Type).ToList();
-        string rewardsString = string.Join(", ", RewardType.Select(e => e.ToLocalizedString()));
+        List<RewardType> rewardTypes = expeditionRewardStage.Rewards.Select(a => a.Type).ToList();
+        string rewardsString = string.Join(", ", rewardTypes.Select(e => e.ToLocalizedString()));
         Log.writeLog(TorleLix.Properties.Resources.ExpeditionRewards + " " + rewardsString, LogWeight.Info, LogSource.Tavern);
 
         foreach (RewardTypeLocalized prio in Settings.ExpeditionItemPriority)
         {
-            int rewardTypeIndex = RewardType.IndexOf(prio.RewardType);
+            int rewardTypeIndex = rewardTypes.IndexOf(prio.RewardType);
             if (rewardTypeIndex != -1)
             {
                 // The first priority hit wins, even if a later priority entry also appears among
@@ -330,7 +330,7 @@ public class TavernTasker : CityTasker
             }
         }
 
-        Log.writeLog(TorleLix.Properties.Resources.PickReward + RewardType.Skip(idx).FirstOrDefault().ToString(), LogWeight.Info, LogSource.Tavern);
+        Log.writeLog(TorleLix.Properties.Resources.PickReward + rewardTypes.Skip(idx).FirstOrDefault().ToString(), LogWeight.Info, LogSource.Tavern);
         // 1-based, matching the position in the offered reward list.
         Response expR = RefAccount.Send(new ExpeditionPickEncounterCommand(idx + 1));
         if (expR.IsError)
@@ -470,9 +470,9 @@ public class TavernTasker : CityTasker
                 //  * we could only gather the bounty for the next round
                 foreach (ExpeditionThing bagItem in backpackItems)
                 {
-                    foreach (ExpeditionThing iBag in bagItem.IsBountyFor())
+                    foreach (ExpeditionThing bountyTarget in bagItem.IsBountyFor())
                     {
-                        if (iBag.TargetPredecessors().Contains(encounter.Type))
+                        if (bountyTarget.TargetPredecessors().Contains(encounter.Type))
                         {
                             if (floorsRemaining > keysNeeded)
                             {
@@ -551,13 +551,13 @@ public class TavernTasker : CityTasker
         if (expedDefault == null)
             return null;
 
-        // The hasB99 and hasBeer flags together block a change unless ALU is full, no beer is used
+        // The two flags together block a change unless ALU is full, no beer is used
         // and the level is above 1.
-        bool hasB99 = RefAccount.ALU >= 99.99 && RefAccount.Level == 1 && RefAccount.UsedBeer == 0;
-        bool hasBeer = RefAccount.ALU < 99.99 || RefAccount.UsedBeer > 0;
+        bool freshLevelOne = RefAccount.ALU >= 99.99 && RefAccount.Level == 1 && RefAccount.UsedBeer == 0;
+        bool aluSpent = RefAccount.ALU < 99.99 || RefAccount.UsedBeer > 0;
         AdventureSetting desired = RefAccount.Settings.TavernPreferExpedition ? AdventureSetting.Expedition : AdventureSetting.Quest;
 
-        if (hasB99 || hasBeer)
+        if (freshLevelOne || aluSpent)
         {
             if (desired != expedDefault)
             {
@@ -615,22 +615,22 @@ public class TavernTasker : CityTasker
     /// </summary>
     private void logExpedition()
     {
-        string logger = Properties.Resources.LogEnterTaverne + Environment.NewLine;
+        string logText = Properties.Resources.LogEnterTaverne + Environment.NewLine;
         for (int i = 0; i < this.Tavern.Expeditions.Available.Count; i++)
         {
-            var esQ = this.Tavern.Expeditions.Available[i];
+            var expedition = this.Tavern.Expeditions.Available[i];
 
-            logger += string.Format(
+            logText += string.Format(
                                 Properties.Resources.ExpeditionLog,
                                 i,
-                                esQ.Location1.ToLocalizedString(),
-                                esQ.Location2.ToLocalizedString(),
-                                SFTools.sectomin(esQ.AluSec, false),
-                                new ExpeditionLocalized(esQ.Target)
+                                expedition.Location1.ToLocalizedString(),
+                                expedition.Location2.ToLocalizedString(),
+                                SFTools.sectomin(expedition.AluSec, false),
+                                new ExpeditionLocalized(expedition.Target)
                                 );
-            logger += Environment.NewLine;
+            logText += Environment.NewLine;
         }
-        Log.writeLog(logger, LogWeight.Info, LogSource.Tavern);
+        Log.writeLog(logText, LogWeight.Info, LogSource.Tavern);
     }
     /// <summary>
     /// Builds one log entry for the three quests with gold, XP, their ratios, item profit,
@@ -638,7 +638,7 @@ public class TavernTasker : CityTasker
     /// </summary>
     private void logQuests()
     {
-        string logger = Properties.Resources.LogEnterTaverne + Environment.NewLine;
+        string logText = Properties.Resources.LogEnterTaverne + Environment.NewLine;
         foreach (Quest q in new Quest[] { this.Tavern.Quest1, this.Tavern.Quest2, this.Tavern.Quest3 })
         {
             string itemstat = "";
@@ -652,7 +652,7 @@ public class TavernTasker : CityTasker
                                                         );
             }
 
-            logger += string.Format(
+            logText += string.Format(
                                 Properties.Resources.LogQuestEigenschaften,
                                 q.Index,
                                 q.Gold.Pretty(),
@@ -664,9 +664,9 @@ public class TavernTasker : CityTasker
                                 q.RedQuest ? Properties.Resources.LogQuestRed : "",
                                 q.QuestLocationString()
                                 );
-            logger += Environment.NewLine;
+            logText += Environment.NewLine;
         }
-        Log.writeLog(logger, LogWeight.Info, LogSource.Tavern);
+        Log.writeLog(logText, LogWeight.Info, LogSource.Tavern);
     }
 
     /// <summary>
@@ -695,23 +695,23 @@ public class TavernTasker : CityTasker
 
         Log.writeLog(Properties.Resources.LogBuyBeerBegin, LogWeight.Info, LogSource.Tavern);
 
-        int num = Settings.BuyBeerSeparatly ? 1 : Tavern.MaxBeer - Tavern.UsedBeer;
-        if (num > 5) num = 5;
-        if (num > RefAccount.Mushrooms - Settings.MinMushrooms) num = RefAccount.Mushrooms - Settings.MinMushrooms;
+        int beerCount = Settings.BuyBeerSeparatly ? 1 : Tavern.MaxBeer - Tavern.UsedBeer;
+        if (beerCount > 5) beerCount = 5;
+        if (beerCount > RefAccount.Mushrooms - Settings.MinMushrooms) beerCount = RefAccount.Mushrooms - Settings.MinMushrooms;
         // With the ThirstyWanderer belt enchantment and no beer used today, one beer is bought
         // even when mushrooms do not allow it.
-        if (num <= 0 && RefAccount.getItem(ItemType.Belt).Enchantment == Enchantment.ThirstyWanderer && Tavern.UsedBeer == 0)
+        if (beerCount <= 0 && RefAccount.getItem(ItemType.Belt).Enchantment == Enchantment.ThirstyWanderer && Tavern.UsedBeer == 0)
         {
-            num = 1;
+            beerCount = 1;
         }
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < beerCount; ++i)
         {
             // Stops mid-loop once the account has been stopped.
             if (!RefAccount.IsStarted) break;
             this.Tavern.buyBeer();
 
             if (!Settings.BuyBeerSeparatly)
-                Log.writeLog(String.Format(Properties.Resources.LogBuyBeerMultiple, i + 1, num), LogWeight.Info, LogSource.Tavern);
+                Log.writeLog(String.Format(Properties.Resources.LogBuyBeerMultiple, i + 1, beerCount), LogWeight.Info, LogSource.Tavern);
             else
                 Log.writeLog(String.Format(Properties.Resources.LogBuyBeerAllAtOnce, 1), LogWeight.Info, LogSource.Tavern);
         }
@@ -922,11 +922,11 @@ public class TavernTasker : CityTasker
                     }
                     break;
                 case PreferMode.RedQuests:
-                    IEnumerable<Quest> redEnpQuests = Tavern.Quests.Where(quest => (quest.RedQuest));
-                    if (redEnpQuests.Any())
+                    IEnumerable<Quest> redQuests = Tavern.Quests.Where(quest => (quest.RedQuest));
+                    if (redQuests.Any())
                     {
                         logmode = Tasker.rm.GetString(qpf.PrefMode.ToString());
-                        bestQuest = redEnpQuests.First();
+                        bestQuest = redQuests.First();
                     }
                     break;
                 case PreferMode.MissingPet:
@@ -993,10 +993,10 @@ public class TavernTasker : CityTasker
         // Updates the stored running averages used by the smart mode. For each non-red quest it
         // computes (average × count + ratio) / (count + 1) and keeps the largest, rounded to 2.
         // For example, average 10, count 4 and ratios 12 and 15 give (40 + 15) / 5 = 11.
-        if (Tavern.Quests.Where(ep_q => !ep_q.RedQuest).Any())
+        if (Tavern.Quests.Where(qu => !qu.RedQuest).Any())
         {
-            Settings.XpAverage = Math.Round(Tavern.Quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (Settings.XpAverage * Settings.QuestCount + ep_q.ExperienceRatio) / (Settings.QuestCount + 1)).Max(), 2);
-            Settings.GoldAverage = Math.Round(Tavern.Quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (Settings.GoldAverage * Settings.QuestCount + ep_q.GoldRatio) / (Settings.QuestCount + 1)).Max(), 2);
+            Settings.XpAverage = Math.Round(Tavern.Quests.Where(qu => !qu.RedQuest).Select(qu => (Settings.XpAverage * Settings.QuestCount + qu.ExperienceRatio) / (Settings.QuestCount + 1)).Max(), 2);
+            Settings.GoldAverage = Math.Round(Tavern.Quests.Where(qu => !qu.RedQuest).Select(qu => (Settings.GoldAverage * Settings.QuestCount + qu.GoldRatio) / (Settings.QuestCount + 1)).Max(), 2);
             Settings.QuestCount++;
         }
 
