@@ -90,13 +90,13 @@ namespace TorleLix.Common
     /// </summary>
     public bool send(String subject, String message, params Player[] receiver)
     {
-      bool subjectISnowVerySmalSetIt = true;
+      bool allSent = true;
       Account.Log.writeLog(String.Format(Resources.sendeMail, receiver.ToString(',')), LogWeight.Info, LogSource.Mailbox);
       for (int i = 0; i <= receiver.Length - 1; i++)
       {
-        if (Account.Send(new SendMailCommand(receiver[i], subject, message)).IsError) { subjectISnowVerySmalSetIt = false; };
+        if (Account.Send(new SendMailCommand(receiver[i], subject, message)).IsError) { allSent = false; };
       }
-      return subjectISnowVerySmalSetIt;
+      return allSent;
     }
 
     /// <summary>
@@ -190,7 +190,7 @@ namespace TorleLix.Common
     /// </summary>
     public void updateMessageList(string messagelist)
     {
-      List<Mail> sfunt = new List<Mail>();
+      List<Mail> mails = new List<Mail>();
       var items = messagelist.Split(';');
 
       foreach (var item in items)
@@ -207,27 +207,27 @@ namespace TorleLix.Common
         // it.
         header = header.Substring(0, header.LastIndexOf(','));
 
-        var headerOreder = 0;
+        var mailType = 0;
 
         var headerSubstring = header;
         // Starts the search at the comma after the third field. For "12,bob,1,7,1700" the header
-        // is "12,bob,1,7", the search starts at 2+3+1+2=8, which is that comma, so tempHeader is 9
+        // is "12,bob,1,7", the search starts at 2+3+1+2=8, which is that comma, so typeStart is 9
         // and the remainder is "7".
-        int tempHeader = headerSubstring.IndexOf(',', subItems[0].Length + subItems[1].Length + subItems[2].Length + 2) + 1;
-        headerSubstring = headerSubstring.Substring(tempHeader, headerSubstring.Length - tempHeader);
+        int typeStart = headerSubstring.IndexOf(',', subItems[0].Length + subItems[1].Length + subItems[2].Length + 2) + 1;
+        headerSubstring = headerSubstring.Substring(typeStart, headerSubstring.Length - typeStart);
 
         // The whole remainder must be a plain integer. For "12,bob,1,7,abc,1700" the remainder
-        // "7,abc" fails to parse and headerOreder becomes 0.
+        // "7,abc" fails to parse and mailType becomes 0.
         if (int.TryParse(headerSubstring, out var headerint))
-            headerOreder = headerint;
+            mailType = headerint;
         else
-            headerOreder = 0;
+            mailType = 0;
         
-        sfunt.Add(new Mail(sender, Account, Account.Server.GetLocalTime(Convert.ToInt64(subItems.Last()), 0), SFTools.GetSFDecString(headerSubstring), null, headerOreder,false, Convert.ToInt64(subItems[0]), subItems[2] == "1", false) { MailBox = Account.Mailbox });
+        mails.Add(new Mail(sender, Account, Account.Server.GetLocalTime(Convert.ToInt64(subItems.Last()), 0), SFTools.GetSFDecString(headerSubstring), null, mailType,false, Convert.ToInt64(subItems[0]), subItems[2] == "1", false) { MailBox = Account.Mailbox });
       }
 
       // Hands over a fresh copy of the parsed list as the new message page.
-      update(new List<Mail>(sfunt), MailType.Message);
+      update(new List<Mail>(mails), MailType.Message);
     }
 
     /// <summary>
@@ -238,12 +238,12 @@ namespace TorleLix.Common
     /// </summary>
     public void updateRewardMails(string pendingrewards)
     {
-      List<String> cmrdList = pendingrewards.MakeList();
+      List<String> fields = pendingrewards.MakeList();
       AllRewardMails.Clear();
-      for (int i = 0; i + 5 < cmrdList.Count; i += 6)
+      for (int i = 0; i + 5 < fields.Count; i += 6)
       {
-        var part = cmrdList.Slice(i, 6);
-        ClaimableMail rwm = new ClaimableMail
+        var part = fields.Slice(i, 6);
+        ClaimableMail rewardMail = new ClaimableMail
         {
           Status = part[1] switch
           {
@@ -264,7 +264,7 @@ namespace TorleLix.Common
           Received = Account.Server.GetLocalTime(long.Parse(part[4])),
           ClaimableUntil = Account.Server.GetLocalTime(long.Parse(part[5]))
         };
-        AllRewardMails.Add(rwm);
+        AllRewardMails.Add(rewardMail);
       }
     }
 
@@ -292,19 +292,19 @@ namespace TorleLix.Common
     /// </summary>
     public void updateCombatLog(string combatloglist)
     {
-      List<Mail> sfunt = new List<Mail>();
-      string[] misc = combatloglist.Split(',', ';');
-      for (int i = 0; i <= Convert.ToInt32(misc.Length / 6) - 1; i++)
+      List<Mail> mails = new List<Mail>();
+      string[] fields = combatloglist.Split(',', ';');
+      for (int i = 0; i <= Convert.ToInt32(fields.Length / 6) - 1; i++)
       {
-        if (misc[i * 6] == "")
+        if (fields[i * 6] == "")
           break;
-        Player sender = new Player(Account.Server) { Name = misc[i * 6 + 1] };
-        var orderber = Convert.ToInt32(misc[i * 6 + 3]);
+        Player sender = new Player(Account.Server) { Name = fields[i * 6 + 1] };
+        var mailType = Convert.ToInt32(fields[i * 6 + 3]);
 
-        sfunt.Add(new Mail(sender, Account, Account.Server.GetLocalTime(Convert.ToInt64(misc[i * 6 + 4]), 0), misc[i * 6 + 2], null, orderber, true, Convert.ToInt64(misc[i * 6]), false, misc[i * 6 + 5] == "1") { MailBox = Account.Mailbox });
+        mails.Add(new Mail(sender, Account, Account.Server.GetLocalTime(Convert.ToInt64(fields[i * 6 + 4]), 0), fields[i * 6 + 2], null, mailType, true, Convert.ToInt64(fields[i * 6]), false, fields[i * 6 + 5] == "1") { MailBox = Account.Mailbox });
 
       }
-      update(new List<Mail>(sfunt), MailType.Combat);
+      update(new List<Mail>(mails), MailType.Combat);
     }
 
 
