@@ -30,21 +30,21 @@ public class ArenaTasker(Account a) : Tasker(a)
 
     protected override LogSource LogSource => LogSource.Arena;
 
-    private System.DateTime np;
+    private System.DateTime nextFree;
 
     public System.DateTime NextFree
     {
-        get => np;
+        get => nextFree;
 
         private set
         {
             // Raises the change notice only when the value actually changes.
-            if (np == value)
+            if (nextFree == value)
             {
                 return;
             }
 
-            np = value;
+            nextFree = value;
             RefAccount.NotifyPropertyChanged("ArenaGameTimer");
         }
     }

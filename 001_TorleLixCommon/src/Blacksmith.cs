@@ -58,20 +58,20 @@ public class Blacksmith : GameElement
         // The setter stores the loaded count under today's date, while ValueDismantledSet keeps
         // the loaded date. For a load of (yesterday, 7), today holds 7 until the first read, which
         // resets it to 0.
-        var v = ISqliteDao.Instance.GetDismantledItemCount(acc.Server.Url, acc.Name);
-        ValueDismantledSet = v.Item1;
-        ValueDismantledToday = v.Item2;
+        var stored = ISqliteDao.Instance.GetDismantledItemCount(acc.Server.Url, acc.Name);
+        ValueDismantledSet = stored.Item1;
+        ValueDismantledToday = stored.Item2;
     }
 
     public void update(string smith)
     {
         // Expects at least two values: the number of dismantles left and a server timestamp that
         // is converted to local time.
-        var val = SFTools.MakeList(smith).
+        var values = SFTools.MakeList(smith).
             Select(value => SFTools.ConvertToInt64(value)).ToArray();
 
-        DismantleLeft = (int)val[0];
-        LastSpend = Account.Server.GetLocalTime(val[1]);
+        DismantleLeft = (int)values[0];
+        LastSpend = Account.Server.GetLocalTime(values[1]);
     }
 
     public bool IsAllowedToDismantle(Item pItem)

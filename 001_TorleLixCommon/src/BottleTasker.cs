@@ -141,8 +141,8 @@ public class BottleTasker : ItemTaskerBase {
             if(pot.MushroomPrice <= 0 || (RefAccount.Settings.BuyBottlesLifeMushrooms && pot.MushroomPrice <= RefAccount.Mushrooms - RefAccount.Settings.MinMushrooms)) {
                 // ignMinGold is true on the money saver's retry, which lets the full Gold be spent
                 // instead of EffectiveGold.
-                var account_money = ignMinGold ? RefAccount.Gold : RefAccount.EffectiveGold;
-                if(pot.SellPrice > account_money) {
+                var availableGold = ignMinGold ? RefAccount.Gold : RefAccount.EffectiveGold;
+                if(pot.SellPrice > availableGold) {
                     // Hands the shortfall to the money saver with BuyUsefulBottles(true) as the
                     // callback and ends this pass, so later potions are not bought in the
                     // meantime.
@@ -204,10 +204,10 @@ public class BottleTasker : ItemTaskerBase {
             var pos = item.Item1;
             var pot = item.Item2;
             if(pot.PotionType != PotionType.Eternal_Life || Settings.UseLifePotions){
-                var (num, equippedPotion) = RefAccount.HasPotionEquipped(pot.PotionType);
+                var (equippedPosition, equippedPotion) = RefAccount.HasPotionEquipped(pot.PotionType);
                 if (equippedPotion != null) {
                     //We already have a potion of that type equipped
-                    ReplaceCurrentBottle(num, equippedPotion, pos);
+                    ReplaceCurrentBottle(equippedPosition, equippedPotion, pos);
                 } else if(pot.IsUsefulFor(RefAccount)) {
                     if(RefAccount.Potion1 == null || RefAccount.Potion2 == null || RefAccount.Potion3 == null) {
                         //We got some free slots, yay

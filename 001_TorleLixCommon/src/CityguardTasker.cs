@@ -92,8 +92,8 @@ public class CityguardTasker(Account a) : CityTasker(a)
         // While now is inside the sleep window, the shift can only grow, up to the time until the
         // sleep end, and is never shortened here.
         if(GlobalSettings.Settings.SleepNight && nowTime.isTimeBetween(GlobalSettings.Settings.SleepNightStart, GlobalSettings.Settings.SleepNightEnd)) {
-            var a = realWorkTime(GlobalSettings.Settings.SleepNightEnd - nowTime + ONEDAY);
-            arbeitszeit = a < arbeitszeit ? arbeitszeit : a;
+            var untilSleepEnd = realWorkTime(GlobalSettings.Settings.SleepNightEnd - nowTime + ONEDAY);
+            arbeitszeit = untilSleepEnd < arbeitszeit ? arbeitszeit : untilSleepEnd;
         }
         // Rounds half away from zero, so 4.5 hours becomes 5, and then caps the result at 10.
         return (short)Math.Min(10, Math.Round(arbeitszeit.TotalHours, MidpointRounding.AwayFromZero));

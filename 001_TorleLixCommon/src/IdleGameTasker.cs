@@ -35,10 +35,10 @@ public class IdleGameTasker : Tasker
         // The first delay grows by 30 seconds per account on the same server and is capped at 400.
         // For example, 5 accounts give 150, so the first round comes 150 to 224 seconds after
         // construction. 20 accounts give 600, capped to 400, so 400 to 599 seconds.
-        int currentAccounts = Bot.CurrentBot.ThreadSafeAccounts.Count(s => s.Server == this.RefAccount.Server) * 30;
-        currentAccounts = Math.Min(currentAccounts, 400);
+        int firstDelaySeconds = Bot.CurrentBot.ThreadSafeAccounts.Count(s => s.Server == this.RefAccount.Server) * 30;
+        firstDelaySeconds = Math.Min(firstDelaySeconds, 400);
 
-        this.nextUpgradeTiming = DateTime.Now.AddSeconds(Random.Shared.Next(currentAccounts, (int)(currentAccounts * 1.5d)));
+        this.nextUpgradeTiming = DateTime.Now.AddSeconds(Random.Shared.Next(firstDelaySeconds, (int)(firstDelaySeconds * 1.5d)));
     }
 
     public void doArenaManager()

@@ -116,11 +116,11 @@ namespace TorleLix.Common
     public override bool Equals(object obj)
     {
       if (base.Equals(obj)) return true;
-      if (obj is not Moneysaving temp) return false;
-      if (this.Source != temp.Source) return false;
-      if (this.Target != temp.Target) return false;
-      if (this.Amount != temp.Amount) return false;
-      if (this.TargetTime != temp.TargetTime) return false;
+      if (obj is not Moneysaving other) return false;
+      if (this.Source != other.Source) return false;
+      if (this.Target != other.Target) return false;
+      if (this.Amount != other.Amount) return false;
+      if (this.TargetTime != other.TargetTime) return false;
       return true;
     }
 
