@@ -470,7 +470,7 @@ public partial class Account
 
         Step("underworld gathering", Taskers.Underworld.CheckTimerStatusForResourceGathering);
 
-        Step("idle game", Taskers.IdleGame.doArenaManager);
+        Step("idle game", Taskers.IdleGame.doIdleGame);
         if (!token.IsCancellationRequested && IsActive)
         {
             try

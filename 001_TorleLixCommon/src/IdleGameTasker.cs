@@ -1,5 +1,5 @@
 /*
- * Runs the idle mini-game for one account each time doArenaManager is called. It does nothing
+ * Runs the idle mini-game for one account each time doIdleGame is called. It does nothing
  * below level 105 or while the feature is off, and it switches the feature off for good once runes
  * reach 10^151. Otherwise it first sacrifices runes, if that is enabled and available runes exceed
  * the sacrifice target, and then spends money on building upgrades, if that is enabled. All
@@ -41,7 +41,7 @@ public class IdleGameTasker : Tasker
         this.nextUpgradeTiming = DateTime.Now.AddSeconds(Random.Shared.Next(firstDelaySeconds, (int)(firstDelaySeconds * 1.5d)));
     }
 
-    public void doArenaManager()
+    public void doIdleGame()
     {
         if (this.RefAccount.Level < 105 || !this.RefAccount.Settings.IdleGameActive)
         {
