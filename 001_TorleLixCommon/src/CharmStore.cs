@@ -22,9 +22,7 @@ public class CharmStore(Account acc, List<string> data) : Shop(acc, data)
         if(this.Account.Bag.IsFull) {
             this.Account.Bag.Sell();
         }
-        foreach(var (shopPos, item) in glasses) {
-            ShopPosition pos = shopPos;
-            var glass = item;
+        foreach(var (pos, glass) in glasses) {
             var amount = glass.Amount;
             // Gold must be strictly greater than the price, so a price equal to the gold is also
             // deferred. Each glass is checked against the current gold: with 100 gold and prices

@@ -167,8 +167,7 @@ public class Mail : BaseClass, INotifyPropertyChanged
             return false;
         }
 
-        var a = new GenericEventArgs<Mail> { Value = this };
-        BaseProgram.InvokeEvent(OnDeletedMessage, this, a);
+        BaseProgram.InvokeEvent(OnDeletedMessage, this, new GenericEventArgs<Mail> { Value = this });
 
         MailBox.AllMails.Remove(this);
         MailBox.MailCount = MailBox.AllMails.Count;

@@ -836,11 +836,10 @@ public class TavernTasker : CityTasker
                         {
                             if (f == null) { continue; }
 
-                            Quest[] q = new Quest[0];
                             // A quest qualifies when its item is equippable by the fighter, the
                             // evaluator finds it useful against the item in the same slot, and its
                             // boost including gems is above MinItemBoostInPercent.
-                            q = this.Tavern.Quests.Where(quest =>
+                            Quest[] q = this.Tavern.Quests.Where(quest =>
                                                     quest.Item != null &&
                                                     f.canEquipItem(quest.Item) &&
                                                     eval.IsUsefulFor(f, quest.Item, f.getItem(quest.Item.Position)) &&
