@@ -25,7 +25,7 @@ public abstract class CityTasker(Account a) : Tasker(a)
     /// Duration is divided by 60 to compare it with CurrentALU. First throws when there are no
     /// quests.
     /// </summary>
-    public double ShortestQuestDuration() => Convert.ToDouble(this.Tavern.Quests.OrderBy(qu => qu.Duration).First().Duration) / 60d;
+    public double ShortestQuestDuration() => this.Tavern.Quests.OrderBy(qu => qu.Duration).First().Duration / 60d;
 
     public bool CanStartQuest() => this.Tavern.CurrentALU >= this.ShortestQuestDuration();
     public bool IsTavernFinished() {

@@ -58,7 +58,7 @@ namespace TorleLix.Common
 
             if (DiceGame.IsCurrentlyFirstRound)
             {
-                this.LogInfo($"{string.Format(Resources.DiceGameRoundBegin, round)}");
+                this.LogInfo(string.Format(Resources.DiceGameRoundBegin, round));
 
                 // Sells once to make room; if the bag is still full, the game is abandoned and the
                 // loop ends.
@@ -158,7 +158,7 @@ namespace TorleLix.Common
         private bool playRound(RollDiceType rollDiceType, DiceType[] dices, int round)
         {
             // None entries are left out of the action log; RollAgain entries are logged by name.
-            this.LogInfo($"{string.Format(Resources.DiceGameRoundTypeActionLog, round, string.Join(", ", dices.Where(t => t != DiceType.None).Select(x => new DiceGameDiceType(x).Name)))}");
+            this.LogInfo(string.Format(Resources.DiceGameRoundTypeActionLog, round, string.Join(", ", dices.Where(t => t != DiceType.None).Select(x => new DiceGameDiceType(x).Name))));
 
             var response = this.DiceGame.RollDice(rollDiceType, dices);
             if (response.IsError)
@@ -168,7 +168,7 @@ namespace TorleLix.Common
                 return false;
             }
 
-            this.LogInfo("    " + $"{string.Format(Resources.DiceGameRoundTypeResult, round, string.Join(", ", this.DiceGame.LatestDices.Select(x => new DiceGameDiceType(x).Name)))}");
+            this.LogInfo("    " + string.Format(Resources.DiceGameRoundTypeResult, round, string.Join(", ", this.DiceGame.LatestDices.Select(x => new DiceGameDiceType(x).Name))));
 
             bool ret;
             // A missing DiceReward means the roll lost.

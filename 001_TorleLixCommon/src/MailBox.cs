@@ -294,7 +294,7 @@ namespace TorleLix.Common
     {
       List<Mail> mails = new List<Mail>();
       string[] fields = combatloglist.Split(',', ';');
-      for (int i = 0; i <= Convert.ToInt32(fields.Length / 6) - 1; i++)
+      for (int i = 0; i <= fields.Length / 6 - 1; i++)
       {
         if (fields[i * 6] == "")
           break;

@@ -170,7 +170,7 @@ public class TavernTasker : CityTasker
                 // so beer is bought until ALU reaches 15. This reads the quests before the update
                 // below.
                 if (this.Tavern.Quest1 != null)
-                    maxAlu = Convert.ToDouble(this.Tavern.Quests.OrderByDescending(qu => qu.Duration).First().Duration) / 60.0;
+                    maxAlu = this.Tavern.Quests.OrderByDescending(qu => qu.Duration).First().Duration / 60.0;
                 else if (RefAccount.ALU > 0)
                     Log.writeLog(String.Format(TorleLix.Properties.Resources.CouldNotLoadQuests, Tavern.CurrentALU), LogWeight.Warn, LogSource.Tavern);
 
