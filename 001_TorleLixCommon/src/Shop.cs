@@ -140,7 +140,7 @@ public abstract class Shop : GameElement
 	    for (int i = 0; i < 6; i++)
 	    {
 		    //Erstelle einen neuen Gegenstand mit der in der Schleife relevanten Information
-		    Item? neuitem = TorleLix.Common.Item.parseItem(data, i * 19);
+		    Item? neuitem = TorleLix.Common.Item.parseItem(data, i * TorleLix.Common.Item.PARSE_LEN);
 		    // Only changed slots get a new object, so unchanged items keep theirs along with their
 		    // buyDesire flag. The change is logged only when an existing item is replaced, not
 		    // when a slot is first filled.
