@@ -1,5 +1,5 @@
 /*
- * Runs the idle mini-game for one account each time doArenaManager is called. It does nothing
+ * Runs the idle mini-game for one account each time doIdleGame is called. It does nothing
  * below level 105 or while the feature is off, and it switches the feature off for good once runes
  * reach 10^151. Otherwise it first sacrifices runes, if that is enabled and available runes exceed
  * the sacrifice target, and then spends money on building upgrades, if that is enabled. All
@@ -35,13 +35,13 @@ public class IdleGameTasker : Tasker
         // The first delay grows by 30 seconds per account on the same server and is capped at 400.
         // For example, 5 accounts give 150, so the first round comes 150 to 224 seconds after
         // construction. 20 accounts give 600, capped to 400, so 400 to 599 seconds.
-        int currentAccounts = Bot.CurrentBot.ThreadSafeAccounts.Count(s => s.Server == this.RefAccount.Server) * 30;
-        currentAccounts = Math.Min(currentAccounts, 400);
+        int firstDelaySeconds = Bot.CurrentBot.ThreadSafeAccounts.Count(s => s.Server == this.RefAccount.Server) * 30;
+        firstDelaySeconds = Math.Min(firstDelaySeconds, 400);
 
-        this.nextUpgradeTiming = DateTime.Now.AddSeconds(Random.Shared.Next(currentAccounts, (int)(currentAccounts * 1.5d)));
+        this.nextUpgradeTiming = DateTime.Now.AddSeconds(Random.Shared.Next(firstDelaySeconds, (int)(firstDelaySeconds * 1.5d)));
     }
 
-    public void doArenaManager()
+    public void doIdleGame()
     {
         if (this.RefAccount.Level < 105 || !this.RefAccount.Settings.IdleGameActive)
         {
