@@ -95,7 +95,7 @@ public class Fortress : GameElement
         // start at offsets in steps of four, so the entry at offset 8 has its silver at index 9.
         return new Dictionary<CostType, int>
         {
-            [CostType.Time] = int.TryParse(data[0], out var a) ? a : 0,
+            [CostType.Time] = int.TryParse(data[0], out var time) ? time : 0,
             [CostType.Silver] = int.Parse(data[1]),
             [CostType.Wood] = int.Parse(data[2]),
             [CostType.Stone] = int.Parse(data[3])
@@ -189,14 +189,14 @@ public class Fortress : GameElement
             return;
         }
 
-        foreach (var v in
+        foreach (var type in
                  Enum.GetValues<FortressBuildingType>().Where(b =>
                      b != FortressBuildingType.NotBuilding && b != FortressBuildingType.GroupBonus))
         {
             // Each building's level sits at 523 plus its numeric enum value. This ties the enum
             // values to the server list layout.
-            var i = int.Parse(data[523 + (int)v]);
-            Buildings[v].Level = i;
+            var i = int.Parse(data[523 + (int)type]);
+            Buildings[type].Level = i;
         }
 
         // The group bonus level comes from its own entry, not from the 523-based layout used by
@@ -223,12 +223,12 @@ public class Fortress : GameElement
         mage.InQueue = data[549].LowerBits();
         archer.InQueue = data[549].UpperBits();
 
-        foreach (var v in Enum.GetValues<FortressUnitType>())
+        foreach (var type in Enum.GetValues<FortressUnitType>())
         {
             // Unit start and finish times sit at 549 and 552 plus the unit's enum value. The
             // server converts them to local time.
-            Units[v].ExpandBegan = server.GetLocalTime(long.Parse(data[(int)v + 549]));
-            Units[v].ExpandFinish = server.GetLocalTime(long.Parse(data[(int)v + 552]));
+            Units[type].ExpandBegan = server.GetLocalTime(long.Parse(data[(int)type + 549]));
+            Units[type].ExpandFinish = server.GetLocalTime(long.Parse(data[(int)type + 552]));
         }
 
         // Capacity follows building level. For example, barracks level 10 gives 30 soldiers, magic
@@ -253,23 +253,23 @@ public class Fortress : GameElement
             Account.NotifyPropertyChanged(nameof(Account.ArcherCountString));
         }
 
-        foreach (var v in Enum.GetValues<FortressItemType>())
+        foreach (var type in Enum.GetValues<FortressItemType>())
         {
-            if (v == FortressItemType.None)
+            if (type == FortressItemType.None)
             {
                 continue;
             }
 
-            var res = Resources[v];
+            var res = Resources[type];
             // The offset is the item's position (wood 1, stone 2, experience 3) minus one, so wood
             // reads InStore from 562, MaxInStore from 565, and so on.
-            var i = FortressItem.getIntFromEnum(v) - 1;
+            var i = FortressItem.getIntFromEnum(type) - 1;
             res.InStore = long.Parse(data[562 + i]);
             res.MaxInStore = long.Parse(data[565 + i]);
             res.MaxSave = long.Parse(data[568 + i]);
             res.PerHour = int.Parse(data[574 + i]);
             // Experience is the only item without a next-level storage value.
-            if (v != FortressItemType.Experience)
+            if (type != FortressItemType.Experience)
             {
                 res.MaxSaveNext = long.Parse(data[583 + i]);
             }
@@ -315,9 +315,9 @@ public class Fortress : GameElement
     {
         Account.Log.writeLog(string.Format(TorleLix.Properties.Resources.FortressStartFight, opponentName, attackingSoldiers,
             Units[FortressUnitType.Soldier].Count), LogWeight.Info, LogSource.Fortress);
-        var go = Account.Send(new FortressStartPlayerFightCommand(attackingSoldiers));
-        var answer = go.getResponse<ArenaResponse>();
-        if (answer != null && !go.IsError)
+        var response = Account.Send(new FortressStartPlayerFightCommand(attackingSoldiers));
+        var answer = response.getResponse<ArenaResponse>();
+        if (answer != null && !response.IsError)
         {
             if (answer.Reward.Won)
             {
@@ -330,9 +330,9 @@ public class Fortress : GameElement
                 Account.Log.writeLog(string.Format(TorleLix.Properties.Resources.FortressAttackLose, opponentName), LogWeight.Info, LogSource.Fortress);
             }
         }
-        else if (answer != null && go.IsError)
+        else if (answer != null && response.IsError)
         {
-            Account.Log.writeLog("Error in FortressUnitAttack:" + go.ErrorString, LogWeight.Debug, LogSource.Fortress);
+            Account.Log.writeLog("Error in FortressUnitAttack:" + response.ErrorString, LogWeight.Debug, LogSource.Fortress);
         }
     }
 
@@ -447,28 +447,28 @@ public class Fortress : GameElement
             .FirstOrDefault();
     }
 
-    public int getCurrentSkipCost(FortressBuildingType fortressIndex)
+    public int getCurrentSkipCost(FortressBuildingType buildingType)
     {
-        double ss;
+        double seconds;
         // Gem search and gem mine use the gem search timer, and every other type uses the
         // expansion timer.
-        if (fortressIndex is FortressBuildingType.GemSearch or FortressBuildingType.GemMine)
+        if (buildingType is FortressBuildingType.GemSearch or FortressBuildingType.GemMine)
         {
-            ss = GemSearchFinish.Subtract(DateTime.Now).TotalSeconds;
+            seconds = GemSearchFinish.Subtract(DateTime.Now).TotalSeconds;
         }
         else
         {
-            ss = ExpandFinish.Subtract(DateTime.Now).TotalSeconds;
+            seconds = ExpandFinish.Subtract(DateTime.Now).TotalSeconds;
         }
 
         // An already finished or overdue timer returns its nonpositive second count unchanged, for
         // example -30 for 30 seconds overdue.
-        if (ss <= 0)
+        if (seconds <= 0)
         {
-            return (int)ss;
+            return (int)seconds;
         }
 
         // Otherwise each started block of 600 seconds counts as one, so 1500 seconds left gives 3.
-        return (int)Math.Ceiling(ss / 600);
+        return (int)Math.Ceiling(seconds / 600);
     }
 }

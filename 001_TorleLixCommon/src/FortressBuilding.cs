@@ -194,8 +194,8 @@ namespace TorleLix.Common
             #region Unit Building
             // A non-unit building has no training queue, so it is never reported busy.
             if (!this.Fortress.Buildings[fortressBuilding].IsUnitBuilding) return false;
-            var u = FortressUnit.getMatchingUnitType(fortressBuilding);
-            return (this.Fortress.Units[u].InQueue > 0);
+            var unitType = FortressUnit.getMatchingUnitType(fortressBuilding);
+            return (this.Fortress.Units[unitType].InQueue > 0);
 
             #endregion Unit Building
         }
@@ -307,12 +307,12 @@ namespace TorleLix.Common
         {
             if (!this.isUpgradable(true, userAction: userAction)) return false;
 
-            Response r;
+            Response response;
             // The group bonus is upgraded with its own command and skips the second
             // running-expansion check below.
             if (this.BuildingType == FortressBuildingType.GroupBonus)
             {
-                r = Fortress.Account.Send(new FortressGroupBonusUpgradeCommand());
+                response = Fortress.Account.Send(new FortressGroupBonusUpgradeCommand());
             }
             else
             {
@@ -321,16 +321,16 @@ namespace TorleLix.Common
                     this.Fortress.Account.Log.writeLog("Need to wait some more time before next upgrade", LogWeight.Debug, LogSource.Fortress);
                     return false;
                 }
-                r = Fortress.Account.Send(new FortressBuildStartCommand(this.BuildingType));
+                response = Fortress.Account.Send(new FortressBuildStartCommand(this.BuildingType));
             }
 
             // For the three errors that name a missing higher building, that building is appended
             // to BuildingPriority once. If it is already listed, the method returns without
             // logging; otherwise it logs the new last entry and then returns false. Any other
             // error returns false at once.
-            if (r.IsError)
+            if (response.IsError)
             {
-                switch (r.ErrorType)
+                switch (response.ErrorType)
                 {
                     case ResponseType.ERR_NEED_HIGHER_GUILD:
                         if (this.Fortress.BuildingPriority.Contains(FortressBuildingType.Guild)) return false;

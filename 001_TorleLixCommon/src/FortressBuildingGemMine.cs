@@ -64,34 +64,34 @@ namespace TorleLix.Common
             if (!result.HasValue) return;
 
             // The server result is one-based, so subtracting 1 gives the bag slot, e.g. 3 becomes
-            // slot 2. Results below 1 are not bag items: 0 gives r = -1, logged as unknown, and -1
-            // gives r = -2, logged as a dungeon key.
-            Int32 r = result.Value - 1;
+            // slot 2. Results below 1 are not bag items: 0 gives slot -1, logged as unknown, and -1
+            // gives slot -2, logged as a dungeon key.
+            Int32 slot = result.Value - 1;
 
-            if (r < 0)
+            if (slot < 0)
             {
-                String name = r == -2 ? TorleLix.Properties.Resources.Dungeonkey : "Unknown";
+                String name = slot == -2 ? TorleLix.Properties.Resources.Dungeonkey : "Unknown";
                 this.Fortress.Account.Log.writeLog(String.Format(TorleLix.Properties.Resources.FortressGemMineFoundItem, name, "--"), LogWeight.Info, LogSource.Fortress);
                 return;
             }
 
-            var i = this.Fortress.Account.Bag[new BagPosition(r)];
-            if (i == null) return;
+            var item = this.Fortress.Account.Bag[new BagPosition(slot)];
+            if (item == null) return;
 
-            if (i is Gem g)
+            if (item is Gem gem)
             {
-                var v = g.Value;
+                var value = gem.Value;
                 // Gems of type All have their value scaled by 100/60 before recording, e.g. 90
                 // becomes 150.
-                if (g.GemType == GemType.All)
-                    v = (Int32)((Double)v / 60 * 100);
+                if (gem.GemType == GemType.All)
+                    value = (Int32)((Double)value / 60 * 100);
 
                 ISqliteDao.Instance.UpdateAverageGemLevel(this.Fortress.Account.Server.Url,
                                                           this.Fortress.Account,
-                                                          v,
+                                                          value,
                                                           this.Fortress.Buildings[FortressBuildingType.GemMine].Level);
             }
-            this.Fortress.Account.Log.writeLog(String.Format(TorleLix.Properties.Resources.FortressGemMineFoundItem, i.GetType().Name, (r + 1).ToString()), LogWeight.Info, LogSource.Fortress);
+            this.Fortress.Account.Log.writeLog(String.Format(TorleLix.Properties.Resources.FortressGemMineFoundItem, item.GetType().Name, (slot + 1).ToString()), LogWeight.Info, LogSource.Fortress);
         }
     }
 }

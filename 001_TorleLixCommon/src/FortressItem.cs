@@ -35,10 +35,10 @@ namespace TorleLix.Common
                     - (this.Fortress.RessourceTimeStamp + 3)) / 3600;
                 if (timediff < 0)
                     timediff = 0;
-                double _currentinstore = this.InStore + (timediff * this.PerHour);
-                if (_currentinstore > this.MaxInStore)
-                    _currentinstore = this.MaxInStore;
-                return _currentinstore;
+                double current = this.InStore + (timediff * this.PerHour);
+                if (current > this.MaxInStore)
+                    current = this.MaxInStore;
+                return current;
             }
         }
 
@@ -60,10 +60,10 @@ namespace TorleLix.Common
             }
         }
 
-        public FortressItem(FortressItemType type, Fortress _fort)
+        public FortressItem(FortressItemType type, Fortress fort)
         {
             this.ItemType = type;
-            this.Fortress = _fort;
+            this.Fortress = fort;
         }
 
         public void Gather()
@@ -76,17 +76,17 @@ namespace TorleLix.Common
                 return;
             }
 
-            Int32 GatheredItem = (Int32)CurrentInStore;
+            Int32 gathered = (Int32)CurrentInStore;
 
             // The logged amount is the truncated store content, capped to the free space except
             // for experience: Saved 900, MaxSave 1000 and 250 in store logs 100.
-            Int64 j = ItemType == FortressItemType.Experience ? GatheredItem : (GatheredItem > (MaxSave - Saved) ? (MaxSave - Saved) : GatheredItem);
+            Int64 amount = ItemType == FortressItemType.Experience ? gathered : (gathered > (MaxSave - Saved) ? (MaxSave - Saved) : gathered);
 
             var response = this.Fortress.Account.Send(new FortressGatherCommand(ItemType));
 
-            String ItemName = rm.GetString("Gathered" + this.ItemType.ToString());
+            String format = rm.GetString("Gathered" + this.ItemType.ToString());
 
-            this.Fortress.Account.Log.writeLog(String.Format(ItemName, j.Pretty()), LogWeight.Info, LogSource.Fortress);
+            this.Fortress.Account.Log.writeLog(String.Format(format, amount.Pretty()), LogWeight.Info, LogSource.Fortress);
         }
 
         public static Int32 getIntFromEnum(FortressItemType type)

@@ -389,17 +389,17 @@ public class FortressTasker : Tasker {
                      FortressUnitType.Archer,
                      FortressUnitType.Soldier
                  }) {
-            (bool success, var a1) = trainUnit(fortressUnitType);
+            (bool success, var training) = trainUnit(fortressUnitType);
             if (success) {
-                prioByLvl.Add(a1.Item1, a1.Item2);
+                prioByLvl.Add(training.Item1, training.Item2);
             }
         }
 
         // Each delegate is called with the free queue space read just before training, so queue
         // changes from earlier training are included.
-        foreach ((var t, FortressUnitType value) in prioByLvl.OrderBy(t => Fortress.Units[t.Value].Level)) {
-            int count = Fortress.Units[value].PossibleForQueue;
-            if (!t(count)) {
+        foreach ((var train, FortressUnitType unitType) in prioByLvl.OrderBy(t => Fortress.Units[t.Value].Level)) {
+            int count = Fortress.Units[unitType].PossibleForQueue;
+            if (!train(count)) {
                 return;
             }
         }
@@ -439,11 +439,11 @@ public class FortressTasker : Tasker {
     /// its building is the next upgrade, it trains only a limited batch here and returns false.
     /// </summary>
     private (bool, (Func<int, bool>, FortressUnitType)) trainUnit(FortressUnitType fortressUnitType) {
-        var agg = false;
-        (Func<int, bool>, FortressUnitType) a = (Fortress.Units[fortressUnitType].Train, fortressUnitType);
+        var trainLater = false;
+        (Func<int, bool>, FortressUnitType) training = (Fortress.Units[fortressUnitType].Train, fortressUnitType);
 
         if (!TrainPossible(fortressUnitType)) {
-            return (agg, a);
+            return (trainLater, training);
         }
 
         var nextFortressBuildingType = Fortress.GetNextFortressBuilding()?.BuildingType;
@@ -462,10 +462,10 @@ public class FortressTasker : Tasker {
             }
         }
         else {
-            agg = true;
+            trainLater = true;
         }
 
-        return (agg, a);
+        return (trainLater, training);
     }
 
     /// <summary>

@@ -64,13 +64,13 @@ public class FortressUnit {
     /// FortressForgeUnitLevel at the forge level.
     /// </summary>
     public bool UpgradePossible() {
-        var isWoodEnough = UpgradeCosts[CostType.Stone] <= Fortress.Resources[FortressItemType.Stone].Saved;
-        var isStoneEnough = UpgradeCosts[CostType.Wood] <= Fortress.Resources[FortressItemType.Wood].Saved;
+        var isStoneEnough = UpgradeCosts[CostType.Stone] <= Fortress.Resources[FortressItemType.Stone].Saved;
+        var isWoodEnough = UpgradeCosts[CostType.Wood] <= Fortress.Resources[FortressItemType.Wood].Saved;
         // Forge level 3 reads 35; any forge level of 21 or more uses the last entry, 150.
-        var wallVisible = Fortress.Buildings[FortressBuildingType.Forge].Level >= FortressForgeUnitLevel.Length
+        var maxUnitLevel = Fortress.Buildings[FortressBuildingType.Forge].Level >= FortressForgeUnitLevel.Length
             ? FortressForgeUnitLevel[^1]
             : FortressForgeUnitLevel[Fortress.Buildings[FortressBuildingType.Forge].Level];
-        var possibleToUpgradeToThisLevel = wallVisible > Fortress.Units[this.UnitType].Level;
+        var possibleToUpgradeToThisLevel = maxUnitLevel > Fortress.Units[this.UnitType].Level;
 
         return isWoodEnough
                && isStoneEnough
