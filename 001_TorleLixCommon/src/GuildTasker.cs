@@ -81,14 +81,14 @@ public class GuildTasker(Account a) : Tasker(a)
         {
             return false;
         }
-        var timeSpan = CalculateWaitTime(earliest.Value);
+        var wait = CalculateWaitTime(earliest.Value);
 
-        LogInfo(string.Format(Properties.Resources.GuildFightWait, timeSpan.ToString("hh\\:mm\\:ss")));
+        LogInfo(string.Format(Properties.Resources.GuildFightWait, wait.ToString("hh\\:mm\\:ss")));
         // The wait can last many minutes, so the account may have stopped and the guild data may
         // be stale when it ends; the checks that follow handle both.
-        if (timeSpan > TimeSpan.Zero)
+        if (wait > TimeSpan.Zero)
         {
-            await Task.Delay(timeSpan);
+            await Task.Delay(wait);
         }
         if (!RefAccount.IsActive)
         {
@@ -227,11 +227,11 @@ public class GuildTasker(Account a) : Tasker(a)
         // With useSettingDelay the wait is whole minutes from the user range, for example 5..19
         // for settings 5 and 20. Otherwise NextDouble gives a random fraction of one minute, under
         // 60 seconds.
-        var opponent = TimeSpan.FromMinutes(useSettingDelay ? Random.Shared.Next(userMinWaitMinutes, userMaxWaitMinutes) : Random.Shared.NextDouble());
-        LogInfo(string.Format(Properties.Resources.GuildPortalWait, opponent.ToString("hh\\:mm\\:ss")));
-        if (opponent > TimeSpan.Zero)
+        var wait = TimeSpan.FromMinutes(useSettingDelay ? Random.Shared.Next(userMinWaitMinutes, userMaxWaitMinutes) : Random.Shared.NextDouble());
+        LogInfo(string.Format(Properties.Resources.GuildPortalWait, wait.ToString("hh\\:mm\\:ss")));
+        if (wait > TimeSpan.Zero)
         {
-            await Task.Delay(opponent);
+            await Task.Delay(wait);
         }
         if (!RefAccount.IsActive)
         {
@@ -264,24 +264,24 @@ public class GuildTasker(Account a) : Tasker(a)
 
         // Empty names are dropped and the order is shuffled, so repeated runs do not always start
         // with the same favourite.
-        var foundFong = Settings.GuildFightsFavoriteGuilds.Where(s => !string.IsNullOrEmpty(s)).OrderBy(_ => Random.Shared.Next()).ToList();
+        var favorites = Settings.GuildFightsFavoriteGuilds.Where(s => !string.IsNullOrEmpty(s)).OrderBy(_ => Random.Shared.Next()).ToList();
         var success = false;
         // The loop walks this local copy, so removing a name from the settings below does not
         // disturb it.
-        foreach (var guildName in foundFong)
+        foreach (var guildName in favorites)
         {
-            var g = Guild.GetOtherGuild(RefAccount.Server, guildName);
-            if (g == null) continue;
-            g.update();
+            var target = Guild.GetOtherGuild(RefAccount.Server, guildName);
+            if (target == null) continue;
+            target.update();
             // A target whose defense time lies ahead is already being attacked, so it is skipped
             // without a request.
-            if (g.NextDefense >= DateTime.Now)
+            if (target.NextDefense >= DateTime.Now)
             {
                 LogInfo(string.Format(Properties.Resources.ErrGuildUnderAttack, guildName));
                 continue;
             }
 
-            var res = Guild.StartGuildFight(g, RefAccount);
+            var res = Guild.StartGuildFight(target, RefAccount);
             switch (res)
             {
                 case StartFightResult.ERR_GUILD_ALREADY_UNDER_ATTACK:
@@ -420,8 +420,8 @@ public class GuildTasker(Account a) : Tasker(a)
             LogInfo(string.Format(Properties.Resources.GuildFightWaitDoneNoAttack, excuse));
         }
 
-        var excuse1 = GetDefenseExcuse();
-        if (excuse1 == null)
+        var defenseExcuse = GetDefenseExcuse();
+        if (defenseExcuse == null)
         {
             var response = RefAccount.Send(new JoinDefenseCommand());
             if (response.ErrorString == "group does not exist")
@@ -433,7 +433,7 @@ public class GuildTasker(Account a) : Tasker(a)
                     Guild.NextDefense.ToString(), Guild.AttackingGuild != null ? Guild.AttackingGuild.Name : ""));
         }
         else
-            LogInfo(string.Format(Properties.Resources.GuildFightWaitDoneNoDefense, excuse1));
+            LogInfo(string.Format(Properties.Resources.GuildFightWaitDoneNoDefense, defenseExcuse));
     }
 
     public string GetAttackExcuse()
