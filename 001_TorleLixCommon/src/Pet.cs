@@ -938,25 +938,25 @@ namespace TorleLix.Common
         /// Expects at least 17 values: index, level, armour and class, then five base and five
         /// bonus skills, then minimum and maximum damage and the element code.
         /// </summary>
-        public void update(long[] array)
+        public void update(long[] stats)
         {
-            Index = (int) array[0];
-            Level = (int) array[1];
-            Armor = (int) array[2];
-            Class = (ClassType) array[3];
-            var baseSkill = new SkillJar((int) array[4], (int) array[5], (int) array[6], (int) array[7],
-                (int) array[8]);
-            var bonusSkill = new SkillJar((int) array[9], (int) array[10], (int) array[11],
-                (int) array[12], (int) array[13]);
+            Index = (int) stats[0];
+            Level = (int) stats[1];
+            Armor = (int) stats[2];
+            Class = (ClassType) stats[3];
+            var baseSkill = new SkillJar((int) stats[4], (int) stats[5], (int) stats[6], (int) stats[7],
+                (int) stats[8]);
+            var bonusSkill = new SkillJar((int) stats[9], (int) stats[10], (int) stats[11],
+                (int) stats[12], (int) stats[13]);
             // Creates a fresh Skills holding both the base and the bonus values from the array.
             Skills = new Skills(baseSkill, bonusSkill);
-            MinDamageBase = (int) array[14];
-            MaxDamageBase = (int) array[15];
+            MinDamageBase = (int) stats[14];
+            MaxDamageBase = (int) stats[15];
             // An element code of 0 means it is derived from the index; otherwise the code is
             // shifted up by one, so 2 becomes (PetClass)3.
-            Element = array[16] == 0
-                ? PetGetElementFromIndex((int) array[0])
-                : (PetClass) (((int) array[16]) + 1);
+            Element = stats[16] == 0
+                ? PetGetElementFromIndex((int) stats[0])
+                : (PetClass) (((int) stats[16]) + 1);
             // Recomputes Class and the base skills from Index, Level and Element, and armour and
             // damage as well unless the class is All, replacing the values read just above; the
             // bonus values are kept.

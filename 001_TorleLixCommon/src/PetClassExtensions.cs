@@ -29,7 +29,7 @@ public static class PetClassExtensions
     /// <summary>
     /// Inverse of GetDungeonType for the five elements; any other dungeon type gives PetClass.None.
     /// </summary>
-    public static PetClass GetPetClass(this DungeonType element) => element switch
+    public static PetClass GetPetClass(this DungeonType type) => type switch
     {
         DungeonType.PetShadow => PetClass.Shadow,
         DungeonType.PetLight => PetClass.Light,

@@ -46,10 +46,10 @@ public class PetCollection(Account acc) : GameElement("PetCollection", acc), IEn
 
     public void updateOwnPets(string raw)
     {
-        var hallo = SFTools.MakeList(raw);
+        var fields = SFTools.MakeList(raw);
         // Every value is read by fixed position, up to index 254, so a shorter list throws
         // IndexOutOfRangeException.
-        var petData = hallo.Select(value => SFTools.ConvertToInt64(value)).ToArray();
+        var petData = fields.Select(value => SFTools.ConvertToInt64(value)).ToArray();
         TotalNumberOfCollectedPets = (int)petData[103];
         // Indexed below by element value minus one, so element values 1 to 5 use slots 0 to 4.
         NumberOfExploredPets = [(int)petData[210], (int)petData[211], (int)petData[212], (int)petData[213], (int)petData[214]];
@@ -155,9 +155,9 @@ public class PetCollection(Account acc) : GameElement("PetCollection", acc), IEn
     /// </summary>
     internal void updatePetStats(string ownpetstats)
     {
-        var helper = SFTools.MakeList(ownpetstats).Select(value => SFTools.ConvertToInt64(value)).ToArray();
-        var id = (int)helper[0];
-        Pets[id].Item2.update(helper);
+        var stats = SFTools.MakeList(ownpetstats).Select(value => SFTools.ConvertToInt64(value)).ToArray();
+        var id = (int)stats[0];
+        Pets[id].Item2.update(stats);
     }
 
     /// <summary>

@@ -27,8 +27,8 @@ public class PetDungeonFightResponse : BaseResponse
         Rounds = fight.ToList();
         Reward = reward;
 
-        var info = ((PetDungeonFightCommand)Command).HabitatType;
-        var dungeonType = info.GetDungeonType();
+        var habitat = ((PetDungeonFightCommand)Command).HabitatType;
+        var dungeonType = habitat.GetDungeonType();
         PetDungeon? dungeon = null;
         if (Account.Taskers.Dungeon.PetDungeons.TryGetValue(dungeonType, out var value))
         {
@@ -57,12 +57,12 @@ public class PetDungeonFightResponse : BaseResponse
         // progress message.
         if (Reward.Won && NewLevel >= 26)
         {
-            Account.Log.writeLog(string.Format(Properties.Resources.PetDungeonCompleted, rm.GetString(info.ToString())), LogWeight.Info,
+            Account.Log.writeLog(string.Format(Properties.Resources.PetDungeonCompleted, rm.GetString(habitat.ToString())), LogWeight.Info,
                    LogSource.Pet);
         }
         else
         {
-            Account.Log.writeLog(string.Format(Reward.Won ? Properties.Resources.PetDungeonErfolg : Properties.Resources.PetDungeonNiederlage, rm.GetString(info.ToString()), OldLevel, NewLevel), LogWeight.Info,
+            Account.Log.writeLog(string.Format(Reward.Won ? Properties.Resources.PetDungeonErfolg : Properties.Resources.PetDungeonNiederlage, rm.GetString(habitat.ToString()), OldLevel, NewLevel), LogWeight.Info,
             LogSource.Pet);
         }
 
@@ -89,10 +89,10 @@ public class PetDungeonFightResponse : BaseResponse
         }
         else
         {
-            var roundedDiff = Math.Round((double)lastRound.FoeNewLife / foe.getLife() *
+            var percent = Math.Round((double)lastRound.FoeNewLife / foe.getLife() *
                                           100, 2);
             str.AppendLine(
-                $"{Properties.Resources.Restleben}: {lastRound.YourNewLife} <=> {lastRound.FoeNewLife} ({roundedDiff}%)");
+                $"{Properties.Resources.Restleben}: {lastRound.YourNewLife} <=> {lastRound.FoeNewLife} ({percent}%)");
         }
 
         Account.Log.writeLog(str.ToString(), LogWeight.Info, LogSource.Pet);

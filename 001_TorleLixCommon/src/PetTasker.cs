@@ -45,19 +45,19 @@ namespace TorleLix.Common
                 PetFeedMode.None => static delegate {
                     return (Pet)null;
                 },
-                PetFeedMode.LowestLevel => static (IEnumerable<Pet> q) => q.MinBy((Pet p) => (p.Level, -p.Index)),
-                PetFeedMode.HighestLevel => static (IEnumerable<Pet> r) => r.MaxBy((Pet p) => (p.Level, p.Index)),
-                PetFeedMode.HighestIndex => static (IEnumerable<Pet> t) => t.MaxBy((Pet p) => p.Index),
-                PetFeedMode.PriorityList => delegate (IEnumerable<Pet> u)
+                PetFeedMode.LowestLevel => static (IEnumerable<Pet> candidates) => candidates.MinBy((Pet p) => (p.Level, -p.Index)),
+                PetFeedMode.HighestLevel => static (IEnumerable<Pet> candidates) => candidates.MaxBy((Pet p) => (p.Level, p.Index)),
+                PetFeedMode.HighestIndex => static (IEnumerable<Pet> candidates) => candidates.MaxBy((Pet p) => p.Index),
+                PetFeedMode.PriorityList => delegate (IEnumerable<Pet> candidates)
                 {
                     // Every candidate shares the element of the fruit being handled, so exactly
                     // one distinct element remains.
-                    PetClass element = u.Select((Pet p) => p.Element).Distinct().Single();
+                    PetClass element = candidates.Select((Pet p) => p.Element).Distinct().Single();
                     IEnumerable<int> source = settings.GetPetFeedingPriority(element).Select((int number) => Pet.IndexFromNumber(element, number));
                     // The join keeps the order of the priority list, so the first listed pet that
                     // is feedable is returned, or null if none is.
                     return (from index in source
-                            join pet in u on index equals pet.Index
+                            join pet in candidates on index equals pet.Index
                             select pet).FirstOrDefault();
                 },
             };
@@ -142,20 +142,20 @@ namespace TorleLix.Common
             }
 
             PetCollection petCollection = RefAccount.PetCollection;
-            TimeSpan t = petCollection.NextFreeFight - DateTime.Now;
+            TimeSpan wait = petCollection.NextFreeFight - DateTime.Now;
             // Adds 1–2 minutes and 1–49 seconds, since Next's upper bound is exclusive. If the
             // free fight is already overdue by more than that, there is no wait.
-            t = t.Add(TimeSpan.FromMinutes(Random.Shared.Next(1, 3)));
-            t = t.Add(TimeSpan.FromSeconds(Random.Shared.Next(1, 50)));
-            if (t > TimeSpan.Zero)
+            wait = wait.Add(TimeSpan.FromMinutes(Random.Shared.Next(1, 3)));
+            wait = wait.Add(TimeSpan.FromSeconds(Random.Shared.Next(1, 50)));
+            if (wait > TimeSpan.Zero)
             {
-                await Task.Delay(t);
+                await Task.Delay(wait);
             }
             // Checked after the delay because the account may have stopped while waiting.
             if (RefAccount.IsActive)
             {
                 // Sums pet levels per habitat that has not fought yet, ordered weakest first.
-                var habitats = petCollection.Pets.Where((KeyValuePair<int, Tuple<PetClass, Pet>> p) => !petCollection.HabitatFightsDone[p.Value.Item1]).GroupBy((KeyValuePair<int, Tuple<PetClass, Pet>> p) => p.Value.Item1).Select((IGrouping<PetClass, KeyValuePair<int, Tuple<PetClass, Pet>>> g) => (habitat: g.Key, level: g.Sum((KeyValuePair<int, Tuple<PetClass, Pet>> p) => p.Value.Item2.Level))).OrderBy(kvp => kvp.level)
+                var habitats = petCollection.Pets.Where((KeyValuePair<int, Tuple<PetClass, Pet>> p) => !petCollection.HabitatFightsDone[p.Value.Item1]).GroupBy((KeyValuePair<int, Tuple<PetClass, Pet>> p) => p.Value.Item1).Select((IGrouping<PetClass, KeyValuePair<int, Tuple<PetClass, Pet>>> g) => (habitat: g.Key, level: g.Sum((KeyValuePair<int, Tuple<PetClass, Pet>> p) => p.Value.Item2.Level))).OrderBy(h => h.level)
                     .ToList();
                 PetClass petClass = GetHabitatToFightWith(habitats);
                 // With no rule matching, the weakest unfought habitat is used.
