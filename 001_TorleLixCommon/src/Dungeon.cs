@@ -441,8 +441,7 @@ namespace TorleLix.Common
                         Log.GeneralLog.writeLog("Could not parse dungeon file section " + key, LogWeight.Error, LogSource.Dungeon);
                         continue;
                     }
-                    var rawDungeon = section;
-                    var monsters = rawDungeon.Get<JsonArray?>("monsters", null).OfType<JsonNode>().Select(raw =>
+                    var monsters = section.Get<JsonArray?>("monsters", null).OfType<JsonNode>().Select(raw =>
                         raw.Get<string?>("special", null) == "mirror"
                             ? new MirrorMonster()
                             : parseMonster(raw))
@@ -450,7 +449,7 @@ namespace TorleLix.Common
                     var dungeon = new DungeonGlobalInfo
                     {
                         PossibleMonsters = monsters,
-                        MaximumLevel = rawDungeon.Get<int>("levels"),
+                        MaximumLevel = section.Get<int>("levels"),
                     };
                     dungeons.Add(dungeonType, dungeon);
                 }

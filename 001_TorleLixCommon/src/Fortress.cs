@@ -195,8 +195,7 @@ public class Fortress : GameElement
         {
             // Each building's level sits at 523 plus its numeric enum value. This ties the enum
             // values to the server list layout.
-            var i = int.Parse(data[523 + (int)type]);
-            Buildings[type].Level = i;
+            Buildings[type].Level = int.Parse(data[523 + (int)type]);
         }
 
         // The group bonus level comes from its own entry, not from the 523-based layout used by

@@ -82,7 +82,7 @@ namespace TorleLix.Common
             // for experience: Saved 900, MaxSave 1000 and 250 in store logs 100.
             Int64 amount = ItemType == FortressItemType.Experience ? gathered : (gathered > (MaxSave - Saved) ? (MaxSave - Saved) : gathered);
 
-            var response = this.Fortress.Account.Send(new FortressGatherCommand(ItemType));
+            this.Fortress.Account.Send(new FortressGatherCommand(ItemType));
 
             String format = rm.GetString("Gathered" + this.ItemType.ToString());
 

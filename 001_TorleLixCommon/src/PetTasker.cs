@@ -70,8 +70,7 @@ namespace TorleLix.Common
             using var enumerator = RefAccount.PetCollection.Fruits.Where((KeyValuePair<PetClass, int> p) => p.Value >= 1).GetEnumerator();
             while (enumerator.MoveNext())
             {
-                KeyValuePair<PetClass, int> current = enumerator.Current;
-                var (petType, _) = current;
+                var (petType, _) = enumerator.Current;
                 // The total count of fruit across all elements, recomputed on each pass and passed
                 // to FeedIt.
                 int feedsMax = RefAccount.PetCollection.Fruits.Sum((KeyValuePair<PetClass, int> p) => p.Value);
