@@ -195,12 +195,12 @@ public class Fortress : GameElement
         {
             // Each building's level sits at 523 plus its numeric enum value. This ties the enum
             // values to the server list layout.
-            Buildings[type].Level = int.Parse(data[523 + (int)type]);
+            Buildings[type].Level = int.Parse(data[Account.SaveFortressBuildings + (int)type]);
         }
 
         // The group bonus level comes from its own entry, not from the 523-based layout used by
         // the other buildings.
-        Buildings[FortressBuildingType.GroupBonus].Level = int.Parse(data[598]);
+        Buildings[FortressBuildingType.GroupBonus].Level = int.Parse(data[Account.SaveFortressGroupBonus]);
 
         // Count and capacity are captured before overwriting, so the three checks below can raise
         // a change notification only for units whose pair really changed.
@@ -214,9 +214,9 @@ public class Fortress : GameElement
 
         // Two values are packed in each of entries 547 to 549. LowerBits and UpperBits of one
         // entry feed two different fields.
-        soldier.Count = data[547].LowerBits();
-        mage.Count = data[547].UpperBits();
-        archer.Count = data[548].LowerBits();
+        soldier.Count = data[Account.SaveFortressSoldiersMages].LowerBits();
+        mage.Count = data[Account.SaveFortressSoldiersMages].UpperBits();
+        archer.Count = data[Account.SaveFortressArchers].LowerBits();
 
         soldier.InQueue = data[548].UpperBits();
         mage.InQueue = data[549].LowerBits();
