@@ -520,7 +520,7 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.MoldyForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.Erogenion;
@@ -532,7 +532,7 @@ namespace TorleLix.Common
                             break;
                         case 5:
                             location = QuestLocation.SprawlingJungle;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             season = Season.Spring;
                             break;
                         case 6:
@@ -552,7 +552,7 @@ namespace TorleLix.Common
                             break;
                         case 9:
                             location = QuestLocation.SkullIsland;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Monday;
                             break;
                         case 10:
@@ -567,7 +567,7 @@ namespace TorleLix.Common
                             break;
                         case 12:
                             location = QuestLocation.Northrunt;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Wednesday;
                             break;
                         case 13:
@@ -616,7 +616,7 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.Gnarogrim;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.Erogenion;
@@ -628,7 +628,7 @@ namespace TorleLix.Common
                             break;
                         case 5:
                             location = QuestLocation.Northrunt;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 6:
                             location = QuestLocation.TuskMountain;
@@ -711,24 +711,24 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.Maerwynn;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.SprawlingJungle;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 4:
                             location = QuestLocation.SplitCanyon;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 5:
                             location = QuestLocation.BlackForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Monday;
                             break;
                         case 6:
                             location = QuestLocation.BlackWaterSwamp;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             special = SpecialSituation.Midnight;
                             break;
                         case 7:
@@ -743,7 +743,7 @@ namespace TorleLix.Common
                             break;
                         case 9:
                             location = QuestLocation.ShadowrockMountain;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Friday;
                             break;
                         case 10:
@@ -753,17 +753,17 @@ namespace TorleLix.Common
                             break;
                         case 11:
                             location = QuestLocation.FloodedCaldwell;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Monday;
                             break;
                         case 12:
                             location = QuestLocation.TuskMountain;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Tuesday;
                             break;
                         case 13:
                             location = QuestLocation.Erogenion;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Wednesday;
                             break;
                         case 14:
@@ -807,11 +807,11 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.FloodedCaldwell;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.BlackWaterSwamp;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 4:
                             location = QuestLocation.TuskMountain;
@@ -819,12 +819,12 @@ namespace TorleLix.Common
                             break;
                         case 5:
                             location = QuestLocation.BustedLands;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Tuesday;
                             break;
                         case 6:
                             location = QuestLocation.MoldyForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             season = Season.Autumn;
                             break;
                         case 7:
@@ -844,7 +844,7 @@ namespace TorleLix.Common
                             break;
                         case 10:
                             location = QuestLocation.SprawlingJungle;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Wednesday;
                             break;
                         case 11:
@@ -864,7 +864,7 @@ namespace TorleLix.Common
                             break;
                         case 14:
                             location = QuestLocation.EvernightForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Saturday;
                             break;
                         case 15: 
