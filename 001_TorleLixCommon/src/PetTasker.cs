@@ -43,7 +43,7 @@ namespace TorleLix.Common
             Func<IEnumerable<Pet>, Pet> pickPet = settings.PetsFeedMode switch
             {
                 PetFeedMode.None => static delegate {
-                    return (Pet)null;
+                    return null;
                 },
                 PetFeedMode.LowestLevel => static (IEnumerable<Pet> candidates) => candidates.MinBy((Pet p) => (p.Level, -p.Index)),
                 PetFeedMode.HighestLevel => static (IEnumerable<Pet> candidates) => candidates.MaxBy((Pet p) => (p.Level, p.Index)),
