@@ -520,7 +520,7 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.MoldyForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.Erogenion;
@@ -532,7 +532,7 @@ namespace TorleLix.Common
                             break;
                         case 5:
                             location = QuestLocation.SprawlingJungle;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             season = Season.Spring;
                             break;
                         case 6:
@@ -552,7 +552,7 @@ namespace TorleLix.Common
                             break;
                         case 9:
                             location = QuestLocation.SkullIsland;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Monday;
                             break;
                         case 10:
@@ -567,7 +567,7 @@ namespace TorleLix.Common
                             break;
                         case 12:
                             location = QuestLocation.Northrunt;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Wednesday;
                             break;
                         case 13:
@@ -616,7 +616,7 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.Gnarogrim;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.Erogenion;
@@ -628,7 +628,7 @@ namespace TorleLix.Common
                             break;
                         case 5:
                             location = QuestLocation.Northrunt;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 6:
                             location = QuestLocation.TuskMountain;
@@ -711,24 +711,24 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.Maerwynn;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.SprawlingJungle;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 4:
                             location = QuestLocation.SplitCanyon;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 5:
                             location = QuestLocation.BlackForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Monday;
                             break;
                         case 6:
                             location = QuestLocation.BlackWaterSwamp;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             special = SpecialSituation.Midnight;
                             break;
                         case 7:
@@ -743,7 +743,7 @@ namespace TorleLix.Common
                             break;
                         case 9:
                             location = QuestLocation.ShadowrockMountain;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Friday;
                             break;
                         case 10:
@@ -753,17 +753,17 @@ namespace TorleLix.Common
                             break;
                         case 11:
                             location = QuestLocation.FloodedCaldwell;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Monday;
                             break;
                         case 12:
                             location = QuestLocation.TuskMountain;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Tuesday;
                             break;
                         case 13:
                             location = QuestLocation.Erogenion;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Wednesday;
                             break;
                         case 14:
@@ -807,11 +807,11 @@ namespace TorleLix.Common
                             break;
                         case 2:
                             location = QuestLocation.FloodedCaldwell;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 3:
                             location = QuestLocation.BlackWaterSwamp;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             break;
                         case 4:
                             location = QuestLocation.TuskMountain;
@@ -819,12 +819,12 @@ namespace TorleLix.Common
                             break;
                         case 5:
                             location = QuestLocation.BustedLands;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Tuesday;
                             break;
                         case 6:
                             location = QuestLocation.MoldyForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             season = Season.Autumn;
                             break;
                         case 7:
@@ -844,7 +844,7 @@ namespace TorleLix.Common
                             break;
                         case 10:
                             location = QuestLocation.SprawlingJungle;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Wednesday;
                             break;
                         case 11:
@@ -864,7 +864,7 @@ namespace TorleLix.Common
                             break;
                         case 14:
                             location = QuestLocation.EvernightForest;
-                            timeOfDay = Daytime.Night;;
+                            timeOfDay = Daytime.Night;
                             weekday = Weekday.Saturday;
                             break;
                         case 15: 
@@ -938,25 +938,25 @@ namespace TorleLix.Common
         /// Expects at least 17 values: index, level, armour and class, then five base and five
         /// bonus skills, then minimum and maximum damage and the element code.
         /// </summary>
-        public void update(long[] array)
+        public void update(long[] stats)
         {
-            Index = (int) array[0];
-            Level = (int) array[1];
-            Armor = (int) array[2];
-            Class = (ClassType) array[3];
-            var baseSkill = new SkillJar((int) array[4], (int) array[5], (int) array[6], (int) array[7],
-                (int) array[8]);
-            var bonusSkill = new SkillJar((int) array[9], (int) array[10], (int) array[11],
-                (int) array[12], (int) array[13]);
+            Index = (int) stats[0];
+            Level = (int) stats[1];
+            Armor = (int) stats[2];
+            Class = (ClassType) stats[3];
+            var baseSkill = new SkillJar((int) stats[4], (int) stats[5], (int) stats[6], (int) stats[7],
+                (int) stats[8]);
+            var bonusSkill = new SkillJar((int) stats[9], (int) stats[10], (int) stats[11],
+                (int) stats[12], (int) stats[13]);
             // Creates a fresh Skills holding both the base and the bonus values from the array.
             Skills = new Skills(baseSkill, bonusSkill);
-            MinDamageBase = (int) array[14];
-            MaxDamageBase = (int) array[15];
+            MinDamageBase = (int) stats[14];
+            MaxDamageBase = (int) stats[15];
             // An element code of 0 means it is derived from the index; otherwise the code is
             // shifted up by one, so 2 becomes (PetClass)3.
-            Element = array[16] == 0
-                ? PetGetElementFromIndex((int) array[0])
-                : (PetClass) (((int) array[16]) + 1);
+            Element = stats[16] == 0
+                ? PetGetElementFromIndex((int) stats[0])
+                : (PetClass) (((int) stats[16]) + 1);
             // Recomputes Class and the base skills from Index, Level and Element, and armour and
             // damage as well unless the class is All, replacing the values read just above; the
             // bonus values are kept.
