@@ -106,9 +106,9 @@ public sealed class Battle
         Reset();
         lock (battleCache)
         {
-            if (battleCache.TryGet((this, maxSims), out var cacheBattle))
+            if (battleCache.TryGet((this, maxSims), out var cached))
             {
-                return cacheBattle;
+                return cached;
             }    
         }
         var wins = 0;
@@ -189,14 +189,14 @@ public sealed class Battle
         {
             // On the first turn only, a reaction boost on exactly one side wins the first strike;
             // otherwise a coin flip decides.
-            var willLeftStart = (leftFighter.Equip.ReactionBoost, rightFighter.Equip.ReactionBoost) switch
+            var starter = (leftFighter.Equip.ReactionBoost, rightFighter.Equip.ReactionBoost) switch
             {
                 (true, true) or (false, false) => Random.Shared.Next() % 2 == 0 ? BattleSide.Left : BattleSide.Right,
                 (true, false) => BattleSide.Left,
                 (false, true) => BattleSide.Right,
             };
-            Started = willLeftStart;
-            willStart = willLeftStart;
+            Started = starter;
+            willStart = starter;
         }
 
         var (attacker, defender) = willStart switch
@@ -464,9 +464,9 @@ public sealed class Battle
                            attacker.Class.DamageFactor(defender.Class) * levelBonus * extraBonus;
         static long calcDamage(int weapon_dmg, double damage_bonus) => (long)(weapon_dmg * damage_bonus);
         (int weaponMin, int weaponMax) = attackType == AttackType.Offhand ? attacker.Equip.Offhand : attacker.Equip.Weapon;
-        var weaponDamageSelf = calcDamage(weaponMin, damage_bonus);
-        var weaponDamageOther = calcDamage(weaponMax, damage_bonus);
-        var weaponDamage = Random.Shared.NextInt64(weaponDamageSelf, weaponDamageOther + 1);
+        var minWeaponDamage = calcDamage(weaponMin, damage_bonus);
+        var maxWeaponDamage = calcDamage(weaponMax, damage_bonus);
+        var weaponDamage = Random.Shared.NextInt64(minWeaponDamage, maxWeaponDamage + 1);
         // Crit chance is five times luck over twice the defender level, as a percentage capped at
         // 0.5; luck 200 against level 100 gives 0.05, and the bear or hound bonuses below are
         // added after the cap.

@@ -140,16 +140,16 @@ public sealed class BattleFighter
     public BattleFighter(Monster monster, Account player)
     {
         Name = monster.Name;
-        (int, int) tuple = ((int)monster.MinDamage, (int)monster.MaxDamage);
-        var (num, num2) = tuple;
+        (int, int) damage = ((int)monster.MinDamage, (int)monster.MaxDamage);
+        var (minDamage, maxDamage) = damage;
         // When both damage values are zero, the unarmed formula is used instead, with its minimum
         // then multiplied by 4 and its maximum by 5. For example, a level 8 monster gets (1, 2)
         // and ends with (4, 10).
-        if (num == 0 && num2 == 0)
+        if (minDamage == 0 && maxDamage == 0)
         {
-            tuple = CalcUnarmedBaseDmg(ItemEquipPos.Weapon, monster.Level, monster.ClassType);
-            tuple.Item1 *= 4;
-            tuple.Item2 *= 5;
+            damage = CalcUnarmedBaseDmg(ItemEquipPos.Weapon, monster.Level, monster.ClassType);
+            damage.Item1 *= 4;
+            damage.Item2 *= 5;
         }
         IsCompanion = false;
         Level = monster.Level;
@@ -163,7 +163,7 @@ public sealed class BattleFighter
         {
             ElementRes = Enum.GetValues<Element>().ToDictionary((Element a) => a, (Element a) => 0.0),
             ElementDmg = Enum.GetValues<Element>().ToDictionary((Element a) => a, (Element a) => 0.0),
-            Weapon = tuple,
+            Weapon = damage,
             // warriors has 25% block without a shield
             Offhand = new ValueTuple<int, int>(monster.ClassType == ClassType.Warrior ? 25 : 0, 0),
             ReactionBoost = false,
@@ -190,8 +190,8 @@ public sealed class BattleFighter
             return (1, 2);
         }
 
-        float num = level - 9;
-        double val;
+        float levelsAbove9 = level - 9;
+        double slotFactor;
         if (ct == ClassType.Assassin)
         {
             double num2;
@@ -206,17 +206,17 @@ public sealed class BattleFighter
                 num2 = num3;
             }
 
-            val = num2;
+            slotFactor = num2;
         }
         else
         {
-            val = 0.7;
+            slotFactor = 0.7;
         }
 
-        double num4 = num * val * ct.WeaponMultiplier();
-        double item = Math.Max(Math.Truncate(num4 * 2.0 / 3.0), 1.0);
-        double item2 = Math.Max(Math.Truncate(num4 * 4.0 / 3.0), 2.0);
-        return ((int)item, (int)item2);
+        double baseDamage = levelsAbove9 * slotFactor * ct.WeaponMultiplier();
+        double minDamage = Math.Max(Math.Truncate(baseDamage * 2.0 / 3.0), 1.0);
+        double maxDamage = Math.Max(Math.Truncate(baseDamage * 4.0 / 3.0), 2.0);
+        return ((int)minDamage, (int)maxDamage);
     }
 
     /// <summary>
@@ -240,22 +240,22 @@ public sealed class BattleFighter
             Weapon = (0, 0),
             Offhand = (0, 0)
         };
-        foreach (var (itemEquipPos2, item) in fighter.Equipment)
+        foreach (var (slot, item) in fighter.Equipment)
         {
             // A slot holding no Item counts as empty. An empty main hand gets unarmed damage, an
             // empty shield slot gets a second unarmed range only for Assassins, and other empty
             // slots add nothing.
-            if (item is not Item val)
+            if (item is not Item equipped)
             {
-                switch (itemEquipPos2)
+                switch (slot)
                 {
                     case ItemEquipPos.Weapon:
-                        Equip.Weapon = CalcUnarmedBaseDmg(itemEquipPos2, fighter.Level, fighter.Class);
+                        Equip.Weapon = CalcUnarmedBaseDmg(slot, fighter.Level, fighter.Class);
                         break;
                     case ItemEquipPos.Shield:
                         if (fighter.Class == ClassType.Assassin)
                         {
-                            Equip.Offhand = CalcUnarmedBaseDmg(itemEquipPos2, fighter.Level, fighter.Class);
+                            Equip.Offhand = CalcUnarmedBaseDmg(slot, fighter.Level, fighter.Class);
                         }
 
                         break;
@@ -264,8 +264,8 @@ public sealed class BattleFighter
             else
             {
                 // Armor is summed across every equipped item, not only armor pieces.
-                Equip.Armor += val.Armor;
-                switch (val.Enchantment)
+                Equip.Armor += equipped.Armor;
+                switch (equipped.Enchantment)
                 {
                     case Enchantment.SwordOfVengeance:
                         Equip.ExtraCritDmg = true;
@@ -278,7 +278,7 @@ public sealed class BattleFighter
                 Rune rune;
                 // Rune values are percentages stored as fractions, so a value of 30 adds 0.3 to
                 // the matching entry.
-                if ((rune = val.Rune) != null)
+                if ((rune = equipped.Rune) != null)
                 {
                     switch (rune.RuneType)
                     {
@@ -295,9 +295,9 @@ public sealed class BattleFighter
                             {
                                 // Iterates a copy of the keys so the loop does not enumerate the
                                 // dictionary whose entries it writes.
-                                foreach (Element item2 in Equip.ElementRes.Keys.ToList())
+                                foreach (Element element in Equip.ElementRes.Keys.ToList())
                                 {
-                                    Equip.ElementRes[item2] += rune.Value / 100.0;
+                                    Equip.ElementRes[element] += rune.Value / 100.0;
                                 }
 
                                 break;
@@ -317,9 +317,9 @@ public sealed class BattleFighter
                 // A weapon sets the damage range of the slot it sits in, so a weapon in the shield
                 // slot becomes Offhand damage. A shield stores its block chance in Offhand, with 0
                 // as the second value, wherever it is equipped.
-                if (val is Weapon weapon)
+                if (equipped is Weapon weapon)
                 {
-                    switch (itemEquipPos2)
+                    switch (slot)
                     {
                         case ItemEquipPos.Weapon:
                             Equip.Weapon = (weapon.MinDmg, weapon.MaxDmg);
@@ -331,7 +331,7 @@ public sealed class BattleFighter
                 }
                 else
                 {
-                    if (val is Shield shield)
+                    if (equipped is Shield shield)
                     {
                         Equip.Offhand = (shield.BlockChance, 0);
                     }
