@@ -63,14 +63,14 @@ public class ItemEvaluator : IItemEvaluator {
 			if(!GlobalSettings.Settings.RestrictLuckItems)
 				return true;
 			var luck = p.getLuck();
-			var luck2 = old.Luck;
+			var oldLuck = old.Luck;
 			if (old.Gem != null) {
 				if(old.Gem.GemType == GemType.Luck || old.Gem.GemType == GemType.All)
-					luck2 += old.Gem.Value;
+					oldLuck += old.Gem.Value;
 			}
-			luck = luck + i.Luck - luck2;
+			luck = luck + i.Luck - oldLuck;
 			var maxlevel = p.getLevel() + GlobalSettings.Settings.RestrictLuckItemsLevelDiff;
-			if(luck * 5.0 / (maxlevel * 2) <= 50.0 && i.Luck > luck2)
+			if(luck * 5.0 / (maxlevel * 2) <= 50.0 && i.Luck > oldLuck)
 				return true;
 		}
 		if(i.Strength > 0 && p.GetClass().MainClassType() == ClassType.Warrior)
@@ -131,44 +131,44 @@ public class ItemEvaluator : IItemEvaluator {
 			return 0.0;
 		if(!p.canEquipItem(i))
 			return 0.0;
-		var num = 999.99;
+		var boost = 999.99;
 		var fightSimulator = IFightSimulator.Instance;
 		var account = GetAccount(p);
-		var iItem = p.getItem(position == 0 ? i.Position : position);
-		if (iItem == null)
+		var worn = p.getItem(position == 0 ? i.Position : position);
+		if (worn == null)
 			return 999.99;
-		IItem item1 = iItem.Clone(true);
-		var iFighter = p.Copy(true);
+		IItem baseline = worn.Clone(true);
+		var fighterCopy = p.Copy(true);
 		var g = new Gem(GemType.All, 0, account.Settings.GetGemValueForBetterItemsCheck());
 		try {
 			var values = fightSimulator.checkItem(
-				iFighter, (WithGem(i, g, considerGem), WithGem(iItem, g, considerGem), item1), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, position,
+				fighterCopy, (WithGem(i, g, considerGem), WithGem(worn, g, considerGem), baseline), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, position,
 				!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange);
 			if (reportValues)
 				Report(account, p, i, values);
-			num = Math.Min(num, Math.Round(values[0] * 100.0, 2));
+			boost = Math.Min(boost, Math.Round(values[0] * 100.0, 2));
 		} catch(FightSimException) {
 			return -999.99;
 		}
 		// An assassin's weapon can also go in the shield slot, so that slot is simulated as well
 		// and the larger score is kept.
 		if (checkAllPossibleSlots && i.Position == ItemType.Weapon && p.GetClass() == ClassType.Assassin) {
-			iItem = p.getItem(ItemType.Shield);
-			if (iItem == null)
+			worn = p.getItem(ItemType.Shield);
+			if (worn == null)
 				return 999.99;
-			IItem item2 = iItem.Clone(true);
-			double num2;
+			IItem shieldBaseline = worn.Clone(true);
+			double shieldBoost;
 			try {
-				num2 = Math.Min(999.99, Math.Round(fightSimulator.checkItem(
-					iFighter, (WithGem(i, g, considerGem), WithGem(iItem, g, considerGem), item2), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, ItemType.Shield,
+				shieldBoost = Math.Min(999.99, Math.Round(fightSimulator.checkItem(
+					fighterCopy, (WithGem(i, g, considerGem), WithGem(worn, g, considerGem), shieldBaseline), account.SimulatorEnemies, account.getSkillBoni(), (DSkillJar.Empty, DSkillJar.Empty), g, ItemType.Shield,
 					!GlobalSettings.Settings.EnableNewSimulation ? SimulationType.Normal : SimulationType.AfterLastChange)[0] * 100.0, 2));
 			} catch(FightSimException) {
 				return -999.99;
 			}
-			if(num2 > num)
-				num = num2;
+			if(shieldBoost > boost)
+				boost = shieldBoost;
 		}
-		return num;
+		return boost;
 	}
 
 	/// <summary>

@@ -38,24 +38,24 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
     /// slots that are null are skipped.
     /// </summary>
     private List<EquippableFighter> GetToEquipFighters(bool manual) {
-        List<EquippableFighter> f = [];
+        List<EquippableFighter> fighters = [];
         if (Settings.EquipBetterItems || manual) {
-            f.Add(RefAccount);
+            fighters.Add(RefAccount);
         }
         if (Settings.EquipCompanion || manual) {
             if (CompanionWarrior != null) {
-                f.Add(CompanionWarrior);
+                fighters.Add(CompanionWarrior);
             }
 
             if (CompanionScout != null) {
-                f.Add(CompanionScout);
+                fighters.Add(CompanionScout);
             }
 
             if (CompanionMage != null) {
-                f.Add(CompanionMage);
+                fighters.Add(CompanionMage);
             }
         }
-        return f;
+        return fighters;
     }
 
     private bool BuyBetterInShop(EquippableFighter fighter, Shop shop) {
@@ -290,8 +290,8 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
             // alternate slot. This happens only if it beats that candidate and beats or fills the
             // alternate slot; e.g. weapon A at 0.3 under Weapon, then B at 0.4 as weapon and 0.2
             // as shield: 0.3 < 0.4 and Shield is empty, so B goes to Shield.
-            if (newItems.TryGetValue(typeOld, out var item)) {
-                if (item.Item2 < boostOld && (!newItems.TryGetValue(typeNew, out var value) || value.Item2 < boostNew)) {
+            if (newItems.TryGetValue(typeOld, out var candidate)) {
+                if (candidate.Item2 < boostOld && (!newItems.TryGetValue(typeNew, out var alternate) || alternate.Item2 < boostNew)) {
                     newItems[typeNew] = (bagPos, boostNew, i);
                 }
             } else {
@@ -349,11 +349,11 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
             return;
         }
 
-        UpgradeableFighter copyOrigin = new((Player)RefAccount);
-        BattleFighter origin = new(copyOrigin);
-        copyOrigin.Equipment = equip;
-        BattleFighter copy = new(copyOrigin);
-        if (new Battle(origin, copy).CalcWinrate(10000).Item1 < 0.5) {
+        UpgradeableFighter fighter = new((Player)RefAccount);
+        BattleFighter current = new(fighter);
+        fighter.Equipment = equip;
+        BattleFighter withManequin = new(fighter);
+        if (new Battle(current, withManequin).CalcWinrate(10000).Item1 < 0.5) {
             var r = RefAccount.Send(new SwapManequin());
             LogInfo("Swapping equipment with manequin for it's attributes");
             if (r.IsError) {
