@@ -106,9 +106,9 @@ public class CachedFightSimulator : IFightSimulator
         // collision was seen, so collided keys are always simulated again. It also means a
         // simulator result of length zero is never served from the cache.
         double[] getValueIfPossible(Tuple<long, long> charItemHash) {
-            if(cache.TryGetValue(charItemHash, out var charItem) && !hasCollision) {
-                charItem.LastAccess = DateTime.Now;
-                return charItem.Result;
+            if(cache.TryGetValue(charItemHash, out var entry) && !hasCollision) {
+                entry.LastAccess = DateTime.Now;
+                return entry.Result;
             }
             return [];
         }

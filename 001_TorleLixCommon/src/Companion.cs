@@ -139,15 +139,15 @@ public class Companion : EquippableFighter, INotifyPropertyChanged
 
         // Eternal Life in any of the account's three potion slots adds a quarter, e.g. 10000 life
         // becomes 12500.
-        bool lif = new[] { this.Account.Potion1, this.Account.Potion2, this.Account.Potion3 }.Where(p => p != null && p.PotionType == PotionType.Eternal_Life).Any();
+        bool hasEternalLife = new[] { this.Account.Potion1, this.Account.Potion2, this.Account.Potion3 }.Where(p => p != null && p.PotionType == PotionType.Eternal_Life).Any();
 
-        double lifided = 0;
-        if (lif)
+        double lifeBonus = 0;
+        if (hasEternalLife)
         {
-            lifided += life * 0.25;
+            lifeBonus += life * 0.25;
         }
 
-        return (long)(life + lifided);
+        return (long)(life + lifeBonus);
     }
 
     public override long getMaxDamage()

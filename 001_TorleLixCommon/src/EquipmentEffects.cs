@@ -63,16 +63,16 @@ public sealed class EquipmentEffects
     {
         if (obj is EquipmentEffects equipmentEffects)
         {
-            (int, int) valueTuple = Weapon;
-            var (item, item2) = valueTuple;
-            valueTuple = equipmentEffects.Weapon;
+            (int, int) pair = Weapon;
+            var (first, second) = pair;
+            pair = equipmentEffects.Weapon;
             // The tuples are compared item by item, and any mismatch falls through to false.
-            if (item == valueTuple.Item1 && item2 == valueTuple.Item2)
+            if (first == pair.Item1 && second == pair.Item2)
             {
-                valueTuple = Offhand;
-                (item, item2) = valueTuple;
-                valueTuple = equipmentEffects.Offhand;
-                if (item == valueTuple.Item1 && item2 == valueTuple.Item2 && ReactionBoost == equipmentEffects.ReactionBoost && ExtraCritDmg == equipmentEffects.ExtraCritDmg && Armor == equipmentEffects.Armor && ElementRes.DictionaryEquals(equipmentEffects.ElementRes) && ElementDmg.DictionaryEquals(equipmentEffects.ElementDmg))
+                pair = Offhand;
+                (first, second) = pair;
+                pair = equipmentEffects.Offhand;
+                if (first == pair.Item1 && second == pair.Item2 && ReactionBoost == equipmentEffects.ReactionBoost && ExtraCritDmg == equipmentEffects.ExtraCritDmg && Armor == equipmentEffects.Armor && ElementRes.DictionaryEquals(equipmentEffects.ElementRes) && ElementDmg.DictionaryEquals(equipmentEffects.ElementDmg))
                 {
                     return true;
                 }

@@ -304,19 +304,19 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 
 		public void equipItem(IItem pItem, ItemType overridePosition = ItemType.None)
         {
-            var Item = (Item)pItem;
+            var item = (Item)pItem;
             // The cast throws for an IItem that is not an Item. A null item, or one this class
             // cannot use, is ignored without notice.
-            if (Item == null || !canEquipItem(Item)) return;
+            if (item == null || !canEquipItem(item)) return;
 
             // The slot comes from overridePosition when it is given and maps to a slot, otherwise
             // from the item's own position, otherwise Head.
-            ItemEquipPos pos = (overridePosition != ItemType.None ? overridePosition.EquipPosition() : null) ?? (Item?.Position.EquipPosition()) ?? ItemEquipPos.Head;
+            ItemEquipPos pos = (overridePosition != ItemType.None ? overridePosition.EquipPosition() : null) ?? (item?.Position.EquipPosition()) ?? ItemEquipPos.Head;
             // Equipping an item equal to the one already there changes nothing and raises no
             // event.
-            if (Equals(Equipment[pos], Item)) return;
+            if (Equals(Equipment[pos], item)) return;
 
-            Equipment[pos] = Item!;
+            Equipment[pos] = item!;
 
 			// The property name raised is the slot name.
 			NotifyPropertyChanged($"{pos}");
@@ -351,24 +351,24 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 
         public IFighter convertToClass(ClassType ct, DSkillJar potionBoni, DSkillJar petBoni, bool pOverride = false, double damageFactor = 1)
         {
-            FixValuePlayer temp = FixValuePlayer.toClass(this, ct, potionBoni, petBoni, pOverride, damageFactor);
+            FixValuePlayer converted = FixValuePlayer.toClass(this, ct, potionBoni, petBoni, pOverride, damageFactor);
             // Shifts the converted fighter's level by the global relative level and clamps it at
             // 1, so level 5 with -10 becomes 1.
-            temp.Level += GlobalSettings.Settings.SimulationRelativeLevel;
-            if (temp.Level < 1) temp.Level = 1;
+            converted.Level += GlobalSettings.Settings.SimulationRelativeLevel;
+            if (converted.Level < 1) converted.Level = 1;
 
-            return temp;
+            return converted;
         }
         /// <summary>
         /// Same as the overload above, but with no potion or pet boosts.
         /// </summary>
         public IFighter convertToClass(ClassType ct, bool pOverride = false, double damageFactor = 1)
         {
-            FixValuePlayer temp = FixValuePlayer.toClass(this, ct, DSkillJar.Empty, DSkillJar.Empty, pOverride, damageFactor);
-            temp.Level += GlobalSettings.Settings.SimulationRelativeLevel;
-            if (temp.Level < 1) temp.Level = 1;
+            FixValuePlayer converted = FixValuePlayer.toClass(this, ct, DSkillJar.Empty, DSkillJar.Empty, pOverride, damageFactor);
+            converted.Level += GlobalSettings.Settings.SimulationRelativeLevel;
+            if (converted.Level < 1) converted.Level = 1;
 
-            return temp;
+            return converted;
         }
 
 		public double DamageFactor

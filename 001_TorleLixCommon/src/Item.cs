@@ -309,10 +309,10 @@ public class Item : BaseClass, IItem {
 		{
 			return ClassType.All;
 		}
-		var itemtype = (ClassType) numtoclass;
-		if (itemtype != ClassType.Warrior && itemtype != ClassType.Mage && itemtype != ClassType.Scout)
+		var itemClass = (ClassType) numtoclass;
+		if (itemClass != ClassType.Warrior && itemClass != ClassType.Mage && itemClass != ClassType.Scout)
 			Console.WriteLine("ItemPosition: " + p + " numtoclass: " + numtoclass);
-		return itemtype;
+		return itemClass;
 	}
 
 	/// <summary>

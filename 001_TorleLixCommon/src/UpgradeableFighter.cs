@@ -121,24 +121,24 @@ public sealed class UpgradeableFighter
 
         // The war mage bonus applies only to item totals; for example, 900 from items becomes 999
         // after truncation.
-        var wagonBonus = Class == ClassType.WarMage ? 0.1111 : 0;
+        var warMageBonus = Class == ClassType.WarMage ? 0.1111 : 0;
         var petBonus = PetAttributeBonusPerc;
-        foreach (var (skillType, val) in attributes)
+        foreach (var (skillType, itemTotal) in attributes)
         {
-            var l = val;
-            l += (long)(l * wagonBonus);
-            l += AttributeBasis[skillType];
+            var total = itemTotal;
+            total += (long)(total * warMageBonus);
+            total += AttributeBasis[skillType];
 
             // Only the first potion matching the skill counts.
             var potion = Potions.Where(a => a.PotionType == skillType.GetPotionType()).FirstOrDefault();
             if (potion != null)
             {
-                l += (long)(l * potion.PotionSize.Effect());
+                total += (long)(total * potion.PotionSize.Effect());
             }
 
-            var petBonusVal = (long)(l * petBonus[skillType]);
-            l += petBonusVal;
-            attributes[skillType] = l;
+            var petBonusVal = (long)(total * petBonus[skillType]);
+            total += petBonusVal;
+            attributes[skillType] = total;
         }
 
         return attributes;
