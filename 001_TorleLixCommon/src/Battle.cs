@@ -7,7 +7,6 @@
  * battle and the simulation count, while attack works out the damage of one hit and DoDamage
  * applies it, including demon hunter revivals.
  */
-using System.Runtime.InteropServices;
 using AdaptiveExpressions;
 
 namespace TorleLix.Common;
@@ -55,8 +54,7 @@ public sealed class Battle
     /// </summary>
     public Battle(Account player, Monster monster, bool withCompanions)
     {
-        var playerSpan = CollectionsMarshal.AsSpan([new UpgradeableFighter(player)]);
-        var playerTeam = playerSpan.ToArray().ToList();
+        List<UpgradeableFighter> playerTeam = [new UpgradeableFighter(player)];
         if (withCompanions)
         {
             if (player.CompanionWarrior != null) playerTeam.Add(new UpgradeableFighter(player.CompanionWarrior));
@@ -64,8 +62,7 @@ public sealed class Battle
             if (player.CompanionScout != null) playerTeam.Add(new UpgradeableFighter(player.CompanionScout));
         }
         Left = new BattleTeam(playerTeam.Select(a => new BattleFighter(a)).ToList());
-        var monsterSpan = CollectionsMarshal.AsSpan([new BattleFighter(monster, player)]);
-        Right = new BattleTeam(monsterSpan.ToArray().ToList());
+        Right = new BattleTeam([new BattleFighter(monster, player)]);
     }
     
     /// <summary>
@@ -73,10 +70,8 @@ public sealed class Battle
     /// </summary>
     public Battle(BattleFighter player, BattleFighter other)
     {
-        var playerSpan = CollectionsMarshal.AsSpan([player]);
-        Left = new BattleTeam(playerSpan.ToArray().ToList());
-        var otherSpan = CollectionsMarshal.AsSpan([other]);
-        Right = new BattleTeam(otherSpan.ToArray().ToList());
+        Left = new BattleTeam([player]);
+        Right = new BattleTeam([other]);
     }
 
     /// <summary>

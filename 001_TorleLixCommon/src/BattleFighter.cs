@@ -194,19 +194,14 @@ public sealed class BattleFighter
         double slotFactor;
         if (ct == ClassType.Assassin)
         {
-            double num2;
             if (slot == ItemEquipPos.Weapon)
             {
-                double num3 = 1.25;
-                num2 = num3;
+                slotFactor = 1.25;
             }
             else
             {
-                double num3 = 0.875;
-                num2 = num3;
+                slotFactor = 0.875;
             }
-
-            slotFactor = num2;
         }
         else
         {

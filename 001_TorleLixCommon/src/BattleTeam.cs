@@ -43,13 +43,12 @@ public sealed class BattleTeam
     /// </summary>
     public BattleFighter? Current()
     {
-        int currentFighterPos = CurrentFighterPos;
-        if (currentFighterPos >= Fighters.Count)
+        if (CurrentFighterPos >= Fighters.Count)
         {
             return null;
         }
 
-        return Fighters[currentFighterPos];
+        return Fighters[CurrentFighterPos];
     }
 
     /// <summary>

@@ -113,12 +113,10 @@ public class CachedFightSimulator : IFightSimulator
             return [];
         }
 
-        string itemCheck;
-
         // Item2 and gem may be null and then leave empty segments: with both null the text is
         // Item1's short string followed by "---". Item1 must not be null, because ToShortString is
         // called on it directly.
-        itemCheck = $"{simItems.Item1.ToShortString()}-{simItems.Item2?.ToShortString()}-{gem?.GemType}-{gem?.Value}";
+        string itemCheck = $"{simItems.Item1.ToShortString()}-{simItems.Item2?.ToShortString()}-{gem?.GemType}-{gem?.Value}";
 
         long itemHash = HashGen.GetHashCodeInt64(itemCheck);
 

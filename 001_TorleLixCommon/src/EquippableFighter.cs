@@ -376,14 +376,13 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 			get
             {
 				// Classes not listed get a factor of 1.
-				var temp = GetClass() switch
+				return GetClass() switch
                 {
 					ClassType.Assassin => 0.625,
 					ClassType.Necromancer => 0.5556,
 					ClassType.Druid => (double)1 / (double)3,
 					_ => 1
 				};
-				return temp;
             }
         }
 		private Skills? _skills;
@@ -395,10 +394,9 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
             }
             set
             {
-                var temp = _skills;
                 // When no Skills is held yet, the value is always stored and announced, even a
                 // null one.
-                if(temp == null || !temp.Equals(value))
+                if(_skills == null || !_skills.Equals(value))
                 {
                     _skills = value;
                     NotifyPropertyChanged(nameof(Skills));

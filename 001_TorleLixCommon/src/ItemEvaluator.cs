@@ -100,8 +100,7 @@ public class ItemEvaluator : IItemEvaluator {
 		// gem against an empty socket. Unsocketed items are compared unchanged.
 		if(newItem.HasSocket) {
 			newItem.changeGem(g);
-			var g2 = new Gem(GemType.All, 0, 0);
-			oldItem.changeGem(g2);
+			oldItem.changeGem(new Gem(GemType.All, 0, 0));
 		}
 		var fightSimulator = IFightSimulator.Instance;
 		var account = GetAccount(p);
