@@ -242,7 +242,7 @@ public class Bag : GameElement {
                 IItemEvaluator evaluator = IItemEvaluator.Instance;
                 // The fighters are the account itself plus the three companions, but only when a
                 // warrior companion exists and EquipCompanion is set.
-                List<EquippableFighter> fighters = [(EquippableFighter)Account];
+                List<EquippableFighter> fighters = [Account];
                 if (Account.CompanionWarrior != null && Account.Settings.EquipCompanion)
                     fighters.AddRange([Account.CompanionWarrior, Account.CompanionMage, Account.CompanionScout]);
 

@@ -342,7 +342,7 @@ public sealed class BattleFighter
         }
 
         // Converts the percentage into a multiplier, so a bonus of 25 gives 1.25.
-        PortalDmgBonus = 1.0 + (double)fighter.PortalDamageBonus / 100.0;
+        PortalDmgBonus = 1.0 + fighter.PortalDamageBonus / 100.0;
         IsCompanion = fighter.IsCompanion;
         Class = fighter.Class;
         Level = fighter.Level;

@@ -349,7 +349,7 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
             return;
         }
 
-        UpgradeableFighter fighter = new((Player)RefAccount);
+        UpgradeableFighter fighter = new(RefAccount);
         BattleFighter current = new(fighter);
         fighter.Equipment = equip;
         BattleFighter withManequin = new(fighter);
