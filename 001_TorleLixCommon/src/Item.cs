@@ -270,7 +270,7 @@ public class Item : BaseClass, IItem {
 		// the item is epic.
 		isEpic = OrigModel % 1000 >= 50;
 		MushroomPrice = (int) (data[14] & 0xFF);
-		Position = Position == 0 ? (ItemType) itemType : Position;
+		Position = Position == ItemType.None ? (ItemType) itemType : Position;
 		// The range 5..13 excludes its end, so fields 5 through 12 (eight values) feed the colour
 		// variation.
 		Identifier = CalcItemIdent(itemType, OrigModel, data[5..13]);

@@ -90,9 +90,9 @@ public class ItemEvaluator : IItemEvaluator {
 		if(i == null)
 			return 0.0;
 		// Class 0 on the item is treated as fitting every class.
-		if(i.Class != p.GetClass() && i.Class != 0)
+		if(i.Class != p.GetClass() && i.Class != ClassType.All)
 			return 0.0;
-		if(i.Position == 0 || i.Position == ItemType.Potion)
+		if(i.Position == ItemType.None || i.Position == ItemType.Potion)
 			return 0.0;
 		IItem newItem = i.Clone();
 		IItem oldItem = i.Clone();
@@ -126,14 +126,14 @@ public class ItemEvaluator : IItemEvaluator {
 	/// </summary>
 	public double CheckItemBoost(EquippableFighter p, Item i, ItemType position = ItemType.None, bool checkAllPossibleSlots = false,
 		bool considerGem = false, bool reportValues = false) {
-		if(i == null || i.Position == 0 || i.Position == ItemType.Potion)
+		if(i == null || i.Position == ItemType.None || i.Position == ItemType.Potion)
 			return 0.0;
 		if(!p.canEquipItem(i))
 			return 0.0;
 		var boost = 999.99;
 		var fightSimulator = IFightSimulator.Instance;
 		var account = GetAccount(p);
-		var worn = p.getItem(position == 0 ? i.Position : position);
+		var worn = p.getItem(position == ItemType.None ? i.Position : position);
 		if (worn == null)
 			return 999.99;
 		IItem baseline = worn.Clone(true);
