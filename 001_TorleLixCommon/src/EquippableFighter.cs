@@ -408,7 +408,7 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
         /// True only when every listed stat is non-zero. Each check recomputes stats, so reading
         /// this also updates Skills through getSkills.
         /// </summary>
-        public bool CanSimulateFight => getStrength() != 0 && getArmor() != 0 && getDexterity() != 0 && getIntelligence() != 0 && getLevel() != 0 && getLife() != 0 && getLuck() != 0 && getMaxDamage() != 0 && getMinDamage() != 0 && getStrength() != 0;
+        public bool CanSimulateFight => getStrength() != 0 && getArmor() != 0 && getDexterity() != 0 && getIntelligence() != 0 && getLevel() != 0 && getLife() != 0 && getLuck() != 0 && getMaxDamage() != 0 && getMinDamage() != 0;
         public virtual void NotifyPropertyChanged(string propertyName)
         {
             if (!IsSimulation)
@@ -440,8 +440,6 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 				ReferenceEquals(this, obj) ?
 					true :
 					((EquippableFighter)obj).getLevel() == getLevel()
-						&& ((EquippableFighter)obj).getPortalDamageModifier() == getPortalDamageModifier()
-						&& ((EquippableFighter)obj).getLevel() == getLevel()
 						&& ((EquippableFighter)obj).getPortalDamageModifier() == getPortalDamageModifier()
 						&& ((EquippableFighter)obj).getLife() == getLife()
 						&& ((EquippableFighter)obj).getMaxDamage() == getMaxDamage()

@@ -369,10 +369,10 @@ public class Item : BaseClass, IItem {
 				Strength = Stamina = Luck = pValue;
 				break;
 			case 22:
-				Dexterity = Stamina = Luck = Stamina = Luck = pValue;
+				Dexterity = Stamina = Luck = pValue;
 				break;
 			case 23:
-				Intelligence = Stamina = Luck = Stamina = Luck = pValue;
+				Intelligence = Stamina = Luck = pValue;
 				break;
 			case 0:
 				break;

@@ -41,7 +41,7 @@ public class ItemEvaluator : IItemEvaluator {
 			return true;
 		if(g.GemType == GemType.All)
 			return true;
-		return g.GemType == GemType.Legendary || false;
+		return g.GemType == GemType.Legendary;
 	}
 
 	/// <summary>

@@ -57,8 +57,7 @@ namespace TorleLix.Common
             && getLife() != 0
             && getLuck() != 0
             && getMaxDamage() != 0
-            && getMinDamage() != 0
-            && getStrength() != 0;
+            && getMinDamage() != 0;
       }
     }
 
