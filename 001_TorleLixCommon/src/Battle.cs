@@ -289,8 +289,8 @@ public sealed class Battle
                 // Without a live minion and against a non-mage, a coin flip summons a random
                 // minion, which attacks at once instead of the weapon; otherwise a live minion
                 // attacks before the weapon hit.
-                var necEffect = attacker.ClassEffect is NecromancerClassEffect n && n.Remaining > 0;
-                if (!necEffect && defender.Class != ClassType.Mage && Random.Shared.Next() % 2 != 0)
+                var hasMinion = attacker.ClassEffect is NecromancerClassEffect n && n.Remaining > 0;
+                if (!hasMinion && defender.Class != ClassType.Mage && Random.Shared.Next() % 2 != 0)
                 {
                     var (newMinion, remaining) = Random.Shared.Next(0, 3) switch
                     {
@@ -303,7 +303,7 @@ public sealed class Battle
                 }
                 else
                 {
-                    if (necEffect) attack(attacker, defender, AttackType.Minion, turn);
+                    if (hasMinion) attack(attacker, defender, AttackType.Minion, turn);
                     attack(attacker, defender, AttackType.Weapon, turn);
                 }
                 // Each turn with a minion uses up one remaining turn, but a skeleton can be

@@ -156,9 +156,9 @@ public class Companion : EquippableFighter, INotifyPropertyChanged
         // Without a main weapon MaxDamageBase is used; an off-hand weapon then adds its own damage
         // on top.
         dmg = this.Weapon == null ? dmg + MaxDamageBase : dmg + this.Weapon.MaxDmg;
-        if (this.OffHand is Weapon w2)
+        if (this.OffHand is Weapon offhandWeapon)
         {
-            dmg += w2.MaxDmg;
+            dmg += offhandWeapon.MaxDmg;
         }
 
         // The floor of 1 keeps damage positive before it is scaled.
@@ -168,8 +168,8 @@ public class Companion : EquippableFighter, INotifyPropertyChanged
 
         // Each 10 points of MainStat adds 100%: base 50, factor 1 and MainStat 200 give 50 × 21 =
         // 1050; a zero MainStat counts as 1, and the cast to long truncates.
-        var ws = MainStat == 0 ? 1 : MainStat;
-        dmg = (long)(dmg * (1 + (ws / 10.0)));
+        var mainStat = MainStat == 0 ? 1 : MainStat;
+        dmg = (long)(dmg * (1 + (mainStat / 10.0)));
 
         return (long)dmg;
     }
@@ -177,9 +177,9 @@ public class Companion : EquippableFighter, INotifyPropertyChanged
     public override long getMinDamage()
     {
         double dmg = this.Weapon?.MinDmg ?? MinDamageBase;
-        if (this.OffHand is Weapon w2)
+        if (this.OffHand is Weapon offhandWeapon)
         {
-            dmg += w2.MinDmg;
+            dmg += offhandWeapon.MinDmg;
         }
 
         dmg = Math.Max(1, dmg);
@@ -187,8 +187,8 @@ public class Companion : EquippableFighter, INotifyPropertyChanged
         dmg *= DamageFactor;
 
         // Any MainStat of zero or below counts as 1 here.
-        var ws = MainStat <= 0 ? 1 : MainStat;
-        dmg = (long)(dmg * (1 + (ws / 10.0)));
+        var mainStat = MainStat <= 0 ? 1 : MainStat;
+        dmg = (long)(dmg * (1 + (mainStat / 10.0)));
 
         return (long)dmg;
     }

@@ -207,7 +207,7 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
         // successful replacement, every other pair for that item is dropped, so each socket
         // changes at most once per run.
         while (deltas.Count > 0) {
-            var (equipped, (pos, gem), val) = deltas.Last();
+            var (equipped, (pos, gem), boost) = deltas.Last();
             if (!availableGems.Contains((pos, gem))) {
                 deltas.RemoveAt(deltas.Count - 1);
                 continue;
@@ -229,7 +229,7 @@ public class ItemTasker(Account a) : ItemTaskerBase(a) {
             availableGems.Remove((pos, gem));
             deltas.RemoveAll(v => Equals(equipped, v.Item1));
             // The boost is logged as a percent rounded to two places, e.g. 0.1234 becomes 12.34.
-            RefAccount.Log.writeLog(string.Format(Resources.GemDebugReplaceGemCompanionSuccess, fighter.getName(), equipped.Position, Math.Round(val * 100, 2)), LogWeight.Info, LogSource.Equipment);
+            RefAccount.Log.writeLog(string.Format(Resources.GemDebugReplaceGemCompanionSuccess, fighter.getName(), equipped.Position, Math.Round(boost * 100, 2)), LogWeight.Info, LogSource.Equipment);
         }
 
         return hasChanged;
