@@ -7,7 +7,6 @@
  * battle and the simulation count, while attack works out the damage of one hit and DoDamage
  * applies it, including demon hunter revivals.
  */
-using System.Runtime.InteropServices;
 using AdaptiveExpressions;
 
 namespace TorleLix.Common;
@@ -55,8 +54,7 @@ public sealed class Battle
     /// </summary>
     public Battle(Account player, Monster monster, bool withCompanions)
     {
-        var playerSpan = CollectionsMarshal.AsSpan([new UpgradeableFighter(player)]);
-        var playerTeam = playerSpan.ToArray().ToList();
+        List<UpgradeableFighter> playerTeam = [new UpgradeableFighter(player)];
         if (withCompanions)
         {
             if (player.CompanionWarrior != null) playerTeam.Add(new UpgradeableFighter(player.CompanionWarrior));
@@ -64,8 +62,7 @@ public sealed class Battle
             if (player.CompanionScout != null) playerTeam.Add(new UpgradeableFighter(player.CompanionScout));
         }
         Left = new BattleTeam(playerTeam.Select(a => new BattleFighter(a)).ToList());
-        var monsterSpan = CollectionsMarshal.AsSpan([new BattleFighter(monster, player)]);
-        Right = new BattleTeam(monsterSpan.ToArray().ToList());
+        Right = new BattleTeam([new BattleFighter(monster, player)]);
     }
     
     /// <summary>
@@ -73,10 +70,8 @@ public sealed class Battle
     /// </summary>
     public Battle(BattleFighter player, BattleFighter other)
     {
-        var playerSpan = CollectionsMarshal.AsSpan([player]);
-        Left = new BattleTeam(playerSpan.ToArray().ToList());
-        var otherSpan = CollectionsMarshal.AsSpan([other]);
-        Right = new BattleTeam(otherSpan.ToArray().ToList());
+        Left = new BattleTeam([player]);
+        Right = new BattleTeam([other]);
     }
 
     /// <summary>
@@ -106,9 +101,9 @@ public sealed class Battle
         Reset();
         lock (battleCache)
         {
-            if (battleCache.TryGet((this, maxSims), out var cacheBattle))
+            if (battleCache.TryGet((this, maxSims), out var cached))
             {
-                return cacheBattle;
+                return cached;
             }    
         }
         var wins = 0;
@@ -189,14 +184,14 @@ public sealed class Battle
         {
             // On the first turn only, a reaction boost on exactly one side wins the first strike;
             // otherwise a coin flip decides.
-            var willLeftStart = (leftFighter.Equip.ReactionBoost, rightFighter.Equip.ReactionBoost) switch
+            var starter = (leftFighter.Equip.ReactionBoost, rightFighter.Equip.ReactionBoost) switch
             {
                 (true, true) or (false, false) => Random.Shared.Next() % 2 == 0 ? BattleSide.Left : BattleSide.Right,
                 (true, false) => BattleSide.Left,
                 (false, true) => BattleSide.Right,
             };
-            Started = willLeftStart;
-            willStart = willLeftStart;
+            Started = starter;
+            willStart = starter;
         }
 
         var (attacker, defender) = willStart switch
@@ -294,8 +289,8 @@ public sealed class Battle
                 // Without a live minion and against a non-mage, a coin flip summons a random
                 // minion, which attacks at once instead of the weapon; otherwise a live minion
                 // attacks before the weapon hit.
-                var necEffect = attacker.ClassEffect is NecromancerClassEffect n && n.Remaining > 0;
-                if (!necEffect && defender.Class != ClassType.Mage && Random.Shared.Next() % 2 != 0)
+                var hasMinion = attacker.ClassEffect is NecromancerClassEffect n && n.Remaining > 0;
+                if (!hasMinion && defender.Class != ClassType.Mage && Random.Shared.Next() % 2 != 0)
                 {
                     var (newMinion, remaining) = Random.Shared.Next(0, 3) switch
                     {
@@ -308,7 +303,7 @@ public sealed class Battle
                 }
                 else
                 {
-                    if (necEffect) attack(attacker, defender, AttackType.Minion, turn);
+                    if (hasMinion) attack(attacker, defender, AttackType.Minion, turn);
                     attack(attacker, defender, AttackType.Weapon, turn);
                 }
                 // Each turn with a minion uses up one remaining turn, but a skeleton can be
@@ -464,9 +459,9 @@ public sealed class Battle
                            attacker.Class.DamageFactor(defender.Class) * levelBonus * extraBonus;
         static long calcDamage(int weapon_dmg, double damage_bonus) => (long)(weapon_dmg * damage_bonus);
         (int weaponMin, int weaponMax) = attackType == AttackType.Offhand ? attacker.Equip.Offhand : attacker.Equip.Weapon;
-        var weaponDamageSelf = calcDamage(weaponMin, damage_bonus);
-        var weaponDamageOther = calcDamage(weaponMax, damage_bonus);
-        var weaponDamage = Random.Shared.NextInt64(weaponDamageSelf, weaponDamageOther + 1);
+        var minWeaponDamage = calcDamage(weaponMin, damage_bonus);
+        var maxWeaponDamage = calcDamage(weaponMax, damage_bonus);
+        var weaponDamage = Random.Shared.NextInt64(minWeaponDamage, maxWeaponDamage + 1);
         // Crit chance is five times luck over twice the defender level, as a percentage capped at
         // 0.5; luck 200 against level 100 gives 0.05, and the bear or hound bonuses below are
         // added after the cap.

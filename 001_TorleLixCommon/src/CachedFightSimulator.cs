@@ -106,19 +106,17 @@ public class CachedFightSimulator : IFightSimulator
         // collision was seen, so collided keys are always simulated again. It also means a
         // simulator result of length zero is never served from the cache.
         double[] getValueIfPossible(Tuple<long, long> charItemHash) {
-            if(cache.TryGetValue(charItemHash, out var charItem) && !hasCollision) {
-                charItem.LastAccess = DateTime.Now;
-                return charItem.Result;
+            if(cache.TryGetValue(charItemHash, out var entry) && !hasCollision) {
+                entry.LastAccess = DateTime.Now;
+                return entry.Result;
             }
             return [];
         }
 
-        string itemCheck;
-
         // Item2 and gem may be null and then leave empty segments: with both null the text is
         // Item1's short string followed by "---". Item1 must not be null, because ToShortString is
         // called on it directly.
-        itemCheck = $"{simItems.Item1.ToShortString()}-{simItems.Item2?.ToShortString()}-{gem?.GemType}-{gem?.Value}";
+        string itemCheck = $"{simItems.Item1.ToShortString()}-{simItems.Item2?.ToShortString()}-{gem?.GemType}-{gem?.Value}";
 
         long itemHash = HashGen.GetHashCodeInt64(itemCheck);
 

@@ -304,19 +304,19 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 
 		public void equipItem(IItem pItem, ItemType overridePosition = ItemType.None)
         {
-            var Item = (Item)pItem;
+            var item = (Item)pItem;
             // The cast throws for an IItem that is not an Item. A null item, or one this class
             // cannot use, is ignored without notice.
-            if (Item == null || !canEquipItem(Item)) return;
+            if (item == null || !canEquipItem(item)) return;
 
             // The slot comes from overridePosition when it is given and maps to a slot, otherwise
             // from the item's own position, otherwise Head.
-            ItemEquipPos pos = (overridePosition != ItemType.None ? overridePosition.EquipPosition() : null) ?? (Item?.Position.EquipPosition()) ?? ItemEquipPos.Head;
+            ItemEquipPos pos = (overridePosition != ItemType.None ? overridePosition.EquipPosition() : null) ?? (item?.Position.EquipPosition()) ?? ItemEquipPos.Head;
             // Equipping an item equal to the one already there changes nothing and raises no
             // event.
-            if (Equals(Equipment[pos], Item)) return;
+            if (Equals(Equipment[pos], item)) return;
 
-            Equipment[pos] = Item!;
+            Equipment[pos] = item!;
 
 			// The property name raised is the slot name.
 			NotifyPropertyChanged($"{pos}");
@@ -351,24 +351,24 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 
         public IFighter convertToClass(ClassType ct, DSkillJar potionBoni, DSkillJar petBoni, bool pOverride = false, double damageFactor = 1)
         {
-            FixValuePlayer temp = FixValuePlayer.toClass(this, ct, potionBoni, petBoni, pOverride, damageFactor);
+            FixValuePlayer converted = FixValuePlayer.toClass(this, ct, potionBoni, petBoni, pOverride, damageFactor);
             // Shifts the converted fighter's level by the global relative level and clamps it at
             // 1, so level 5 with -10 becomes 1.
-            temp.Level += GlobalSettings.Settings.SimulationRelativeLevel;
-            if (temp.Level < 1) temp.Level = 1;
+            converted.Level += GlobalSettings.Settings.SimulationRelativeLevel;
+            if (converted.Level < 1) converted.Level = 1;
 
-            return temp;
+            return converted;
         }
         /// <summary>
         /// Same as the overload above, but with no potion or pet boosts.
         /// </summary>
         public IFighter convertToClass(ClassType ct, bool pOverride = false, double damageFactor = 1)
         {
-            FixValuePlayer temp = FixValuePlayer.toClass(this, ct, DSkillJar.Empty, DSkillJar.Empty, pOverride, damageFactor);
-            temp.Level += GlobalSettings.Settings.SimulationRelativeLevel;
-            if (temp.Level < 1) temp.Level = 1;
+            FixValuePlayer converted = FixValuePlayer.toClass(this, ct, DSkillJar.Empty, DSkillJar.Empty, pOverride, damageFactor);
+            converted.Level += GlobalSettings.Settings.SimulationRelativeLevel;
+            if (converted.Level < 1) converted.Level = 1;
 
-            return temp;
+            return converted;
         }
 
 		public double DamageFactor
@@ -376,14 +376,13 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 			get
             {
 				// Classes not listed get a factor of 1.
-				var temp = GetClass() switch
+				return GetClass() switch
                 {
 					ClassType.Assassin => 0.625,
 					ClassType.Necromancer => 0.5556,
 					ClassType.Druid => (double)1 / (double)3,
 					_ => 1
 				};
-				return temp;
             }
         }
 		private Skills? _skills;
@@ -395,10 +394,9 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
             }
             set
             {
-                var temp = _skills;
                 // When no Skills is held yet, the value is always stored and announced, even a
                 // null one.
-                if(temp == null || !temp.Equals(value))
+                if(_skills == null || !_skills.Equals(value))
                 {
                     _skills = value;
                     NotifyPropertyChanged(nameof(Skills));
@@ -410,7 +408,7 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
         /// True only when every listed stat is non-zero. Each check recomputes stats, so reading
         /// this also updates Skills through getSkills.
         /// </summary>
-        public bool CanSimulateFight => getStrength() != 0 && getArmor() != 0 && getDexterity() != 0 && getIntelligence() != 0 && getLevel() != 0 && getLife() != 0 && getLuck() != 0 && getMaxDamage() != 0 && getMinDamage() != 0 && getStrength() != 0;
+        public bool CanSimulateFight => getStrength() != 0 && getArmor() != 0 && getDexterity() != 0 && getIntelligence() != 0 && getLevel() != 0 && getLife() != 0 && getLuck() != 0 && getMaxDamage() != 0 && getMinDamage() != 0;
         public virtual void NotifyPropertyChanged(string propertyName)
         {
             if (!IsSimulation)
@@ -442,8 +440,6 @@ public abstract class EquippableFighter : BaseClass,IEquippableFighter
 				ReferenceEquals(this, obj) ?
 					true :
 					((EquippableFighter)obj).getLevel() == getLevel()
-						&& ((EquippableFighter)obj).getPortalDamageModifier() == getPortalDamageModifier()
-						&& ((EquippableFighter)obj).getLevel() == getLevel()
 						&& ((EquippableFighter)obj).getPortalDamageModifier() == getPortalDamageModifier()
 						&& ((EquippableFighter)obj).getLife() == getLife()
 						&& ((EquippableFighter)obj).getMaxDamage() == getMaxDamage()

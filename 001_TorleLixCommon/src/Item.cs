@@ -270,7 +270,7 @@ public class Item : BaseClass, IItem {
 		// the item is epic.
 		isEpic = OrigModel % 1000 >= 50;
 		MushroomPrice = (int) (data[14] & 0xFF);
-		Position = Position == 0 ? (ItemType) itemType : Position;
+		Position = Position == ItemType.None ? (ItemType) itemType : Position;
 		// The range 5..13 excludes its end, so fields 5 through 12 (eight values) feed the colour
 		// variation.
 		Identifier = CalcItemIdent(itemType, OrigModel, data[5..13]);
@@ -309,10 +309,10 @@ public class Item : BaseClass, IItem {
 		{
 			return ClassType.All;
 		}
-		var itemtype = (ClassType) numtoclass;
-		if (itemtype != ClassType.Warrior && itemtype != ClassType.Mage && itemtype != ClassType.Scout)
+		var itemClass = (ClassType) numtoclass;
+		if (itemClass != ClassType.Warrior && itemClass != ClassType.Mage && itemClass != ClassType.Scout)
 			Console.WriteLine("ItemPosition: " + p + " numtoclass: " + numtoclass);
-		return itemtype;
+		return itemClass;
 	}
 
 	/// <summary>
@@ -369,10 +369,10 @@ public class Item : BaseClass, IItem {
 				Strength = Stamina = Luck = pValue;
 				break;
 			case 22:
-				Dexterity = Stamina = Luck = Stamina = Luck = pValue;
+				Dexterity = Stamina = Luck = pValue;
 				break;
 			case 23:
-				Intelligence = Stamina = Luck = Stamina = Luck = pValue;
+				Intelligence = Stamina = Luck = pValue;
 				break;
 			case 0:
 				break;
