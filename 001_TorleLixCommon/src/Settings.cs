@@ -2787,30 +2787,30 @@ namespace TorleLix.Common
             {
                 // Expected form is comma-separated "type:count" pairs, e.g. "1:25,2:1,1:50" gives
                 // the pairs (1,25), (2,1), (1,50). An empty value gives an empty list.
-                string blub = getSetting(_propertyKeyMap["IdleGameBuildCustomOrderList"]);
+                string stored = getSetting(_propertyKeyMap["IdleGameBuildCustomOrderList"]);
                 bool error = false;
                 List<Tuple<IdleGameBuildingType, int>> list = new List<Tuple<IdleGameBuildingType, int>>();
-                string[] array = blub.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string text in array)
+                string[] entries = stored.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string entry in entries)
                 {
                     // One malformed entry rejects the whole list: the loop stops and null is
                     // returned instead of a partial list.
-                    if (!text.Contains(":"))
+                    if (!entry.Contains(":"))
                     {
                         error = true;
                         break;
                     }
 
-                    string[] parts = text.Split(new char[1] { ':' });
+                    string[] parts = entry.Split(new char[1] { ':' });
                     // The type must be a number from 1 to 10 and the count at least 1, so "11:5",
                     // "0:5" or "3:x" all give null. Parts after a second colon are ignored.
-                    if (!int.TryParse(parts[0], out var blub2) || !int.TryParse(parts[1], out var dickie) || blub2 < 1 || dickie < 1 || blub2 > 10)
+                    if (!int.TryParse(parts[0], out var type) || !int.TryParse(parts[1], out var count) || type < 1 || count < 1 || type > 10)
                     {
                         error = true;
                         break;
                     }
 
-                    list.Add(new Tuple<IdleGameBuildingType, int>((IdleGameBuildingType)blub2, dickie));
+                    list.Add(new Tuple<IdleGameBuildingType, int>((IdleGameBuildingType)type, count));
                 }
                 // Callers must handle null as well as an empty list: null means the stored text
                 // was malformed.
@@ -2830,14 +2830,14 @@ namespace TorleLix.Common
                     return;
                 }
 
-                List<string> blub = new List<string>();
-                foreach (Tuple<IdleGameBuildingType, int> dickie in value)
+                List<string> entries = new List<string>();
+                foreach (Tuple<IdleGameBuildingType, int> pair in value)
                 {
                     // Each pair is written as the building type's integer, a colon and the count,
                     // joined with commas, which is the same format the getter parses.
-                    blub.Add(((int)dickie.Item1).ToString() + ":" + dickie.Item2.ToString());
+                    entries.Add(((int)pair.Item1).ToString() + ":" + pair.Item2.ToString());
                 }
-                changeValue(_propertyKeyMap["IdleGameBuildCustomOrderList"], string.Join(",", blub));
+                changeValue(_propertyKeyMap["IdleGameBuildCustomOrderList"], string.Join(",", entries));
             }
         }
 
