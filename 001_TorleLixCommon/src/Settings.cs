@@ -1087,15 +1087,15 @@ namespace TorleLix.Common
         /// index replaced, e.g. setting 3 on [2,0,0,0,1] stores [2,3,0,0,1]. Two writers
         /// interleaving can overwrite each other's entry.
         /// </summary>
-        public Int32 SkillRatioDexterity { get { return SkillRatio[1]; } set { var tmp = SkillRatio; tmp[1] = value; SkillRatio = tmp; } }
+        public Int32 SkillRatioDexterity { get { return SkillRatio[1]; } set { var ratio = SkillRatio; ratio[1] = value; SkillRatio = ratio; } }
 
-        public Int32 SkillRatioEndurance { get { return SkillRatio[3]; } set { var tmp = SkillRatio; tmp[3] = value; SkillRatio = tmp; } }
+        public Int32 SkillRatioEndurance { get { return SkillRatio[3]; } set { var ratio = SkillRatio; ratio[3] = value; SkillRatio = ratio; } }
 
-        public Int32 SkillRatioIntelligence { get { return SkillRatio[2]; } set { var tmp = SkillRatio; tmp[2] = value; SkillRatio = tmp; } }
+        public Int32 SkillRatioIntelligence { get { return SkillRatio[2]; } set { var ratio = SkillRatio; ratio[2] = value; SkillRatio = ratio; } }
 
-        public Int32 SkillRatioLuck { get { return SkillRatio[4]; } set { var tmp = SkillRatio; tmp[4] = value; SkillRatio = tmp; } }
+        public Int32 SkillRatioLuck { get { return SkillRatio[4]; } set { var ratio = SkillRatio; ratio[4] = value; SkillRatio = ratio; } }
 
-        public Int32 SkillRatioStrength { get { return SkillRatio[0]; } set { var tmp = SkillRatio; tmp[0] = value; SkillRatio = tmp; } }
+        public Int32 SkillRatioStrength { get { return SkillRatio[0]; } set { var ratio = SkillRatio; ratio[0] = value; SkillRatio = ratio; } }
 
         [Setting("TOWN_WATCH"), BooleanValidation]
         public bool TownWatch
@@ -1677,8 +1677,8 @@ namespace TorleLix.Common
 
                 // TryParse keeps an empty or malformed stored value from throwing, so such a value
                 // reads as 0.
-                if (int.TryParse(getSetting(_propertyKeyMap["BuyBeerEventAmount"]), out int num))
-                    return num;
+                if (int.TryParse(getSetting(_propertyKeyMap["BuyBeerEventAmount"]), out int amount))
+                    return amount;
 
                 return 0;
             }
@@ -1996,9 +1996,9 @@ namespace TorleLix.Common
                 // Each comma-separated name must be a FortressBuildingType member or Enum.Parse
                 // throws. Unlike DungeonIgnoreList, duplicates are kept, and the "None"
                 // placeholder comes back as an entry.
-                var result = getSetting(_propertyKeyMap["FortressOrderPriority"]).Split(',');
+                var names = getSetting(_propertyKeyMap["FortressOrderPriority"]).Split(',');
                 var prios = new List<LocalizedFortressBuildingType>();
-                foreach (var s in result)
+                foreach (var s in names)
                     prios.Add((LocalizedFortressBuildingType)Enum.Parse<FortressBuildingType>(s));
 
                 return prios;
@@ -2022,14 +2022,14 @@ namespace TorleLix.Common
                 // failing.
                 try
                 {
-                    var returntype = getSetting(_propertyKeyMap["GatherFortressItems"]);
+                    var stored = getSetting(_propertyKeyMap["GatherFortressItems"]);
                     // A comma-separated value uses positions 1, 2 and 3 for Wood, Stone and
                     // Experience; other parts are ignored. E.g. "1,3" reads as Wood combined with
                     // Experience, and "2,9" as Stone alone.
-                    if (!string.IsNullOrEmpty(returntype) && returntype.Contains(","))
+                    if (!string.IsNullOrEmpty(stored) && stored.Contains(","))
                     {
                         var result = FortressItemType.None;
-                        foreach (var s in returntype.Split(','))
+                        foreach (var s in stored.Split(','))
                         {
                             switch (s)
                             {
@@ -2047,10 +2047,10 @@ namespace TorleLix.Common
                         }
                         return result;
                     }
-                    else if (string.IsNullOrEmpty(returntype))
+                    else if (string.IsNullOrEmpty(stored))
                         return FortressItemType.None;
                     else
-                        return Enum.Parse<FortressItemType>(returntype);
+                        return Enum.Parse<FortressItemType>(stored);
                 }
                 catch (Exception)
                 {
@@ -2605,9 +2605,9 @@ namespace TorleLix.Common
             {
                 // Each comma-separated name must be an UnderworldBuildingType member or Enum.Parse
                 // throws. Duplicates and the "None" placeholder are kept.
-                var result = getSetting(_propertyKeyMap["UnderworldOrderPriority"]).Split(',');
+                var names = getSetting(_propertyKeyMap["UnderworldOrderPriority"]).Split(',');
                 var prios = new List<LocalizedUnderworldBuildingType>();
-                foreach (var s in result)
+                foreach (var s in names)
                     prios.Add((LocalizedUnderworldBuildingType)Enum.Parse<UnderworldBuildingType>(s));
 
                 return prios;
@@ -2928,14 +2928,14 @@ namespace TorleLix.Common
         /// Klassenkonstruktor
         /// </summary>
         /// <param name="blockName">Name des Blocks</param>
-        public Settings(string blockName, bool _fromV3 = false) : base(blockName.ToUpper(), true, typeof(Settings).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        public Settings(string blockName, bool fromV3 = false) : base(blockName.ToUpper(), true, typeof(Settings).GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
             // Registered before the migrations run, so the instance is listed even if
             // upgradeInternal throws.
             _settings.Add(this);
             // Stored before upgradeInternal, which itself ignores it; only InitializeDefaults
             // reads the flag.
-            _isImportFromV3 = _fromV3;
+            _isImportFromV3 = fromV3;
             // The migrations compare against the global settings' version string, which must parse
             // as a System.Version or this call throws.
             upgradeInternal(new System.Version(GlobalSettings.Settings.Version));
