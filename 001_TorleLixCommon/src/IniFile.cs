@@ -363,20 +363,20 @@ namespace TorleLix.Common
         /// </summary>
         public void backUp(bool onlyTemp)
         {
-            string backUp = "backup";
+            string backupFolder = "backup";
             try
             {
-                if (!onlyTemp && !Directory.Exists(backUp))
+                if (!onlyTemp && !Directory.Exists(backupFolder))
                 {
-                    Directory.CreateDirectory(backUp);
+                    Directory.CreateDirectory(backupFolder);
                 }
             }
             catch (UnauthorizedAccessException)
             {
-                backUp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torlelix.de", "backup");
-                if (!onlyTemp && !Directory.Exists(backUp))
+                backupFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torlelix.de", "backup");
+                if (!onlyTemp && !Directory.Exists(backupFolder))
                 {
-                    Directory.CreateDirectory(backUp);
+                    Directory.CreateDirectory(backupFolder);
                 }
             }
 
@@ -399,11 +399,11 @@ namespace TorleLix.Common
                 }
 
                 // The copy is named "yyyy-MM-dd_HH-mm-ss_" followed by the file's name.
-                File.Copy(this.FileName, Path.Combine(backUp, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss_") + Path.GetFileName(this.FileName)), true);
+                File.Copy(this.FileName, Path.Combine(backupFolder, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss_") + Path.GetFileName(this.FileName)), true);
 
                 // Copies are sorted by creation time, oldest first, and the surplus is deleted
                 // from the front. For example, TIMES=3 with 5 copies deletes the 2 oldest.
-                var oldBackUpIniFiles = Directory.GetFiles(backUp, "*" + Path.GetFileName(this.FileName)).OrderBy(p => new FileInfo(p).CreationTime).ToArray();
+                var oldBackUpIniFiles = Directory.GetFiles(backupFolder, "*" + Path.GetFileName(this.FileName)).OrderBy(p => new FileInfo(p).CreationTime).ToArray();
                 if (oldBackUpIniFiles.Count() > iniBackUpTimes)
                 {
                     for (int i = 0; i < oldBackUpIniFiles.Count() - iniBackUpTimes; i++)
@@ -457,19 +457,19 @@ namespace TorleLix.Common
         {
             // The temporary instance loads Acc.ini in its constructor before Load replaces that
             // with the given file. It also starts its own saver thread, which Close ends.
-            var i = new IniFile();
-            i.Load(filename);
+            var imported = new IniFile();
+            imported.Load(filename);
 
             blockname = blockname.ToUpper();
             // The local block is removed even when the other file lacks it. The imported section
             // is cloned into this file, and no save is requested.
             this._sections.Remove(blockname);
-            if (i._sections.ContainsKey(blockname))
+            if (imported._sections.ContainsKey(blockname))
             {
-                this._sections.Add(blockname, i._sections[blockname].clone(this));
+                this._sections.Add(blockname, imported._sections[blockname].clone(this));
             }
 
-            i.Close();
+            imported.Close();
         }
 
         public static bool isSpecialBlock(string BlockName, bool versionThree = false)
@@ -547,13 +547,13 @@ namespace TorleLix.Common
             {
                 // With no source, an empty source section and an empty target section are both
                 // created. Any existing target is replaced, and the empty target is returned.
-                var sect1 = new IniSection(this, section);
-                this._sections[section] = sect1;
+                var sourceSection = new IniSection(this, section);
+                this._sections[section] = sourceSection;
 
-                var sect2 = new IniSection(this, newSection);
-                this._sections[newSection] = sect2;
+                var targetSection = new IniSection(this, newSection);
+                this._sections[newSection] = targetSection;
 
-                return sect2;
+                return targetSection;
             }
         }
 
