@@ -93,7 +93,7 @@ public class GlobalSettings : SettingBase
     public bool CheckHourlyUpdates
     {
         get { return getSetting(_propertyKeyMap["CheckHourlyUpdates"]) == "1"; }
-        set { changeValue(_propertyKeyMap["CheckHourlyUpdates"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["CheckHourlyUpdates"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("GLOBALDEBUG"), BooleanValidation]
@@ -101,7 +101,7 @@ public class GlobalSettings : SettingBase
     {
         // Logs every weight, down to UnderTrace.
         get { return getSetting(_propertyKeyMap["GLOBALDEBUG"]) == "1"; }
-        set { changeValue(_propertyKeyMap["GLOBALDEBUG"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["GLOBALDEBUG"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("GLOBALDSKIN"), BooleanValidation]
@@ -109,7 +109,7 @@ public class GlobalSettings : SettingBase
     {
         // Dark design of the notification mails.
         get { return getSetting(_propertyKeyMap["GLOBALDSKIN"]) == "1"; }
-        set { changeValue(_propertyKeyMap["GLOBALDSKIN"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["GLOBALDSKIN"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("WAITTIME.MIN"), NumberValidation(0, 600000, 0, 1000)]
@@ -163,7 +163,7 @@ public class GlobalSettings : SettingBase
     public bool SleepNight
     {
         get { return getSetting(_propertyKeyMap["SleepNight"]) == "1"; }
-        set { changeValue(_propertyKeyMap["SleepNight"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["SleepNight"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("SLEEP.NIGHT.START"), TimeSpanValidation(0, (int)TimeSpan.MillisecondsPerDay, (int)TimeSpan.MillisecondsPerHour)]
@@ -225,7 +225,7 @@ public class GlobalSettings : SettingBase
     {
         // Daily progress mail.
         get { return getSetting(_propertyKeyMap["SendProgress"]) == "1"; }
-        set { changeValue(_propertyKeyMap["SendProgress"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["SendProgress"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("ERRORREPORTS"), EnumValidation(typeof(SendErrorMessage), (int)SendErrorMessage.YES)]
@@ -279,14 +279,14 @@ public class GlobalSettings : SettingBase
     {
         // Read once, when the store and the fight simulator are first built.
         get { return getSetting(_propertyKeyMap["UseCaching"]) == "1"; }
-        set { changeValue(_propertyKeyMap["UseCaching"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["UseCaching"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("SIMULATION.NEW"), BooleanValidation(true)]
     public bool EnableNewSimulation
     {
         get { return getSetting(_propertyKeyMap["EnableNewSimulation"]) == "1"; }
-        set { changeValue(_propertyKeyMap["EnableNewSimulation"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["EnableNewSimulation"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("SIMULATION.RELATIVELEVEL"), NumberValidation(-100, 100)]
@@ -301,7 +301,7 @@ public class GlobalSettings : SettingBase
     public bool RestrictLuckItems
     {
         get { return getSetting(_propertyKeyMap["RestrictLuckItems"]) == "1"; }
-        set { changeValue(_propertyKeyMap["RestrictLuckItems"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["RestrictLuckItems"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("ITEMS.RESTRICTLUCK.LEVELDIFF"), NumberValidation(0, 1000)]
@@ -326,7 +326,7 @@ public class GlobalSettings : SettingBase
     {
         // Leaves out the log line of each single idle game upgrade.
         get { return getSetting(_propertyKeyMap["IdleGameGroupLog"]) == "1"; }
-        set { changeValue(_propertyKeyMap["IdleGameGroupLog"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["IdleGameGroupLog"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("MAIL.COUNTALLUNREAD"), BooleanValidation]
@@ -334,7 +334,7 @@ public class GlobalSettings : SettingBase
     {
         // Counts every unread mail, not only the normal ones.
         get { return getSetting(_propertyKeyMap["CountAllUnreadMessages"]) == "1"; }
-        set { changeValue(_propertyKeyMap["CountAllUnreadMessages"], ((int)(value ? 1 : 0)).ToString()); }
+        set { changeValue(_propertyKeyMap["CountAllUnreadMessages"], (value ? 1 : 0).ToString()); }
     }
 
     [Setting("REMOTE.ADDRESS", false), IpValidation(true)]

@@ -101,7 +101,7 @@ namespace TorleLix.Common
             // Flags in this class are stored as "1" or "0". Most getters, this one included, treat
             // only "1" as true, so an empty or unexpected value reads as false.
             get { return getSetting(_propertyKeyMap["LoginSsoEnabled"]) == "1"; }
-            set { changeValue(_propertyKeyMap["LoginSsoEnabled"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["LoginSsoEnabled"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("LOGIN.SSO.ACCOUNTID"), TypeValidation(typeof(string))]
@@ -125,7 +125,7 @@ namespace TorleLix.Common
             // Unlike most flags, this one treats anything other than "0" as true, so an empty or
             // unexpected stored value reads as encrypted. The setter still writes only "1" or "0".
             get { return getSetting(_propertyKeyMap["PasswordEncrypted"]) != "0"; }
-            set { changeValue(_propertyKeyMap["PasswordEncrypted"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PasswordEncrypted"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("PASSWORD"), TypeValidation(typeof(string)), SensitiveUserData]
@@ -150,7 +150,7 @@ namespace TorleLix.Common
             // Read by the HTTPS getter in place of the URL.HTTPS key on platforms where
             // Platform.HttpsSupportForSFServers is false.
             get { return getSetting(_propertyKeyMap["HttpsOnLinux"]) == "1"; }
-            set { changeValue(_propertyKeyMap["HttpsOnLinux"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["HttpsOnLinux"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("URL.HTTPS"), BooleanValidation(true)]
@@ -168,7 +168,7 @@ namespace TorleLix.Common
                 // a platform changes the stored key but not what this getter returns.
                 return Platform.HttpsSupportForSFServers ? getSetting(_propertyKeyMap["HTTPS"]) != "0" : HttpsOnLinux;
             }
-            set { changeValue(_propertyKeyMap["HTTPS"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["HTTPS"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("REQPARAM"), TypeValidation(typeof(string), "", true, '/')]
@@ -228,42 +228,42 @@ namespace TorleLix.Common
         public bool BuyMount
         {
             get { return getSetting(_propertyKeyMap["BuyMount"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyMount"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyMount"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.MOUNT.BUYLOWER"), BooleanValidation]
         public bool BuyLowerMountWhenMushroomsTooLow
         {
             get { return getSetting(_propertyKeyMap["BuyLowerMountWhenMushroomsTooLow"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyLowerMountWhenMushroomsTooLow"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyLowerMountWhenMushroomsTooLow"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.MOUNT.EXCLUDESAVE"), BooleanValidation]
         public bool ExcludeMountFromSave
         {
             get { return getSetting(_propertyKeyMap["ExcludeMountFromSave"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ExcludeMountFromSave"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ExcludeMountFromSave"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.MOUNT.EXCLUDESAVE.MUSHROOMS"), BooleanValidation]
         public bool ExcludeMountFromSaveMushrooms
         {
             get { return getSetting(_propertyKeyMap["ExcludeMountFromSaveMushrooms"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ExcludeMountFromSaveMushrooms"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ExcludeMountFromSaveMushrooms"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("NOTIFY"), BooleanValidation]
         public bool Notify
         {
             get { return getSetting(_propertyKeyMap["Notify"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Notify"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Notify"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("autologin"), BooleanValidation]
         public bool Autologin
         {
             get { return getSetting(_propertyKeyMap["Autologin"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Autologin"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Autologin"], (value ? 1 : 0).ToString()); }
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace TorleLix.Common
         public bool UseManequin
         {
             get { return getSetting(_propertyKeyMap["UseManequin"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UseManequin"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UseManequin"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("EQUIP.MIN_ITEM_BOOST"), NumberValidation(0, 100, 3, 5)]
@@ -342,14 +342,14 @@ namespace TorleLix.Common
         public bool EquipBetterItems
         {
             get { return getSetting(_propertyKeyMap["EquipBetterItems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["EquipBetterItems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["EquipBetterItems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SaveMoney"), BooleanValidation]
         public bool SaveMoney
         {
             get { return getSetting(_propertyKeyMap["SaveMoney"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SaveMoney"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SaveMoney"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("KeepSlotsFree"), NumberValidation(0, 50)]
@@ -394,21 +394,21 @@ namespace TorleLix.Common
         public bool Cautious
         {
             get { return getSetting(_propertyKeyMap["Cautious"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Cautious"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Cautious"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("EquipGems"), BooleanValidation]
         public bool EquipGems
         {
             get { return getSetting(_propertyKeyMap["EquipGems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["EquipGems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["EquipGems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("EquipGems.ManualGemType"), BooleanValidation]
         public bool EquipGemsManualSelection
         {
             get { return getSetting(_propertyKeyMap["EquipGemsManualSelection"]) == "1"; }
-            set { changeValue(_propertyKeyMap["EquipGemsManualSelection"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["EquipGemsManualSelection"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("EquipGems.GemType"), EnumValidation(typeof(GemType), (int)GemType.Strength)]
@@ -424,7 +424,7 @@ namespace TorleLix.Common
         public bool EquipGemsReplace
         {
             get { return getSetting(_propertyKeyMap["EquipGemsReplace"]) == "1"; }
-            set { changeValue(_propertyKeyMap["EquipGemsReplace"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["EquipGemsReplace"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("EquipGems.Replace.MAX"), NumberValidation(1, 1000, 0, 1)]
@@ -440,7 +440,7 @@ namespace TorleLix.Common
             // The lucky-turn flags and counts are independent keys; nothing here keeps
             // LuckyTurnForMush or MaxLuckyTurnsPerDay consistent with LuckyTurn.
             get { return getSetting(_propertyKeyMap["LuckyTurn"]) == "1"; }
-            set { changeValue(_propertyKeyMap["LuckyTurn"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["LuckyTurn"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("MaxLuckyTurnsPerDay"), NumberValidation(0, 100)]
@@ -454,14 +454,14 @@ namespace TorleLix.Common
         public bool LuckyTurnForMush
         {
             get { return getSetting(_propertyKeyMap["LuckyTurnForMush"]) == "1"; }
-            set { changeValue(_propertyKeyMap["LuckyTurnForMush"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["LuckyTurnForMush"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON"), BooleanValidation]
         public bool Dungeon
         {
             get { return getSetting(_propertyKeyMap["Dungeon"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Dungeon"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Dungeon"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.IGNORELIST"), EnumValidation(typeof(DungeonType), (int)DungeonType.None, true)]
@@ -491,14 +491,14 @@ namespace TorleLix.Common
         public bool DungeonMinLevelDiffEnabled
         {
             get { return getSetting(_propertyKeyMap["DungeonMinLevelDiffEnabled"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonMinLevelDiffEnabled"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonMinLevelDiffEnabled"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.LEVEL.MAX.ENABLED"), BooleanValidation]
         public bool DungeonMaxLevelDiffEnabled
         {
             get { return getSetting(_propertyKeyMap["DungeonMaxLevelDiffEnabled"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonMaxLevelDiffEnabled"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonMaxLevelDiffEnabled"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.LEVEL.ORDER"), EnumValidation(typeof(DungeonChooseMode), (int)DungeonChooseMode.FastestFirst)]
@@ -530,21 +530,21 @@ namespace TorleLix.Common
         public bool DungeonStrategySimulate
         {
             get { return getSetting(_propertyKeyMap["DungeonStrategySimulate"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonStrategySimulate"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonStrategySimulate"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.ORDER.ROTATION"), BooleanValidation]
         public bool DungeonOrderRotation
         {
             get { return getSetting(_propertyKeyMap["DungeonOrderRotation"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonOrderRotation"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonOrderRotation"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.LEVEL.SELLKEY.ENABLED"), BooleanValidation]
         public bool DungeonSellKeyLevelEnabled
         {
             get { return getSetting(_propertyKeyMap["DungeonSellKeyLevelEnabled"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonSellKeyLevelEnabled"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonSellKeyLevelEnabled"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.LEVEL.SELLKEY"), NumberValidation(0, 500, 0, 25)]
@@ -560,35 +560,35 @@ namespace TorleLix.Common
         public bool DungeonSaveFightReport
         {
             get { return getSetting(_propertyKeyMap["DungeonSaveFightReport"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonSaveFightReport"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonSaveFightReport"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.ENTERTWISTERMULTIPLE"), BooleanValidation]
         public bool DungeonEnterTwisterMultipleTimes
         {
             get { return getSetting(_propertyKeyMap["DungeonEnterTwisterMultipleTimes"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DungeonEnterTwisterMultipleTimes"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DungeonEnterTwisterMultipleTimes"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("dungeon.PORTAL"), BooleanValidation]
         public bool Portal
         {
             get { return getSetting(_propertyKeyMap["Portal"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Portal"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Portal"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("dungeon.PORTAL.AFTER_QUESTS"), BooleanValidation]
         public bool PortalAfterQuests
         {
             get { return getSetting(_propertyKeyMap["PortalAfterQuests"]) == "1"; }
-            set { changeValue(_propertyKeyMap["PortalAfterQuests"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PortalAfterQuests"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("DUNGEON.COMPANION.EQUIP"), BooleanValidation]
         public bool EquipCompanion
         {
             get { return getSetting(_propertyKeyMap["EquipCompanion"]) == "1"; }
-            set { changeValue(_propertyKeyMap["EquipCompanion"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["EquipCompanion"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.MIN_WAIT"), NumberValidation(0, 1440, 0, 15)]
@@ -611,7 +611,7 @@ namespace TorleLix.Common
         public bool EnchantItems
         {
             get { return getSetting(_propertyKeyMap["EnchantItems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["EnchantItems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["EnchantItems"], (value ? 1 : 0).ToString()); }
         }
 
 
@@ -620,98 +620,98 @@ namespace TorleLix.Common
         public bool UseBottles
         {
             get { return getSetting(_propertyKeyMap["UseBottles"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UseBottles"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UseBottles"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("USE_BOTTLES.WINGPOTION"), BooleanValidation]
         public bool UseLifePotions
         {
             get { return getSetting(_propertyKeyMap["UseLifePotions"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UseLifePotions"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UseLifePotions"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUYBETTER"), BooleanValidation]
         public bool BuyBetterItems
         {
             get { return getSetting(_propertyKeyMap["BuyBetterItems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBetterItems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBetterItems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.WITCH.FORCE"), BooleanValidation]
         public bool SellItemToWitchinstantly
         {
             get { return getSetting(_propertyKeyMap["SellItemToWitchinstantly"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellItemToWitchinstantly"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellItemToWitchinstantly"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUYBETTER.COMPANION"), BooleanValidation]
         public bool BuyBetterItemsCompanion
         {
             get { return getSetting(_propertyKeyMap["BuyBetterItemsCompanion"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBetterItemsCompanion"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBetterItemsCompanion"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUYBETTER.MUSHROOMS"), BooleanValidation]
         public bool BuyBetterItemsMushrooms
         {
             get { return getSetting(_propertyKeyMap["BuyBetterItemsMushrooms"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBetterItemsMushrooms"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBetterItemsMushrooms"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SCRAPBOOK"), BooleanValidation]
         public bool BuyScrapbook
         {
             get { return getSetting(_propertyKeyMap["BuyScrapbook"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyScrapbook"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyScrapbook"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.HOURGLASS"), BooleanValidation]
         public bool BuyHourGlass
         {
             get { return getSetting(_propertyKeyMap["BuyHourGlass"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyHourGlass"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyHourGlass"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.MANNEQUIN"), BooleanValidation]
         public bool BuyMannequin
         {
             get { return getSetting(_propertyKeyMap["BuyMannequin"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyMannequin"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyMannequin"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES"), BooleanValidation]
         public bool BuyBottles
         {
             get { return getSetting(_propertyKeyMap["BuyBottles"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBottles"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBottles"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES.SMALL"), BooleanValidation]
         public bool BuyBottlesSmall
         {
             get { return getSetting(_propertyKeyMap["BuyBottlesSmall"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBottlesSmall"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBottlesSmall"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES.MEDIUM"), BooleanValidation]
         public bool BuyBottlesMedium
         {
             get { return getSetting(_propertyKeyMap["BuyBottlesMedium"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBottlesMedium"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBottlesMedium"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES.XXL"), BooleanValidation]
         public bool BuyBottlesXXL
         {
             get { return getSetting(_propertyKeyMap["BuyBottlesXXL"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBottlesXXL"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBottlesXXL"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES.BUYALLITEMS"), BooleanValidation]
         public bool BuyAllItemsWithoutMushrooms
         {
             get { return getSetting(_propertyKeyMap["BuyAllItemsWithoutMushrooms"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyAllItemsWithoutMushrooms"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyAllItemsWithoutMushrooms"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES.BUYALLITEMS.MAX"), NumberValidation(0, 100000000)]
@@ -726,14 +726,14 @@ namespace TorleLix.Common
         public bool BuyBottlesLife
         {
             get { return getSetting(_propertyKeyMap["BuyBottlesLife"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBottlesLife"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBottlesLife"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BUY_BOTTLES.LIFE.MUSH"), BooleanValidation]
         public bool BuyBottlesLifeMushrooms
         {
             get { return getSetting(_propertyKeyMap["BuyBottlesLifeMushrooms"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBottlesLifeMushrooms"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBottlesLifeMushrooms"], (value ? 1 : 0).ToString()); }
         }
 
 
@@ -760,49 +760,49 @@ namespace TorleLix.Common
         public bool SellItems
         {
             get { return getSetting(_propertyKeyMap["SellItems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellItems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellItems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.MOST_EXPENSIVE"), BooleanValidation]
         public bool SellMostExpensiveItem
         {
             get { return getSetting(_propertyKeyMap["SellMostExpensiveItem"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellMostExpensiveItem"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellMostExpensiveItem"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.IGNORE.BOTTLES"), BooleanValidation]
         public bool SellIgnoreBottles
         {
             get { return getSetting(_propertyKeyMap["SellIgnoreBottles"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellIgnoreBottles"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellIgnoreBottles"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.IGNORE.ENCHANTED"), BooleanValidation]
         public bool SellIgnoreEnchanted
         {
             get { return getSetting(_propertyKeyMap["SellIgnoreEnchanted"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellIgnoreEnchanted"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellIgnoreEnchanted"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.IGNORE.BETTER"), BooleanValidation]
         public bool SellIgnoreBetter
         {
             get { return getSetting(_propertyKeyMap["SellIgnoreBetter"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellIgnoreBetter"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellIgnoreBetter"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.IGNORE.EPICS"), BooleanValidation]
         public bool SellIgnoreEpics
         {
             get { return getSetting(_propertyKeyMap["SellIgnoreEpics"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellIgnoreEpics"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellIgnoreEpics"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.IGNORE.GEMS"), BooleanValidation]
         public bool SellIgnoreGems
         {
             get { return getSetting(_propertyKeyMap["SellIgnoreGems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellIgnoreGems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellIgnoreGems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.SELL.IGNORE.BLACKGEMS"), BooleanValidation]
@@ -827,14 +827,14 @@ namespace TorleLix.Common
         public bool BlackSmithDismantle
         {
             get { return getSetting(_propertyKeyMap["BlackSmithDismantle"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BlackSmithDismantle"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BlackSmithDismantle"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BLACKSMITH.DISMANTLE.NOTFULLTOO"), BooleanValidation]
         public bool BlackSmithDismantleOnNonFullInventory
         {
             get { return getSetting(_propertyKeyMap["BlackSmithDismantleOnNonFullInventory"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BlackSmithDismantleOnNonFullInventory"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BlackSmithDismantleOnNonFullInventory"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SHOP.BLACKSMITH.DISMANTLE.MAXVALUEITEMS"), NumberValidation(0, 100)]
@@ -848,7 +848,7 @@ namespace TorleLix.Common
         public bool SellIgnorePets
         {
             get { return getSetting(_propertyKeyMap["SellIgnorePets"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SellIgnorePets"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SellIgnorePets"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.IGNORE.CLASS"), EnumValidation(typeof(ExcludeClass), (int)ExcludeClass.None, true)]
@@ -906,21 +906,21 @@ namespace TorleLix.Common
         public bool ArenaDeleteFavOpponents
         {
             get { return getSetting(_propertyKeyMap["ArenaDeleteFavOpponents"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaDeleteFavOpponents"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaDeleteFavOpponents"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.FAV.DELETEAFTERFIGHT.AFTERWIN"), BooleanValidation]
         public bool ArenaDeleteSuggestedOnlyAfterWin
         {
             get { return getSetting(_propertyKeyMap["ArenaDeleteSuggestedOnlyAfterWin"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaDeleteSuggestedOnlyAfterWin"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaDeleteSuggestedOnlyAfterWin"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.FAV.DELETEAFTERFIGHT.DISABLEWHENEMPTY"), BooleanValidation]
         public bool ArenaDisableArenaWhenFavoritesEmpty
         {
             get { return getSetting(_propertyKeyMap["ArenaDisableArenaWhenFavoritesEmpty"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaDisableArenaWhenFavoritesEmpty"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaDisableArenaWhenFavoritesEmpty"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.IGNORE.CHARS"), TypeValidation(typeof(string), "", true, '/'), SensitiveUserData]
@@ -976,7 +976,7 @@ namespace TorleLix.Common
         public bool ArenaFixRange
         {
             get { return getSetting(_propertyKeyMap["ArenaFixRange"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaFixRange"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaFixRange"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.RANGE.FROM"), NumberValidation(1, 1000000, 0, 1)]
@@ -999,28 +999,28 @@ namespace TorleLix.Common
         public bool ArenaSimulateFight
         {
             get { return getSetting(_propertyKeyMap["ArenaSimulateFight"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaSimulateFight"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaSimulateFight"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.STOP_AFTER_10_FIGHTS"), BooleanValidation]
         public bool ArenaStopAfter10Fights
         {
             get { return getSetting(_propertyKeyMap["ArenaStopAfter10Fights"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaStopAfter10Fights"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaStopAfter10Fights"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("ARENA.STOP_WHILE_ON_CITYGUARD"), BooleanValidation]
         public bool ArenaStopFightsOnCityGuard
         {
             get { return getSetting(_propertyKeyMap["ArenaStopFightsOnCityGuard"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ArenaStopFightsOnCityGuard"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ArenaStopFightsOnCityGuard"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SKILLS"), BooleanValidation]
         public bool Skills
         {
             get { return getSetting(_propertyKeyMap["Skills"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Skills"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Skills"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("SKILLS.AFTER_EACH_QUEST", false), BooleanValidation]
@@ -1101,7 +1101,7 @@ namespace TorleLix.Common
         public bool TownWatch
         {
             get { return getSetting(_propertyKeyMap["TownWatch"]) == "1"; }
-            set { changeValue(_propertyKeyMap["TownWatch"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["TownWatch"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TOWN_WATCH.HOURS"), NumberValidation(1, 10, 0, 1)]
@@ -1134,21 +1134,21 @@ namespace TorleLix.Common
         public bool NoTownWatchBeforeTenArenaWins
         {
             get { return getSetting(_propertyKeyMap["NoTownWatchBeforeTenArenaWins"]) == "1"; }
-            set { changeValue(_propertyKeyMap["NoTownWatchBeforeTenArenaWins"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["NoTownWatchBeforeTenArenaWins"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.DONATIONS"), BooleanValidation]
         public bool GuildDonations
         {
             get { return getSetting(_propertyKeyMap["GuildDonations"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildDonations"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildDonations"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.DONATIONS.ALL"), BooleanValidation]
         public bool GuildDonateAll
         {
             get { return getSetting(_propertyKeyMap["GuildDonateAll"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildDonateAll"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildDonateAll"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.DONATIONS.ALL.LONG"), BooleanValidation]
@@ -1157,7 +1157,7 @@ namespace TorleLix.Common
             // Like PasswordEncrypted, anything other than "0" reads as true, so an empty value
             // means enabled.
             get { return getSetting(_propertyKeyMap["GuildDonateAllLongCityGuardOnly"]) != "0"; }
-            set { changeValue(_propertyKeyMap["GuildDonateAllLongCityGuardOnly"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildDonateAllLongCityGuardOnly"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.DONATIONS.GOLD"), NumberValidation(0, 10000000)]
@@ -1180,14 +1180,14 @@ namespace TorleLix.Common
         public bool GuildDonateGoldInPercent
         {
             get { return getSetting(_propertyKeyMap["GuildDonateGoldInPercent"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildDonateGoldInPercent"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildDonateGoldInPercent"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.DONATIONS.MUSHROOMS.ART"), BooleanValidation]
         public bool GuildDonateMushInPercent
         {
             get { return getSetting(_propertyKeyMap["GuildDonateMushInPercent"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildDonateMushInPercent"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildDonateMushInPercent"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.DONATIONS.TIMESTAMP"), DateTimeValidation]
@@ -1203,42 +1203,42 @@ namespace TorleLix.Common
         public bool GuildFights
         {
             get { return getSetting(_propertyKeyMap["GuildFights"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildFights"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildFights"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.BATTLES.ATTACK"), BooleanValidation]
         public bool GuildFightsAttack
         {
             get { return getSetting(_propertyKeyMap["GuildFightsAttack"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildFightsAttack"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildFightsAttack"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.BATTLES.DEF"), BooleanValidation]
         public bool GuildFightsDef
         {
             get { return getSetting(_propertyKeyMap["GuildFightsDef"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildFightsDef"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildFightsDef"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.BATTLES.RAID"), BooleanValidation]
         public bool GuildFightsRaid
         {
             get { return getSetting(_propertyKeyMap["GuildFightsRaid"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildFightsRaid"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildFightsRaid"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.BATTLES.1.START"), BooleanValidation]
         public bool StartGuildFight1
         {
             get { return getSetting(_propertyKeyMap["StartGuildFight1"]) == "1"; }
-            set { changeValue(_propertyKeyMap["StartGuildFight1"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["StartGuildFight1"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.BATTLES.2.START"), BooleanValidation]
         public bool StartGuildFight2
         {
             get { return getSetting(_propertyKeyMap["StartGuildFight2"]) == "1"; }
-            set { changeValue(_propertyKeyMap["StartGuildFight2"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["StartGuildFight2"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.RAID.START"), BooleanValidation]
@@ -1249,7 +1249,7 @@ namespace TorleLix.Common
             {
                 // The flag is stored before any timer work. The background thread reads
                 // StartGuildRaid back from storage instead of using value, so it sees this write.
-                changeValue(_propertyKeyMap["StartGuildRaid"], ((int)(value ? 1 : 0)).ToString());
+                changeValue(_propertyKeyMap["StartGuildRaid"], (value ? 1 : 0).ToString());
                 // Finds the running account whose settings block matches this block name, ignoring
                 // case. The same lookup appears in every timer-aware setter and in
                 // GetGemValueForBetterItemsCheck.
@@ -1327,7 +1327,7 @@ namespace TorleLix.Common
             set
             {
                 // Stored before recomputing, so UpdateReoccuringRaid sees the new flag.
-                changeValue(_propertyKeyMap["StartReoccuringGuildRaid"], ((int)(value ? 1 : 0)).ToString());
+                changeValue(_propertyKeyMap["StartReoccuringGuildRaid"], (value ? 1 : 0).ToString());
                 var acc = Bot.CurrentBot.ThreadSafeAccounts.FirstOrDefault(a => string.Equals(a.Settings.Block, _blockname, StringComparison.OrdinalIgnoreCase));
                 // Unlike the one-off raid setters, only the account's timers are needed here, not
                 // the raid timer itself.
@@ -1409,28 +1409,28 @@ namespace TorleLix.Common
         public bool GuildUpgradeFortress
         {
             get { return getSetting(_propertyKeyMap["GuildUpgradeFortress"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildUpgradeFortress"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildUpgradeFortress"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.UPGRADE.TREASURE"), BooleanValidation]
         public bool GuildUpgradeTreasure
         {
             get { return getSetting(_propertyKeyMap["GuildUpgradeTreasure"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildUpgradeTreasure"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildUpgradeTreasure"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.UPGRADE.MASTER"), BooleanValidation]
         public bool GuildUpgradeMaster
         {
             get { return getSetting(_propertyKeyMap["GuildUpgradeMaster"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildUpgradeMaster"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildUpgradeMaster"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.UPGRADE.PET"), BooleanValidation]
         public bool GuildUpgradePet
         {
             get { return getSetting(_propertyKeyMap["GuildUpgradePet"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildUpgradePet"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildUpgradePet"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.UPGRADE.MAXLEVEL"), NumberValidation(1, 1000, 0, 1)]
@@ -1446,56 +1446,56 @@ namespace TorleLix.Common
         public bool GuildUpgradeMaxLevelUseGroup
         {
             get { return getSetting(_propertyKeyMap["GuildUpgradeMaxLevelUseGroup"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildUpgradeMaxLevelUseGroup"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildUpgradeMaxLevelUseGroup"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.PORTAL"), BooleanValidation]
         public bool GuildPortal
         {
             get { return getSetting(_propertyKeyMap["GuildPortal"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildPortal"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildPortal"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.PORTAL.AFTER_QUESTS"), BooleanValidation]
         public bool GuildPortalAfterQuests
         {
             get { return getSetting(_propertyKeyMap["GuildPortalAfterQuests"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildPortalAfterQuests"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildPortalAfterQuests"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.HYDRA"), BooleanValidation]
         public bool GuildHydra
         {
             get { return getSetting(_propertyKeyMap["GuildHydra"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildHydra"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildHydra"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.HYDRA.AFTER_QUESTS"), BooleanValidation]
         public bool GuildHydraAfterQuests
         {
             get { return getSetting(_propertyKeyMap["GuildHydraAfterQuests"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildHydraAfterQuests"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildHydraAfterQuests"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.HYDRA.RUSHBEFOREMIDNIGHT"), BooleanValidation]
         public bool GuildHydraRushBeforeMidnight
         {
             get { return getSetting(_propertyKeyMap["GuildHydraRushBeforeMidnight"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildHydraRushBeforeMidnight"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildHydraRushBeforeMidnight"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("GUILD.MESSAGES.TRAYTIP"), BooleanValidation]
         public bool GuildMessagesTrayTip
         {
             get { return getSetting(_propertyKeyMap["GuildMessagesTrayTip"]) == "1"; }
-            set { changeValue(_propertyKeyMap["GuildMessagesTrayTip"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["GuildMessagesTrayTip"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN"), BooleanValidation]
         public bool Tavern
         {
             get { return getSetting(_propertyKeyMap["Tavern"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Tavern"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Tavern"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.QUEST_START"), TimeSpanValidation(0, (int)TimeSpan.MillisecondsPerDay, 0)]
@@ -1509,20 +1509,20 @@ namespace TorleLix.Common
         public bool TavernPreferExpedition
         {
             get { return getSetting(_propertyKeyMap["TavernPreferExpedition"]) == "1"; }
-            set { changeValue(_propertyKeyMap["TavernPreferExpedition"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["TavernPreferExpedition"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("MAIL.OPEN_REWARDS"), BooleanValidation(false)]
         public bool OpenRewardMail
         {
             get { return getSetting(_propertyKeyMap["OpenRewardMail"]) == "1"; }
-            set { changeValue(_propertyKeyMap["OpenRewardMail"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["OpenRewardMail"], (value ? 1 : 0).ToString()); }
         }
         [Setting("TASKS.OPEN_REWARDS"), BooleanValidation(false)]
         public bool OpenTaskRewards
         {
             get { return getSetting(_propertyKeyMap["OpenTaskRewards"]) == "1"; }
-            set { changeValue(_propertyKeyMap["OpenTaskRewards"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["OpenTaskRewards"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.EXPEDITION_STRATEGY"), EnumValidation(typeof(ExpeditionStrategy), (int)ExpeditionStrategy.BestGold)]
@@ -1545,27 +1545,27 @@ namespace TorleLix.Common
             get { return getSetting(_propertyKeyMap["SkipQuests"]) == "1"; }
             // SkipQuests and SkipQuestsWithMush are separate keys. upgradeInternal turns both on
             // together when it moves older skip settings across.
-            set { changeValue(_propertyKeyMap["SkipQuests"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SkipQuests"], (value ? 1 : 0).ToString()); }
         }
         [Setting("TAVERN.SKIP_QUEST.MUSH"), BooleanValidation]
         public bool SkipQuestsWithMush
         {
             get { return getSetting(_propertyKeyMap["SkipQuestsWithMush"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SkipQuestsWithMush"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SkipQuestsWithMush"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.SKIP_ITEM_QUEST"), BooleanValidation]
         public bool SkipItemQuest
         {
             get { return getSetting(_propertyKeyMap["SkipItemQuest"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SkipItemQuest"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SkipItemQuest"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.SKIP_QUEST.GLASS"), BooleanValidation]
         public bool SkipQuestsWithGlass
         {
             get { return getSetting(_propertyKeyMap["SkipQuestsWithGlass"]) == "1"; }
-            set { changeValue(_propertyKeyMap["SkipQuestsWithGlass"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["SkipQuestsWithGlass"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.SKIP_QUEST.GLASS.MINUTES"), NumberValidation(1, 20, 0, 15)]
@@ -1581,42 +1581,42 @@ namespace TorleLix.Common
         public bool ToiletFlush
         {
             get { return getSetting(_propertyKeyMap["ToiletFlush"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ToiletFlush"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ToiletFlush"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.TOILET.FLUSH.SELL_ITEM"), BooleanValidation]
         public bool ToiletFlushSell
         {
             get { return getSetting(_propertyKeyMap["ToiletFlushSell"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ToiletFlushSell"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ToiletFlushSell"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.TOILET"), BooleanValidation]
         public bool Toilet
         {
             get { return getSetting(_propertyKeyMap["Toilet"]) == "1"; }
-            set { changeValue(_propertyKeyMap["Toilet"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["Toilet"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.TOILET.SELL_ITEM"), BooleanValidation]
         public bool ToiletSell
         {
             get { return getSetting(_propertyKeyMap["ToiletSell"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ToiletSell"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ToiletSell"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.TOILET.SELL_ITEM.EPICAFTER23"), BooleanValidation]
         public bool ToiletSellEpicAfter23
         {
             get { return getSetting(_propertyKeyMap["ToiletSellEpicAfter23"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ToiletSellEpicAfter23"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ToiletSellEpicAfter23"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.TOILET.PREFER_GEMS"), BooleanValidation]
         public bool ToiletPreferGems
         {
             get { return getSetting(_propertyKeyMap["ToiletPreferGems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["ToiletPreferGems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["ToiletPreferGems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.TOILET.SELL_ITEM.NONGEMAFTER23"), BooleanValidation]
@@ -1632,21 +1632,21 @@ namespace TorleLix.Common
         public bool CalcGoldWithItems
         {
             get { return getSetting(_propertyKeyMap["CalcGoldWithItems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["CalcGoldWithItems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["CalcGoldWithItems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.CALC_GEM_WITH_ITEMS"), BooleanValidation]
         public bool CalcGemWithItems
         {
             get { return getSetting(_propertyKeyMap["CalcGemWithItems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["CalcGemWithItems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["CalcGemWithItems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.BEER.BUY_SEPARATE"), BooleanValidation]
         public bool BuyBeerSeparatly
         {
             get { return getSetting(_propertyKeyMap["BuyBeerSeparatly"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuyBeerSeparatly"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuyBeerSeparatly"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.BEER.WEEKEND_ONLY", false)]
@@ -1985,7 +1985,7 @@ namespace TorleLix.Common
         public bool FortressCustomBuildingOrderFallback
         {
             get { return getSetting(_propertyKeyMap["FortressCustomBuildingOrderFallback"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressCustomBuildingOrderFallback"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressCustomBuildingOrderFallback"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.BUILDINGORDERLIST"), EnumValidation(typeof(FortressBuildingType), (int)FortressBuildingType.None, true)]
@@ -2097,14 +2097,14 @@ namespace TorleLix.Common
         public bool BuildFortressMagicians
         {
             get { return getSetting(_propertyKeyMap["BuildFortressMagicians"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuildFortressMagicians"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuildFortressMagicians"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.BUILD.ARCHER"), BooleanValidation]
         public bool BuildFortressArcher
         {
             get { return getSetting(_propertyKeyMap["BuildFortressArcher"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuildFortressArcher"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuildFortressArcher"], (value ? 1 : 0).ToString()); }
         }
 
 
@@ -2112,21 +2112,21 @@ namespace TorleLix.Common
         public bool BuildFortressSoldier
         {
             get { return getSetting(_propertyKeyMap["BuildFortressSoldier"]) == "1"; }
-            set { changeValue(_propertyKeyMap["BuildFortressSoldier"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["BuildFortressSoldier"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.UPGRADE.MAGICAN"), BooleanValidation]
         public bool UpgradeFortressMagician
         {
             get { return getSetting(_propertyKeyMap["UpgradeFortressMagician"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UpgradeFortressMagician"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UpgradeFortressMagician"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.UPGRADE.ARCHER"), BooleanValidation]
         public bool UpgradeFortressArcher
         {
             get { return getSetting(_propertyKeyMap["UpgradeFortressArcher"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UpgradeFortressArcher"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UpgradeFortressArcher"], (value ? 1 : 0).ToString()); }
         }
 
 
@@ -2134,7 +2134,7 @@ namespace TorleLix.Common
         public bool UpgradeFortressSoldier
         {
             get { return getSetting(_propertyKeyMap["UpgradeFortressSoldier"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UpgradeFortressSoldier"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UpgradeFortressSoldier"], (value ? 1 : 0).ToString()); }
         }
 
 
@@ -2142,42 +2142,42 @@ namespace TorleLix.Common
         public bool UpgradeFortressBuilding
         {
             get { return getSetting(_propertyKeyMap["UpgradeFortressBuilding"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UpgradeFortressBuilding"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UpgradeFortressBuilding"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.BUILD.PREFERGUILDBONUS"), BooleanValidation]
         public bool PreferBuildingGroupBonus
         {
             get { return getSetting(_propertyKeyMap["PreferBuildingGroupBonus"]) == "1"; }
-            set { changeValue(_propertyKeyMap["PreferBuildingGroupBonus"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PreferBuildingGroupBonus"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.BUILD.IGNOREUNITBUILDINGS"), BooleanValidation]
         public bool IgnoreUnitBuildings
         {
             get { return getSetting(_propertyKeyMap["IgnoreUnitBuildings"]) == "1"; }
-            set { changeValue(_propertyKeyMap["IgnoreUnitBuildings"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["IgnoreUnitBuildings"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.SEARCH.GEMS"), BooleanValidation]
         public bool FortressSearchGems
         {
             get { return getSetting(_propertyKeyMap["FortressSearchGems"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressSearchGems"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressSearchGems"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.SEARCH.GEMS.LONGGUARD"), BooleanValidation]
         public bool FortressSearchGemsLongGuard
         {
             get { return getSetting(_propertyKeyMap["FortressSearchGemsLongGuard"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressSearchGemsLongGuard"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressSearchGemsLongGuard"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.SEARCH.GEMS.SKIP"), BooleanValidation]
         public bool FortressSearchGemsEnableSkip
         {
             get { return getSetting(_propertyKeyMap["FortressSearchGemsEnableSkip"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressSearchGemsEnableSkip"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressSearchGemsEnableSkip"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.SEARCH.GEMS.SKIP.TIME"), NumberValidation(0, (int)TimeSpan.MillisecondsPerDay, 0, 0)]
@@ -2192,7 +2192,7 @@ namespace TorleLix.Common
         public bool FortressAttacks
         {
             get { return getSetting(_propertyKeyMap["FortressAttacks"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttacks"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttacks"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.ATTACKS.TYPE"), EnumValidation(typeof(FortressAttackType), (int)FortressAttackType.Chest)]
@@ -2240,7 +2240,7 @@ namespace TorleLix.Common
         public bool FortressAttackLooseWith1Soldier
         {
             get { return getSetting(_propertyKeyMap["FortressAttackLooseWith1Soldier"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttackLooseWith1Soldier"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttackLooseWith1Soldier"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.ATTACKS.LOOSING.MIN_SOLDIERS"), NumberValidation(0, 2147483647)]
@@ -2254,14 +2254,14 @@ namespace TorleLix.Common
         public bool FortressAttacksOnlyIfWorth
         {
             get { return getSetting(_propertyKeyMap["FortressAttacksOnlyIfWorth"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttacksOnlyIfWorth"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttacksOnlyIfWorth"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.ATTACKS.MINRES.ENABLE"), BooleanValidation]
         public bool FortressAttacksMinResourcesEnable
         {
             get { return getSetting(_propertyKeyMap["FortressAttacksMinResourcesEnable"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttacksMinResourcesEnable"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttacksMinResourcesEnable"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.ATTACKS.MINRES.WOOD"), NumberValidation(-100, 100, 0, 1)]
@@ -2291,20 +2291,20 @@ namespace TorleLix.Common
         public bool FortressAttackUseCombatlogForReroll
         {
             get { return getSetting(_propertyKeyMap["FortressAttackUseCombatlogForReroll"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttackUseCombatlogForReroll"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttackUseCombatlogForReroll"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("FORTRESS.ATTACKS.ONLYATTACKHIGHER"), BooleanValidation]
         public bool FortressAttackOnlyAttackHigher
         {
             get { return getSetting(_propertyKeyMap["FortressAttackOnlyAttackHigher"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttackOnlyAttackHigher"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttackOnlyAttackHigher"], (value ? 1 : 0).ToString()); }
         }
         [Setting("FORTRESS.ATTACKS.ONLYATTACKHIGHER.MAXLOWERDIFF"), BooleanValidation]
         public bool FortressAttackMaxLowerDiffEnabled
         {
             get { return getSetting(_propertyKeyMap["FortressAttackMaxLowerDiffEnabled"]) == "1"; }
-            set { changeValue(_propertyKeyMap["FortressAttackMaxLowerDiffEnabled"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["FortressAttackMaxLowerDiffEnabled"], (value ? 1 : 0).ToString()); }
         }
         [Setting("FORTRESS.ATTACKS.ONLYATTACKHIGHER.MAXLOWERDIFF.VALUE"), NumberValidation(0, 2, 0, 2)]
         public int FortressAttackMaxLowerDiff
@@ -2343,7 +2343,7 @@ namespace TorleLix.Common
         public bool PetFeedMaxAmountEnable
         {
             get { return getSetting(_propertyKeyMap["PetFeedMaxAmountEnable"]) == "1"; }
-            set { changeValue(_propertyKeyMap["PetFeedMaxAmountEnable"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PetFeedMaxAmountEnable"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("PETS.FEED.MAXAMOUNT"), NumberValidation(0, 150, 0, 1)]
@@ -2357,7 +2357,7 @@ namespace TorleLix.Common
         public bool PetsUseEggs
         {
             get { return getSetting(_propertyKeyMap["PetsUseEggs"]) == "1"; }
-            set { changeValue(_propertyKeyMap["PetsUseEggs"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PetsUseEggs"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("PETS.FEED.PRIORITY.SHADOW"), NumberValidation(0, 20, 0, [20, 17, 13, 2, 1, 19, 18, 16, 15, 14, 12, 11, 10, 9, 8, 7, 6, 5, 4, 3], true, ',')]
@@ -2507,14 +2507,14 @@ namespace TorleLix.Common
         public bool PetDungeonsEnable
         {
             get { return getSetting(_propertyKeyMap["PetDungeonsEnable"]) == "1"; }
-            set { changeValue(_propertyKeyMap["PetDungeonsEnable"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PetDungeonsEnable"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("PETS.ARENA.ENABLE"), BooleanValidation]
         public bool PetArenaEnable
         {
             get { return getSetting(_propertyKeyMap["PetArenaEnable"]) == "1"; }
-            set { changeValue(_propertyKeyMap["PetArenaEnable"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["PetArenaEnable"], (value ? 1 : 0).ToString()); }
         }
 
         /// <summary>
@@ -2625,14 +2625,14 @@ namespace TorleLix.Common
         public bool UpgradeUnderworldBuilding
         {
             get { return getSetting(_propertyKeyMap["UpgradeUnderworldBuilding"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UpgradeUnderworldBuilding"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UpgradeUnderworldBuilding"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("UNDERWORLD.BUILDING.IGNOREUNITBUILDINGS"), BooleanValidation]
         public bool IgnoreUnderworldUnitBuildings
         {
             get { return getSetting(_propertyKeyMap["IgnoreUnderworldUnitBuildings"]) == "1"; }
-            set { changeValue(_propertyKeyMap["IgnoreUnderworldUnitBuildings"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["IgnoreUnderworldUnitBuildings"], (value ? 1 : 0).ToString()); }
         }
 
         public bool EnableUnderworldAttacks
@@ -2655,7 +2655,7 @@ namespace TorleLix.Common
         public bool UnderworldUpgradeKeeper
         {
             get { return getSetting(_propertyKeyMap["UnderworldUpgradeKeeper"]) == "1"; }
-            set { changeValue(_propertyKeyMap["UnderworldUpgradeKeeper"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["UnderworldUpgradeKeeper"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("UNDERWORLD.UPGRADE.KEEP_SOULS"), NumberValidation(0, long.MaxValue)]
@@ -2696,14 +2696,14 @@ namespace TorleLix.Common
         public bool IdleGameActive
         {
             get { return getSetting(_propertyKeyMap["IdleGameActive"]) == "1"; }
-            set { changeValue(_propertyKeyMap["IdleGameActive"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["IdleGameActive"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("IDLEGAME.BUILDING.ACTIVE"), BooleanValidation]
         public bool IdleGameBuildingActive
         {
             get { return getSetting(_propertyKeyMap["IdleGameBuildingActive"]) == "1"; }
-            set { changeValue(_propertyKeyMap["IdleGameBuildingActive"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["IdleGameBuildingActive"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("IDLEGAME.BUILDING.TYPE"), EnumValidation(typeof(IdleGameStrategyType), (int)IdleGameStrategyType.TimeOptimal)]
@@ -2717,7 +2717,7 @@ namespace TorleLix.Common
         public bool IdleGameSacrificeActive
         {
             get { return getSetting(_propertyKeyMap["IdleGameSacrificeActive"]) == "1"; }
-            set { changeValue(_propertyKeyMap["IdleGameSacrificeActive"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["IdleGameSacrificeActive"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("IDLEGAME.SACRFICE.TYPE"), EnumValidation(typeof(IdleGameSacrificeStrategy), (int)IdleGameSacrificeStrategy.SimpleIncreasing)]
@@ -2754,7 +2754,7 @@ namespace TorleLix.Common
         public bool IdleGameBuildMaxOnly
         {
             get { return getSetting(_propertyKeyMap["IdleGameBuildMaxOnly"]) == "1"; }
-            set { changeValue(_propertyKeyMap["IdleGameBuildMaxOnly"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["IdleGameBuildMaxOnly"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("IDLEGAME.BUILDING.DELAY.MIN"), NumberValidation(0, 300, 0, 1)]
@@ -2852,7 +2852,7 @@ namespace TorleLix.Common
         public bool DiceGameActive
         {
             get { return getSetting(_propertyKeyMap["DiceGameActive"]) == "1"; }
-            set { changeValue(_propertyKeyMap["DiceGameActive"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["DiceGameActive"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("TAVERN.DICE_GAME.MAXHOURLGASS"), NumberValidation(0, 19)]
@@ -2900,7 +2900,7 @@ namespace TorleLix.Common
         public bool HellevatorActive
         {
             get { return getSetting(_propertyKeyMap["HellevatorActive"]) == "1"; }
-            set { changeValue(_propertyKeyMap["HellevatorActive"], ((int)(value ? 1 : 0)).ToString()); }
+            set { changeValue(_propertyKeyMap["HellevatorActive"], (value ? 1 : 0).ToString()); }
         }
 
         [Setting("HELLEVATOR.MINKEYCARDS"), NumberValidation(1, 15, 0, 5)]
