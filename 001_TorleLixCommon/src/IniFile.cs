@@ -307,7 +307,7 @@ namespace TorleLix.Common
                 else if (regexKey.Match(line).Success)
                 {
                     match = regexKey.Match(line);
-                    var parts = match.Groups[0].Value.ToString().Split('=', 2);
+                    var parts = match.Groups[0].Value.Split('=', 2);
                     section.AddKey(parts[0].ToUpper()).Value = parts[1];
                 }
                 else // a key without a value (sometimes used by reading macros)

@@ -3193,7 +3193,7 @@ namespace TorleLix.Common
         /// Takes a raw stored key, not a property name, so it skips _propertyKeyMap and all
         /// parsing; values are written exactly as given.
         /// </summary>
-        public override string this[string key] { get => getSetting(key); set => changeValue((key), value); }
+        public override string this[string key] { get => getSetting(key); set => changeValue(key, value); }
 
         public List<int> GetPetFeedingPriority(PetClass type)
         {
