@@ -2790,7 +2790,7 @@ namespace TorleLix.Common
                 string stored = getSetting(_propertyKeyMap["IdleGameBuildCustomOrderList"]);
                 bool error = false;
                 List<Tuple<IdleGameBuildingType, int>> list = new List<Tuple<IdleGameBuildingType, int>>();
-                string[] entries = stored.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] entries = stored.Split([','], StringSplitOptions.RemoveEmptyEntries);
                 foreach (string entry in entries)
                 {
                     // One malformed entry rejects the whole list: the loop stops and null is
@@ -2801,7 +2801,7 @@ namespace TorleLix.Common
                         break;
                     }
 
-                    string[] parts = entry.Split(new char[1] { ':' });
+                    string[] parts = entry.Split(':');
                     // The type must be a number from 1 to 10 and the count at least 1, so "11:5",
                     // "0:5" or "3:x" all give null. Parts after a second colon are ignored.
                     if (!int.TryParse(parts[0], out var type) || !int.TryParse(parts[1], out var count) || type < 1 || count < 1 || type > 10)
