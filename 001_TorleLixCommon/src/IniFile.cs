@@ -523,7 +523,7 @@ namespace TorleLix.Common
                 if (this._sections.ContainsKey(newSection))
                 {
                     var knownSection = this.GetSection(newSection);
-                    // Temporary, save the new sections login data between crypto accounts (refs 号1494)
+                    // Temporary, save the new sections login data between crypto accounts
                     newSec.AddKey("USER").Value = knownSection.GetKey("USER")?.Value;
                     newSec.AddKey("PASSWORD").Value = knownSection.GetKey("PASSWORD")?.Value;
                     newSec.AddKey("URL").Value = knownSection.GetKey("URL")?.Value;

@@ -2243,7 +2243,7 @@ namespace TorleLix.Common
             set { changeValue(_propertyKeyMap["FortressAttackLooseWith1Soldier"], (value ? 1 : 0).ToString()); }
         }
 
-        [Setting("FORTRESS.ATTACKS.LOOSING.MIN_SOLDIERS"), NumberValidation(0, 2147483647)]
+        [Setting("FORTRESS.ATTACKS.LOOSING.MIN_SOLDIERS"), NumberValidation(0, int.MaxValue)]
         public int FortressAttackLooseWith1SoldierMinSoldiers
         {
             get { return int.Parse(getSetting(_propertyKeyMap["FortressAttackLooseWith1SoldierMinSoldiers"])); }
@@ -2666,7 +2666,7 @@ namespace TorleLix.Common
             set { changeValue(_propertyKeyMap["UnderworldUpgradeUnitsKeepSouls"], value.ToString()); }
         }
 
-        [Setting("LOGINCOUNT"), NumberValidation(0, 2147483647, 0, 1), SensitiveUserData]
+        [Setting("LOGINCOUNT"), NumberValidation(0, int.MaxValue, 0, 1), SensitiveUserData]
         public int LoginCount
         {
             // Stored as an int; every call site that changes it must write it back through this
