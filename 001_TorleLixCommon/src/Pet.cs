@@ -88,8 +88,8 @@ namespace TorleLix.Common
         public int DungeonLevel { get; set; }
 
         /// <summary>
-        /// Keyed by element; each list is indexed by habitat number minus one. The game's own pet
-        /// names are not known here, so each pet is named after its element and habitat number.
+        /// Keyed by element; each list is indexed by habitat number minus one and names each pet
+        /// after its element and habitat number.
         /// </summary>
         internal static readonly Dictionary<PetClass, List<string>> _petNames = Enum.GetValues<PetClass>()
             .Where(c => c != PetClass.None).ToDictionary(c => c, c => Enumerable.Range(1, 20).Select(i => $"{c} {i}").ToList());
